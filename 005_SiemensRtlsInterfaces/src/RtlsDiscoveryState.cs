@@ -1,0 +1,16 @@
+namespace Siemens.Rtls.Interfaces
+{
+    /// <summary>
+    /// Specifies RtlsDiscoveryState
+    /// </summary>
+    public enum RtlsDiscoveryState
+    {
+        None,
+        FirmwareInfoUpdated = 1 << 1,
+        SetupInFoUpdated = 1 << 2,
+        /// <summary>
+        /// Both update bits set; bit 0 is never used.
+        /// </summary>
+        AllDone = (1 << 1) | (1 << 2)
+    }
+}

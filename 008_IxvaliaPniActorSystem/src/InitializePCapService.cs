@@ -1,0 +1,16 @@
+using Ixvalia.Pni.Core.Interfaces;
+using Ixvalia.Pni.IO;
+
+namespace Ixvalia.Pni.ActorSystem
+{
+    /// <summary>
+    /// Message requesting the initialization of the packet capture service used by <see cref="DeviceOperationActor"/> and its children
+    /// </summary>
+    public class InitializePCapService : BaseMessage
+    {
+        public InitializePCapService()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace Ixvalia.Pni.Core.Interfaces
+{
+    /// <summary>
+    ///     State of the Device Operations
+    /// </summary>
+    public enum ConfigStatusType
+    {
+        OperationsStarted,
+        PCapOperationsStarted,
+        IOOperationsStarted,
+        OperationStarted,
+        OperationRetrying,
+        OperationStartedWithNonDefaultCredentials,
+        OperationRetryingWithDefaultCredentials,
+        OperationRetryingWithNonDefaultCredentials,
+        OperationStatus,
+        OperationSucess,
+        OperationFailed,
+        OperationCompleted,
+        PCapDeviceOperationsCompleted,
+        IODeviceOperationsCompleted,
+        AllDevicesOperationsCompleted,
+        RtlsOperationsStarted
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+
+
+namespace Ixvalia.Pni.Core.Interfaces
+{
+    /// <summary>
+    /// One bit per operating system, so they can be combined.
+    /// </summary>
+    [Flags]
+    public enum DeviceOperatingSystem 
+    {
+        None = 0,
+        SCALANCE = 1 << 0,
+        VXWORKS = 1 << 1,
+        ROS = 1 << 2,
+        ROX2 = 1 << 3,
+        SINECOS = 1 << 4,
+        LANTRONICS = 1 << 5,
+        RFID = 1 << 6,
+    }
+}

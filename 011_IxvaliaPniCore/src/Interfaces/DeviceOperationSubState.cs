@@ -1,0 +1,11 @@
+namespace Ixvalia.Pni.Core.Interfaces
+{
+    public enum DeviceOperationSubState
+    {
+        None,
+        Success,
+        Failed,
+        Aborted,
+        DeviceError
+    }
+}

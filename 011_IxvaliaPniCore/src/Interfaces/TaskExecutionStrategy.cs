@@ -1,0 +1,21 @@
+namespace Ixvalia.Pni.Core.Interfaces
+{
+    /// <summary>
+    /// Defines whether the undelying devices in a batch should execute till the first instance failure or till the last failure 
+    /// </summary>
+    public enum TaskExecutionStrategy
+    {
+        /// <summary>
+        /// Unknown action
+        /// </summary>
+        None,
+        /// <summary>
+        /// Stops executing of other devices after the first instance of failure. This is the default strategy.
+        /// </summary>
+        SuccessOnOne,
+        /// <summary>
+        /// Continues to the execute till the last instance 
+        /// </summary>
+        SuccessOnAll
+    }
+}

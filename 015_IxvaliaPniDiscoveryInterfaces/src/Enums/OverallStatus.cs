@@ -1,0 +1,57 @@
+namespace Ixvalia.Pni.Discovery.Interfaces.Enums
+{
+  /// <summary>
+  /// The numbering is implicit, so inserting a member shifts every value after it.
+  /// </summary>
+  public enum OverallStatus
+  {
+    None = 0,
+    DeviceFound,
+    DeviceRcdpReadOnly,
+    DeviceNotFound,
+    IpSetSuccess,
+    IpSetFailure,
+    ProfinetNameSetSuccess,
+    ProfinetNameSetFailure,
+    DhcpParameterSetSuccess,
+    DhcpParameterSetFailure,
+    ResetToProfinetDefaultSuccess,
+    ResetToProfinetDefaultFailure,
+    ResetToFactorySuccess,
+    ResetToFactoryFailure,
+    StartFlashLedSuccess,
+    StartFlashLedFailure,
+    StopFlashLedSuccess,
+    StopFlashLedFailure,
+    ChangePasswordSuccess,
+    ChangePasswordFailure,
+    SystemDataSetSuccess,
+    SystemDataSetFailure,
+    SystemDataGetSuccess,
+    SystemDataGetFailure,
+    ValidationResults,
+    DeviceOperationComplete,
+    FullOperationComplete,
+    Inconsistent,
+    NotSupportedOperation,
+    Im0Failure,
+    Im1Success,
+    Im1Failure,
+    Im2Success,
+    Im2Failure,
+    Im3Success,
+    Im3Failure,
+    ImDataSuccess,
+    ImReleaseFailure,
+    ImDataConnectFailure,
+    ImReadSuccess,
+    PBusReadSuccess,
+    PBusReadFailure,
+    DhcpReadSuccess,
+    DhcpReadFailure,
+    ProfibusParametersSuccess,
+    ProfibusParametersFailure,
+    SetLocatingManagerIpSuccess,
+    SetLocatingManagerIpFailure
+  }
+}

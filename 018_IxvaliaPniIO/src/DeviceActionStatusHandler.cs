@@ -1,0 +1,9 @@
+using Ixvalia.Pni.IO.Common.Model;
+
+namespace Ixvalia.Pni.IO
+{
+    /// <summary>
+    /// Receives each progress report raised for a device action, carried as an IOProgressResponse.
+    /// </summary>
+    public delegate void DeviceActionStatusHandler(IOProgressResponse value);
+}

@@ -1,0 +1,75 @@
+using System;
+
+namespace Ixvalia.Pni.IO
+{
+    /// <summary>
+    /// Enum declared to identify the files to upload.
+    /// </summary>
+    public enum FilesToTransfer
+    {
+        /// <summary>
+        /// Specifies config file
+        /// </summary>
+        Config,
+
+        /// <summary>
+        /// Specifies debug file
+        /// </summary>
+        Debug,
+
+        /// <summary>
+        /// Specifies debug ext file
+        /// </summary>
+        DebugExt,
+
+        /// <summary>
+        /// Specifies log file
+        /// </summary>
+        LogFile,
+
+        /// <summary>
+        /// Specifies running cli file
+        /// </summary>
+        RunningCli,
+
+        /// <summary>
+        /// Specifies Main file
+        /// </summary>
+        Main,
+
+        /// <summary>
+        /// Specifies Boot file
+        /// </summary>
+        Boot,
+
+        /// <summary>
+        /// Specifies Alarms file
+        /// </summary>
+        Alarms,
+
+        /// <summary>
+        /// Specifies Factory file
+        /// </summary>
+        Factory,
+
+        /// <summary>
+        /// Specifies Syslog file
+        /// </summary>
+        Syslog,
+
+        /// <summary>
+        /// Specifies crash log file
+        /// </summary>
+        CrashLog,
+
+        /// <summary>
+        /// Specifies Banner file
+        /// </summary>
+        Banner,
+
+        /// <summary>
+        /// Specifies Other files
+        /// </summary>
+        Otherfiles
+    }
+}

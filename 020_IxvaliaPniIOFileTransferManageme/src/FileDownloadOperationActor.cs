@@ -1,0 +1,37 @@
+using Akka.Actor;
+using Ixvalia.Pni.ActorSystem;
+using Ixvalia.Pni.Core.Interfaces;
+
+namespace Ixvalia.Pni.IO.FileTransferManagement
+{
+    /// <summary>
+    /// Defines the <see cref="FileDownloadOperationActor" />
+    /// </summary>
+    public class  FileDownloadOperationActor : DeviceOperationWithDefinedTaskExecutionActor
+    {        
+        /// <summary>
+        /// Name
+        /// </summary>
+        public const string Name = "FileDownloadOperationActor";
+
+        /// <summary>
+        /// This is the base for every download family. The strategy defaults to Serial, and
+        /// families that probe several tasks at once pass Parallel.
+        /// </summary>
+        public FileDownloadOperationActor(TaskExecutionStrategy executionStrategy = TaskExecutionStrategy.Serial): base(executionStrategy)
+        {
+            // Pass and fail both map to the same finished state. The outcome is carried by the
+            // status description instead.
+            PassStatus = DeviceStatusType.SaveFileFromDeviceFinished;
+            FailStatus = DeviceStatusType.SaveFileFromDeviceFinished;
+            ProgressSatus = DeviceStatusType.SaveFileFromDeviceWait;
+        }
+
+        /// <summary>
+        /// Initialize the task actors here
+        /// </summary>
+        protected override void Initialize()
+        {
+        }
+    }
+}

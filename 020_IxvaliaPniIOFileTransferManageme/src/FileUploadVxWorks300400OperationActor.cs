@@ -1,0 +1,49 @@
+using Akka.Actor;
+
+using Ixvalia.Pni.ActorSystem;
+using Ixvalia.Pni.Core.Interfaces;
+
+namespace Ixvalia.Pni.IO.FileTransferManagement
+{
+    /// <summary>
+    /// Defines the <see cref="FileUploadVxWorks300400OperationActor" />
+    /// </summary>
+    public class FileUploadVxWorks300400OperationActor : FileUploadOperationActor
+    {
+        #region Private Fields
+
+        /// <summary>
+        /// VxWorks300400 task name
+        /// </summary>
+        private const string TaskActorName = "-FileUploadVxWorks300400TftpTaskActor";
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Initialize the task actors here
+        /// </summary>
+        protected override void Initialize()
+        {
+            // This family runs a single TFTP task. The name is prefixed with the MAC address so
+            // that actors for different devices do not collide.
+            _TaskActors.Add(GlobalActorsStage.CreateActor<FileUploadVxWorks300400TftpTaskActor>(Context,
+                () => new FileUploadVxWorks300400TftpTaskActor(_Operation), _Operation.Device.MacAddress + TaskActorName));
+        }
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="FileUploadVxWorks300400OperationActor"/> class.
+        /// </summary>
+        public FileUploadVxWorks300400OperationActor()
+            : base(TaskExecutionStrategy.Serial)
+        {
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,185 @@
+using Ixvalia.Pni.Converters;
+using Ixvalia.Pni.Core.Interfaces;
+using Ixvalia.Pni.Core.Interfaces.Models;
+using Ixvalia.Pni.Core.Interfaces.Services;
+using Ixvalia.Pni.Core.Model;
+using Ixvalia.Pni.Discovery.Interfaces;
+using Ixvalia.Pni.Discovery.Interfaces.Enums;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Ixvalia.Pni.NetworkDiscovery
+{
+    internal static class CommonUtility
+    {
+        /// <summary>
+        /// Returns a Fail status when the capture driver is missing, and null when it is installed,
+        /// so callers test for null to proceed.
+        /// </summary>
+        public static PniStatus CheckIfPcapInstalled(INetworkDiscovery networkDiscovery)
+        {
+            if (!networkDiscovery.IsDriverInstalled())
+            {
+                return CreateMessage("DeviceScan-PcapInstall", "Network related operations cannot be performed as Pcap is not installed on this machine.", Status.Fail);
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Matches by the adapter's physical address as text, compared exactly and case
+        /// sensitively, so the settings value must use the same format as
+        /// PhysicalAddress.ToString(). Adapters without an address are skipped, and an
+        /// uninitialized match counts as not found.
+        /// </summary>
+        public static IScanInterface GetCurrentScanInterface(INetworkDiscovery networkDiscovery, PniScanInterface scanInterface)
+        {
+            var device = networkDiscovery.GetScanInterfaces()?.FirstOrDefault(x => x.PhysicalAddress != null && x.PhysicalAddress.ToString().Equals(scanInterface.PhysicalAddress, StringComparison.Ordinal));
+
+            if (device is null || !device.IsInitialized)
+            {
+                return null;
+            }
+
+            return device;
+        }
+
+        /// <summary>
+        /// Checks run in order: an interface is selected, at least one protocol is enabled when
+        /// checkForSelectedProtocol is true, then the adapter exists and the driver is installed.
+        /// The first failure notifies the client and returns null. A null request only suppresses
+        /// the notification.
+        /// </summary>
+        public static IScanInterface GetSelectedScanInterfaceAndCheckL2Protocols(ApiBaseRequest request, IAppSettingManagement? appSettingManagement, INetworkDiscovery networkDiscovery, bool checkForSelectedProtocol = true)
+        {
+            var result = new PniAppSetting();
+            // Settings are always read for the "admin" user, whoever sent the request.
+            appSettingManagement.GetAppSettings("admin", ref result);
+
+            var scanInterface = result.SelectedScanInterface;
+
+            if (scanInterface is null)
+            {
+                var status = CreateMessage("DeviceScan-NoInterfaceSelected", "Scan was not performed as no interface is selected in app settings", Status.Fail);
+
+                request?.ClientContext.NotifyData(status.ToTransferObjectData(), 100);
+                return null;
+            }
+
+            if (checkForSelectedProtocol)
+            {
+                if (!(result.IsDcp || result.IsRcdp || result.IsIcmp || result.IsRox2Win || result.IsScalanceIcmp || result.IsRosIcmp || result.IsRtls))
+                {
+                    var status = CreateMessage("DeviceScan-DcpNotSelected", "Scan was not performed as no protocol is selected in app settings", Status.Fail);
+
+                    request?.ClientContext.NotifyData(status.ToTransferObjectData(), 100);
+                    return null;
+                }
+            }
+
+            var device = GetCurrentScanInterface(networkDiscovery, scanInterface);
+
+            // A missing driver is reported with the same "invalid interface" message as an unknown
+            // adapter.
+            if (device is null || !networkDiscovery.IsDriverInstalled())
+            {
+                var status = CreateMessage("DeviceScan-AppSettingError", "Selected Interface is invalid!", Status.Fail);
+
+                request?.ClientContext.NotifyData(status.ToTransferObjectData(), 100);
+                return null;
+            }
+
+            return device;
+        }
+
+        /// <summary>
+        /// Only an interface that is present but inactive fails. A null interface counts as valid
+        /// and sends nothing.
+        /// </summary>
+        public static bool IsInterfaceValid(IScanInterface _SelectedInterface,IClientContext clientContext)
+        {
+            bool result = true;
+            if (_SelectedInterface != null && !_SelectedInterface.IsActive)
+            {
+                var scanFailureData = new NotificationActionData()
+                {
+                    Heading = "InterfaceInvalidErrorHeading",
+                    ShortDescription = "InterfaceInvalidErrorShortDescription",
+                    DetailedDescription = "InterfaceInvalidErrorShortDescription",
+                    MessageType = Core.Interfaces.Enums.MessageType.Error
+                };
+                clientContext.NotifyData(scanFailureData.ToTransferObjectData(), 100, false);
+                result = false;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Wraps a single message in a PniStatus, the shape every client notification here uses.
+        /// </summary>
+        public static PniStatus CreateMessage(string code, string description, Status type)
+        {
+            var messageList = new PniStatus
+            {
+                Messages = new List<PniStatus.Message>()
+            };
+
+            var message = new PniStatus.Message
+            {
+                Code = code,
+                Description = description,
+                Type = type
+            };
+
+            messageList.Messages.Add(message);
+
+            return messageList;
+        }
+
+        /// <summary>
+        /// Builds a flags mask from the enabled settings; with nothing enabled the result is None.
+        /// The Dcp setting maps to Pn, Rox2Win to RoxEthernet, RosIcmp to Cp1604_ICmp and
+        /// ScalanceIcmp to Profile_ICmp.
+        /// </summary>
+        public static IxvaliaProtocolType GetSelectedL2Protocols(IAppSettingManagement settingManagement)
+        {
+            PniAppSetting settings = new PniAppSetting();
+            settingManagement.GetAppSettings("admin", ref settings);
+
+            IxvaliaProtocolType protocolTypeMask = IxvaliaProtocolType.None;
+
+            if (settings.IsDcp)
+            {
+                protocolTypeMask |= IxvaliaProtocolType.Pn;
+            }
+
+            if (settings.IsRcdp)
+            {
+                protocolTypeMask |= IxvaliaProtocolType.Rcdp;
+            }
+            if (settings.IsIcmp)
+            {
+                protocolTypeMask |= IxvaliaProtocolType.Icmp;
+            }
+            if (settings.IsRox2Win)
+            {
+                protocolTypeMask |= IxvaliaProtocolType.RoxEthernet;
+            }
+            if (settings.IsRosIcmp)
+            {
+                protocolTypeMask |= IxvaliaProtocolType.Cp1604_ICmp;
+            }
+            if (settings.IsScalanceIcmp)
+            {
+                protocolTypeMask |= IxvaliaProtocolType.Profile_ICmp;
+            }
+            if (settings.IsRtls)
+            {
+                protocolTypeMask |= IxvaliaProtocolType.Rtls;
+            }
+
+            return protocolTypeMask;
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Net.NetworkInformation;
+using Siemens.Rtls.Interfaces;
+using Siemens.Rtls.Services;
+using Ixvalia.Pni.Rtls.Interfaces;
+
+namespace Ixvalia.Pni.Rtls.Service
+{
+    /// <summary>
+    /// RTLS service implementation
+    /// </summary>
+    public class RtlsConfigService : IRtlsConfigService
+    {
+        #region Private Members
+
+        /// <summary>
+        /// Stays null until the first scan.
+        /// </summary>
+        private IRtlsService _RtlsService;
+
+        #endregion Private Members
+
+        #region Constructor
+
+        /// <summary>
+        /// Default constructor
+        /// </summary>
+        public RtlsConfigService()
+        {
+        
+        }
+     
+        #endregion Constructor
+
+        #region Public methods
+        
+        /// <summary>
+        /// Sets the configurartion for the given RTLS Device
+        /// </summary> 
+        public void SetTheConfiguration(IRtlsDevice device, object configData, ConfigurationType typeOfConfiguration, string operationsIdentifier, Action<IRtlsDevice, ConfigurationType, ConfigurationResult> configurationResult)
+        {           
+            // ScanRtlsDevices must have run first, because it is the only place the service is
+            // created; before that this call throws a NullReferenceException.
+            _RtlsService.SetTheConfiguration(device, configData, typeOfConfiguration, operationsIdentifier, configurationResult);
+        }
+
+        /// <summary>
+        /// Gets the configuraton of the given device from the device
+        /// </summary>         
+        public void GetTheConfiguration(IRtlsDevice rtlsDevice, ConfigurationType typeOfConfiguration, string operationsIdentifier, Action<IRtlsDevice, ConfigurationType, ConfigurationResult> rtlsConfigurationResultHandler)
+        {
+             // Needs a prior ScanRtlsDevices call for the same reason as SetTheConfiguration; the
+             // result comes back through the handler.
+             _RtlsService.GetTheConfiguration(rtlsDevice, typeOfConfiguration, operationsIdentifier, rtlsConfigurationResultHandler);
+        }
+
+        /// <summary>
+        /// Scans the networks of the given addresses for RTLS capable devices
+        /// </summary>         
+        public void ScanRtlsDevices(IList<UnicastIPAddressInformation> networkAddresses, string operationsIdentifier, Action<object> processDiscoveredData)
+        {
+            // Each scan replaces the service instance, so every later Set or Get call goes through
+            // the service created by the most recent scan.
+            _RtlsService = new RtlsService();
+
+            _RtlsService.DiscoverDevices(networkAddresses, operationsIdentifier, processDiscoveredData);        
+        }
+        #endregion Public methods
+    }
+}

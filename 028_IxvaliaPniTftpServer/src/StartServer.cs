@@ -1,0 +1,12 @@
+namespace Ixvalia.Pni.TftpServer
+{
+    class StartServer
+    {
+        /// <summary>
+        /// Main entry point
+        /// </summary>
+        static void Main()
+        {
+        }
+    }
+}
