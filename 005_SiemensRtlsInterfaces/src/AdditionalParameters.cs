@@ -10,5 +10,8 @@ namespace Siemens.Rtls.Interfaces
         Mlfb,
         FwVersion,
         DeviceType,
+        SerialNumber = Ssn,
+        MlfbNumber = Mlfb,
+        FirmwareVersion = FwVersion,
     }
 }

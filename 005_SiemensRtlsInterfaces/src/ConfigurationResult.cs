@@ -6,6 +6,8 @@ namespace Siemens.Rtls.Interfaces
     public enum ConfigurationResult
     {
         Success,
-        Failed
+        Failed,
+        ok = Success,
+        Failure = Failed
     }
 }

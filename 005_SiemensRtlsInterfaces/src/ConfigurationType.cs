@@ -23,5 +23,18 @@ namespace Siemens.Rtls.Interfaces
         /// Any new member needs the next unused power of two.
         /// </summary>
         SetDhcp = 128,
+        NoOperation = None,
+        Get = GetDhcp,
+        ResetIpConfigToStatic = GetDhcp,
+        deviceIPWrite = GetDhcp,
+        BaseIp = SetDeviceIp,
+        SetIpAddress = SetDeviceIp,
+        SubnetMask = SetSubnetMaskDepth,
+        SetSubnetMask = SetSubnetMaskDepth,
+        GatewayIp = SetGatewayIpAddress,
+        SetGateway = SetGatewayIpAddress,
+        LocatingManagerIp = SetLocatingManagerIpAddress,
+        SetLocatingManager = SetLocatingManagerIpAddress,
+        EnableDhcp = SetDhcp,
     }
 }

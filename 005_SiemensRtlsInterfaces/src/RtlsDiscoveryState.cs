@@ -11,6 +11,13 @@ namespace Siemens.Rtls.Interfaces
         /// <summary>
         /// Both update bits set; bit 0 is never used.
         /// </summary>
-        AllDone = (1 << 1) | (1 << 2)
+        AllDone = (1 << 1) | (1 << 2),
+        Undefined = None,
+        FirmwareDetailsAvailable = FirmwareInfoUpdated,
+        SetupDetailsAvailable = SetupInFoUpdated,
+        DataReceived = SetupInFoUpdated,
+        DiscoveryComplete = AllDone,
+        DiscoveryCompleted = AllDone,
+        Finished = AllDone
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
@@ -57,11 +58,11 @@ namespace Ixvalia.Core.DynamicLoader
                     // its own instances later.
                     var ImplementationInstance = Activator.CreateInstance(
                         AssemblyLoadContext.Default
-                        .LoadFromAssemblyPath(_metaPath + "\\" + ServiceInstance.ImplementationTypeDll)
+                        .LoadFromAssemblyPath(Path.Combine(_metaPath, ServiceInstance.ImplementationTypeDll))
                         .GetType(ServiceInstance.ImplementationType)
                     );
                     Assembly assembly = AssemblyLoadContext.Default
-                        .LoadFromAssemblyPath(_metaPath + "\\" + ServiceInstance.ServiceTypeDll);
+                        .LoadFromAssemblyPath(Path.Combine(_metaPath, ServiceInstance.ServiceTypeDll));
 
                     // The lifetime comes from the metadata string via StringEnumConverter; an
                     // unrecognised value lands in the default branch and stops registration.
@@ -114,7 +115,7 @@ namespace Ixvalia.Core.DynamicLoader
                 try
                 {
                     var assembly = AssemblyLoadContext.Default
-                        .LoadFromAssemblyPath(_metaPath + "\\" + Instance.RequestHandlerDll);
+                        .LoadFromAssemblyPath(Path.Combine(_metaPath, Instance.RequestHandlerDll));
 
                     // Several requests can share one handler library; the load context returns the
                     // same assembly, so this keeps each one once.

@@ -1,4 +1,5 @@
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
+using Ixvalia.Pni.Core.Interfaces;
 
 namespace Ixvalia.Pni.Discovery.Interfaces
 {

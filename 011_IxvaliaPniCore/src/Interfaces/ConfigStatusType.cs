@@ -20,6 +20,15 @@ namespace Ixvalia.Pni.Core.Interfaces
         PCapDeviceOperationsCompleted,
         IODeviceOperationsCompleted,
         AllDevicesOperationsCompleted,
-        RtlsOperationsStarted
+        RtlsOperationsStarted,
+        SkippedOperation,
+        PendingProcess = IOOperationsStarted,
+        ProcessingConfiguration = OperationStarted,
+        RetryWithDefaultCredentials = OperationRetryingWithDefaultCredentials,
+        RetryWithOtherPriority = OperationRetrying,
+        Completed = OperationCompleted,
+        Failed = OperationFailed,
+        FinishedOperation = OperationCompleted,
+        FailedOperation = OperationFailed
     }
 }

@@ -17,5 +17,9 @@ namespace Ixvalia.Pni.Core.Interfaces
         SINECOS = 1 << 4,
         LANTRONICS = 1 << 5,
         RFID = 1 << 6,
+        S71500 = 1 << 7,
+        PERX = 1 << 8,
+        S71200 = 1 << 9,
+        S7300 = 1 << 10,
     }
 }

@@ -76,6 +76,31 @@ namespace Ixvalia.Pni.Core.Interfaces
 
         Backup,
 
-        Restore
+        Restore,
+
+        IdentifyOperation,
+        SetEnableDisable,
+        SetInformation,
+        SetPassword,
+        UnSetAttributes,
+        SetAttributes,
+        SetAgentMode,
+        SetVlanConfig,
+        SetCLIEnableAccessPassword,
+        SetIpSettingsOperation,
+        SetMrpAdminState,
+        SET_IP_ADDRESS = IpAddress,
+        DEVICE_FIRMWARE_UPDATE = Firmware,
+        UploadFirmware = Firmware,
+        DEVICE_RESTART = Restart,
+        Restart_Device = Restart,
+        GET_DEVICE_FAMILY_NAME = ScalanceFamily,
+        Layer3Request = ScalanceFamily,
+        GetScalanceDeviceFamily = ScalanceFamily,
+        GetNornedexDeviceFamily = NornedexFamily,
+        DEVICE_FIRMWARE_DOWNLOAD = Backup,
+        FileDownload = Backup,
+        DEVICE_FIRMWARE_UPLOAD = Restore,
+        DeviceConfigurationData = Restore
     }
 }

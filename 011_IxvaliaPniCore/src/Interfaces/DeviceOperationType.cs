@@ -9,6 +9,24 @@ namespace Ixvalia.Pni.Core.Interfaces
         Get,
         Set,
         Upload,
-        Download
+        Download,
+        Reset,
+        Restore,
+        Backup,
+        LLDP,
+        Attributes,
+        Mrp,
+        Vlans,
+        Ip,
+        GET = Get,
+        Read = Get,
+        Configure = Set,
+        SET = Set,
+        Write = Set,
+        DeviceWrite = Set,
+        UPDATE = Set,
+        RESTART = Set,
+        DOWNLOAD = Set,
+        PniDeviceFileUploadOperation = Set
     }
 }

@@ -10,6 +10,9 @@ namespace Ixvalia.Pni.Core.Interfaces
     public enum IOMessageType
     {
         None = 0,
-        Progress = 1
+        Progress = 1,
+        Result = 2,
+        NotificationResult = Progress,
+        PNIKeepAliveReply = Progress
     }
 }

@@ -16,6 +16,9 @@ namespace Ixvalia.Pni.Core.Interfaces
         /// <summary>
         /// processed on the UI 
         /// </summary>
-        Foreground
+        Foreground,
+        BackgroundRequest = Background,
+        Low = Background,
+        Normal = Foreground
     }
 }

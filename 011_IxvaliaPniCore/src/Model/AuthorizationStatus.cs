@@ -12,6 +12,8 @@ namespace Ixvalia.Pni.Core.Model
         NotAuthorized =0,
         Valid =1,
         NoLicense = 2,
-        NotValidLicense = 3
+        NotValidLicense = 3,
+        Success = Valid,
+        Authroized = Valid
     }
 }

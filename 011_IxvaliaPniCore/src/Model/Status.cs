@@ -13,6 +13,9 @@ namespace Ixvalia.Pni.Core.Model
         Warning,
         Info,
         Success,
-        Completed
+        Completed,
+        Successfull = Success,
+        Exception = Error,
+        Failed = Error
     }
 }

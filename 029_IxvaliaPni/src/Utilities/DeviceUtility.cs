@@ -42,11 +42,10 @@ namespace Ixvalia.Pni.Utilities
 
             DeviceFamily deviceFamily = ((deviceScanData.DeviceFamily == DeviceFamily.None) ? GetDeviceFamily(deviceOperatingSystem) : deviceScanData.DeviceFamily);
 
-            return new PniDevice(mac: deviceScanData.MacAddress.ToString(),
-                                  os: deviceOperatingSystem,
-                                  ip: ipAddressConfiguration,
+            return new PniDevice(macAddress: deviceScanData.MacAddress.ToString(),
+                                  operatingSystem: deviceOperatingSystem,
+                                  ipConfiguration: ipAddressConfiguration,
                                   family: deviceFamily,
-                                  companyName: deviceScanData.Manufacturer,
                                   deviceId: deviceScanData.DeviceId,
                                   vendorId: deviceScanData.VendorId,
                                   mlfb: deviceScanData.MLFB,
@@ -70,6 +69,23 @@ namespace Ixvalia.Pni.Utilities
                     break;
                 case DeviceFamily.S7_1200:
                     device.OperatingSystem = DeviceOperatingSystem.S71200;
+                    break;
+                case DeviceFamily.ScalanceMsps:
+                case DeviceFamily.ScalanceMspsW:
+                case DeviceFamily.ScalanceVxWorks200:
+                case DeviceFamily.ScalanceVxWorks200W:
+                case DeviceFamily.ScalanceVxWorks300400:
+                case DeviceFamily.ScalanceVxWorks500:
+                    device.OperatingSystem = DeviceOperatingSystem.SCALANCE;
+                    break;
+                case DeviceFamily.NornedexROS:
+                    device.OperatingSystem = DeviceOperatingSystem.ROS;
+                    break;
+                case DeviceFamily.NornedexROX2:
+                    device.OperatingSystem = DeviceOperatingSystem.ROX2;
+                    break;
+                case DeviceFamily.Ident:
+                    device.OperatingSystem = DeviceOperatingSystem.RFID;
                     break;
                 default:
                     device.OperatingSystem = DeviceOperatingSystem.S7300;

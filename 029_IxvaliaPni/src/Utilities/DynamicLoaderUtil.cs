@@ -20,7 +20,7 @@ namespace Ixvalia.Pni.Utilities
                 throw new ArgumentNullException(nameof(metaPath));
             }
 
-            return GetTheTokens(@"..\..\Meta\Services\",ref metaPath, "Services");
+            return GetTheTokens(Path.Combine("..", "Meta", "Services"),ref metaPath, "Services");
 
         }
 
@@ -31,14 +31,14 @@ namespace Ixvalia.Pni.Utilities
                 throw new ArgumentNullException(nameof(metaPath));
             }
 
-            return GetTheTokens(@"..\..\Meta\Requests\", ref metaPath, "Requests");
+            return GetTheTokens(Path.Combine("..", "Meta", "Requests"), ref metaPath, "Requests");
 
         }
 
         private static List<JToken> GetTheTokens(string jsonPath, ref string metaPath, string tokenType)
         {
             metaPath = Directory.GetParent(Assembly.GetExecutingAssembly().Location).ToString();
-            string[] jsonFiles = Directory.GetFiles(metaPath + jsonPath, "*.json");
+            string[] jsonFiles = Directory.GetFiles(Path.Combine(metaPath, jsonPath), "*.json");
             List<JToken> Tokens = new List<JToken>();
             System.Array.ForEach(jsonFiles, path =>
             {

@@ -16,6 +16,7 @@ namespace Ixvalia.Pni.Core.Interfaces.Enums
         /// <summary>
         /// Represents error 
         /// </summary>
-        Error
+        Error,
+        MessageError = Error
     }
 }

@@ -52,6 +52,18 @@ namespace Ixvalia.Pni.Core.Interfaces.Enums
         /// <summary>
         /// String contains invalid  unicode escpae sequnce 
         /// </summary>
-        InvalidUnicodeString
+        InvalidUnicodeString,
+        // Names the converter, its callers and PunycodeConversionService use for these statuses.
+        InvalidPnNameOfStation,
+        CouldNotDeduceStationNameType,
+        Others,
+        Success = NoError,
+        UnchangedValidName = NoError,
+        EscapingOfInputFailed = InvalidEscapeSequence,
+        ProfinetNameLengthAfterConversionIsExceeded = TotalLengthExceeded,
+        InvalidConversionOfInput = InvalidIdn,
+        ForbiddenStringContent = InvalidIdn,
+        PnNameOfStationChecksumNotFound = InvalidCrc,
+        ProfinetNameHasInvalidUft8Character = InvalidUnicodeString
     }
 }

@@ -20,6 +20,10 @@ namespace Ixvalia.Pni.Core.Interfaces.Models
         /// <summary>
         /// gpls sources 
         /// </summary>
-        GplSources
+        GplSources,
+        // Names OpenLicenseAgreementRequestHandler uses for these documents.
+        Oss = OssLicense,
+        SecurityGuidelines = SecurityGuideLines,
+        Gpl = GplSources
     }
 }

@@ -24,6 +24,9 @@ namespace Ixvalia.Pni.Core.Interfaces.Models
         /// <summary>
         /// https server type
         /// </summary>
-        Https
+        Https,
+        TFTP = Tftp,
+        SFTP = Sftp,
+        HTTP_HTTPS = Https
     }
 }
