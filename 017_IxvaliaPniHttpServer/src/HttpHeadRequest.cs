@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Logger;
 
 namespace Ixvalia.Pni.HttpServer

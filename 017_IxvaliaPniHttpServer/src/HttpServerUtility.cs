@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Logger;
 
 namespace Ixvalia.Pni.HttpServer

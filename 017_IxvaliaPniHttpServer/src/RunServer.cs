@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Web;
+using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Logger;
 
 namespace Ixvalia.Pni.HttpServer
@@ -282,7 +283,7 @@ namespace Ixvalia.Pni.HttpServer
             }
 
             HttpVersion = request.Substring(versionStart, firstLineEnd - versionStart);
-            var filename = request.Substring(fileNameStart, versionStart - fileNameStart);
+            var filename = request.Substring(fileNameStart, versionStart - fileNameStart).TrimEnd();
             filename = HttpUtility.UrlDecode(filename);
             return RootDirectory + filename;
         }
