@@ -10,6 +10,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         Signal = 3,
         Response = 4,
         ResetToFactory = 5,
-        ResetToProfinetDefault = 6
+        ResetToProfinetDefault = 6,
+        FactoryReset = ResetToProfinetDefault
     }
 }

@@ -11,6 +11,9 @@ namespace Ixvalia.Pni.Discovery.Packets
         DeviceRole = 4,
         DeviceOptions = 5,
         AliasNameOptions = 6,
-        DeviceInstance = 7
+        DeviceInstance = 7,
+        DeviceVendor = ManufacturerSpecific,
+        TypeOfStation = ManufacturerSpecific,
+        AliasName = AliasNameOptions
     }
 }

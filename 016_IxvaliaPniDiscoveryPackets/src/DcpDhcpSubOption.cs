@@ -7,6 +7,7 @@ namespace Ixvalia.Pni.Discovery.Packets
     {
         Unknown = 0,
         HostName = 12, // used as DCP_BLOCK option part in the DCP Set
-        DhcpClientIdentifier = 61 // used as DCP_BLOCK option part in the DCP Get
+        DhcpClientIdentifier = 61, // used as DCP_BLOCK option part in the DCP Get
+        ClientIdentifier = DhcpClientIdentifier
     }
 }

@@ -10,6 +10,8 @@ namespace Ixvalia.Pni.Discovery.Packets
         /// IP address used by device
         /// </summary>
         Ip = 2,
-        FullIp = 3
+        FullIp = 3,
+        MacAddress = Mac,
+        IpParameter = Ip
     }
 }

@@ -3,6 +3,7 @@ namespace Ixvalia.Pni.Discovery.Packets
     public enum DcpOption
     {
         Reserved = 0,
+        Reserved1 = Reserved,
         Ip = 1,
         DeviceProperties = 2,
         Dhcp = 3,
@@ -13,6 +14,11 @@ namespace Ixvalia.Pni.Discovery.Packets
         /// <summary>
         /// All is 255, the largest one-byte value, like DcpSubOption.All.
         /// </summary>
-        All = 255
+        All = 255,
+        IP = Ip,
+        DcpIpOption = Ip,
+        DcpDeviceOption = DeviceProperties,
+        DHCP = Dhcp,
+        ControlClass = Control
     }
 }

@@ -1,5 +1,5 @@
-using PacketDotNet0200;
-using PacketDotNet0200.Utils;
+using PacketDotNet;
+using PacketDotNet.Utils;
 
 namespace Ixvalia.Pni.Discovery.Packets
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet.Utils.Converters;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -101,7 +101,7 @@ namespace Ixvalia.Pni.Discovery.Packets
 
             NumberOfFloors = ByteArrayExtensions.ReadUShort(Header.Bytes,
                 Header.Offset + offset,
-                Endianness.Little);
+                Endianness.LittleEndian);
 
             offset += 2;
             for (var x = 0; x < NumberOfFloors; x++)

@@ -1,6 +1,6 @@
 using System.Linq;
-using PacketDotNet0200;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet;
+using PacketDotNet.Utils.Converters;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -28,7 +28,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             var offset = 0;
             LhsLength = ByteArrayExtensions.ReadUShort(Header.Bytes,
                 Header.Offset + offset,
-                Endianness.Little);
+                Endianness.LittleEndian);
 
             offset += 2;
             Protocol = (EpmFloorProtocol)ByteArrayExtensions.ReadBytes(Header.Bytes,
@@ -45,49 +45,49 @@ namespace Ixvalia.Pni.Discovery.Packets
                     Uuid = new RpcObjectUuid(ByteArrayExtensions.ReadBytes(Header.Bytes,
                         Header.Offset + offset,
                         16),
-                        Endianness.Little);
+                        Endianness.LittleEndian);
                     offset += 16;
                     Version = ByteArrayExtensions.ReadUShort(Header.Bytes,
                         Header.Offset + offset,
-                        Endianness.Little);
+                        Endianness.LittleEndian);
                     offset += 2;
                     RhsLength = ByteArrayExtensions.ReadUShort(Header.Bytes,
                         Header.Offset + offset,
-                        Endianness.Little);
+                        Endianness.LittleEndian);
                     offset += 2;
                     VersionMinor = ByteArrayExtensions.ReadUShort(Header.Bytes,
                         Header.Offset + offset,
-                        Endianness.Little);
+                        Endianness.LittleEndian);
                     offset += 2;
                     break;
                 case EpmFloorProtocol.Rpc:
                     RhsLength = ByteArrayExtensions.ReadUShort(Header.Bytes,
                         Header.Offset + offset,
-                        Endianness.Little);
+                        Endianness.LittleEndian);
                     offset += 2;
                     VersionMinor = ByteArrayExtensions.ReadUShort(Header.Bytes,
                         Header.Offset + offset,
-                        Endianness.Little);
+                        Endianness.LittleEndian);
                     offset += 2;
                     break;
                 case EpmFloorProtocol.Udp:
                     RhsLength = ByteArrayExtensions.ReadUShort(Header.Bytes,
                         Header.Offset + offset,
-                        Endianness.Little);
+                        Endianness.LittleEndian);
                     offset += 2;
                     UdpPort = ByteArrayExtensions.ReadUShort(Header.Bytes,
                         Header.Offset + offset,
-                        Endianness.Big);
+                        Endianness.BigEndian);
                     offset += 2;
                     break;
                 case EpmFloorProtocol.Ip:
                     RhsLength = ByteArrayExtensions.ReadUShort(Header.Bytes,
                         Header.Offset + offset,
-                        Endianness.Little);
+                        Endianness.LittleEndian);
                     offset += 2;
                     IpAddress = ByteArrayExtensions.ReadIpV4Address(Header.Bytes,
                         Header.Offset + offset,
-                        Endianness.Little);
+                        Endianness.LittleEndian);
                     offset += 4;
                     break;
             }

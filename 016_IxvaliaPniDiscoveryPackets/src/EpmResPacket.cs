@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using PacketDotNet0200;
-using PacketDotNet0200.MiscUtil.Conversion;
-using PacketDotNet0200.Utils;
+using PacketDotNet;
+using PacketDotNet.Utils.Converters;
+using PacketDotNet.Utils;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets

@@ -4,9 +4,9 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Text;
 using System.Threading;
-using PacketDotNet0200;
-using PacketDotNet0200.MiscUtil.Conversion;
-using PacketDotNet0200.Utils;
+using PacketDotNet;
+using PacketDotNet.Utils.Converters;
+using PacketDotNet.Utils;
 
 namespace Ixvalia.Pni.Discovery.Packets
 {
@@ -30,8 +30,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             Header = new ByteArraySegment(bas) { Length = EthernetFields.HeaderLength };
 
             // parse the encapsulated bytes lazily
-            PayloadPacketOrData = new Lazy<PacketOrByteArraySegment>(() => ParseEncapsulatedBytes(Header),
-                LazyThreadSafetyMode.PublicationOnly);
+            PayloadPacketOrData = new LazySlim<PacketOrByteArraySegment>(() => ParseEncapsulatedBytes(Header));
         }
 
         public PhysicalAddress SourceHwAddress
@@ -189,7 +188,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         /// <returns>Packet</returns>
         internal static PacketOrByteArraySegment ParseEncapsulatedBytes(ByteArraySegment header)
         {
-            var payload = header.EncapsulatedBytes();
+            var payload = header.NextSegment();
             return new PacketOrByteArraySegment
             {
                 Packet = new LlcPacket(payload)

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet.Utils.Converters;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -27,10 +27,10 @@ namespace Ixvalia.Pni.Discovery.Packets
             if (Header.Length < sizeof(uint) + sizeof(ushort))
                 return;
 
-            Api = Header.Bytes.ReadUInt(offset: Header.Offset + currentOffset, endian: Endianness.Big);
+            Api = Header.Bytes.ReadUInt(offset: Header.Offset + currentOffset, endian: Endianness.BigEndian);
             currentOffset += sizeof(uint);
 
-            NumberOfSlots = Header.Bytes.ReadUShort(offset: Header.Offset + currentOffset, endian: Endianness.Big);
+            NumberOfSlots = Header.Bytes.ReadUShort(offset: Header.Offset + currentOffset, endian: Endianness.BigEndian);
             currentOffset += sizeof(ushort);
 
             // Im0FilterData: API UINT
@@ -52,7 +52,7 @@ namespace Ixvalia.Pni.Discovery.Packets
                     break;
 
                 var numberOfSubmodules = Header.Bytes.ReadUShort(offset: Header.Offset + currentOffset + 6,
-                    endian: Endianness.Big);
+                    endian: Endianness.BigEndian);
                 var moduleLength = 8 + 6 * numberOfSubmodules;
                 if (Header.Length - currentOffset < moduleLength)
                     break;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet.Utils.Converters;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -26,7 +26,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             if (Header.Length < sizeof(ushort))
                 return;
 
-            NumberOfApis = Header.Bytes.ReadUShort(offset: Header.Offset + currentOffset, endian: Endianness.Big);
+            NumberOfApis = Header.Bytes.ReadUShort(offset: Header.Offset + currentOffset, endian: Endianness.BigEndian);
             currentOffset += sizeof(ushort);
 
             for (var i = 0; i < NumberOfApis; i++)

@@ -1,5 +1,5 @@
 using System.Text;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet.Utils.Converters;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -56,7 +56,7 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         public ushort ImHardwareRevision =>
             Header.Bytes.ReadUShort(offset: Header.Offset + 38,
-                endian: Endianness.Big);
+                endian: Endianness.BigEndian);
 
         public byte ImRevisionPrefix =>
             Header.Bytes[Header.Offset + 40];
@@ -72,15 +72,15 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         public ushort ImRevisionCounter =>
             Header.Bytes.ReadUShort(offset: Header.Offset + 44,
-                endian: Endianness.Big);
+                endian: Endianness.BigEndian);
 
         public ushort ImProfileId =>
             Header.Bytes.ReadUShort(offset: Header.Offset + 46,
-                endian: Endianness.Big);
+                endian: Endianness.BigEndian);
 
         public ushort ImProfileSpecificType =>
             Header.Bytes.ReadUShort(offset: Header.Offset + 48,
-                endian: Endianness.Big);
+                endian: Endianness.BigEndian);
 
         public byte ImVersionMajor =>
             Header.Bytes[Header.Offset + 50];
@@ -90,6 +90,6 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         public ushort ImSupported =>
             Header.Bytes.ReadUShort(offset: Header.Offset + 52,
-                endian: Endianness.Big);
+                endian: Endianness.BigEndian);
     }
 }

@@ -1,5 +1,5 @@
-using PacketDotNet0200.Utils;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet.Utils;
+using PacketDotNet.Utils.Converters;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -28,7 +28,7 @@ namespace Ixvalia.Pni.Discovery.Packets
 
             IodBlockHeader.Write(fieldBuffer: Header.Bytes,
                 offset: Header.Offset,
-                fieldEndianness: Endianness.Big);
+                fieldEndianness: Endianness.BigEndian);
         }
 
         public IodBlockHeader IodBlockHeader =>
@@ -73,7 +73,7 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         public override void WriteToByteArray(byte[] bytes, ref int offset)
         {
-            offset = IodBlockHeader.Write(fieldBuffer: bytes, offset: offset, fieldEndianness: Endianness.Big);
+            offset = IodBlockHeader.Write(fieldBuffer: bytes, offset: offset, fieldEndianness: Endianness.BigEndian);
 
             var plantDesignationWithPadding =
                 IMDataUtils.GetBytesWithPadding(value: PlantDesignation, length: IM1WriteReqFields

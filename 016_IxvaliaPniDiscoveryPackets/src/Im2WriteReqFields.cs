@@ -1,5 +1,5 @@
-using PacketDotNet0200.Utils;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet.Utils;
+using PacketDotNet.Utils.Converters;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -29,7 +29,7 @@ namespace Ixvalia.Pni.Discovery.Packets
 
             IodBlockHeader.Write(fieldBuffer: Header.Bytes,
                 offset: Header.Offset,
-                fieldEndianness: Endianness.Big);
+                fieldEndianness: Endianness.BigEndian);
         }
 
         public IodBlockHeader IodBlockHeader =>

@@ -7,6 +7,8 @@ namespace Ixvalia.Pni.Discovery.Packets
         /// </summary>
         IpNotSet = 0,
         IpSetManual = 1,
-        IpSetDhcp = 2
+        IpSetDhcp = 2,
+        NotSet = IpNotSet,
+        Dhcp = IpSetDhcp
     }
 }

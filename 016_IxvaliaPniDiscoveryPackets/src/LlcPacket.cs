@@ -1,8 +1,8 @@
 using System;
 using System.Threading;
-using PacketDotNet0200;
-using PacketDotNet0200.MiscUtil.Conversion;
-using PacketDotNet0200.Utils;
+using PacketDotNet;
+using PacketDotNet.Utils.Converters;
+using PacketDotNet.Utils;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -14,8 +14,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             Header = new ByteArraySegment(bas) { Length = LlcFields.HeaderLength };
 
             // parse the encapsulated bytes lazily
-            PayloadPacketOrData = new Lazy<PacketOrByteArraySegment>(() => ParseEncapsulatedBytes(Header),
-                LazyThreadSafetyMode.PublicationOnly);
+            PayloadPacketOrData = new LazySlim<PacketOrByteArraySegment>(() => ParseEncapsulatedBytes(Header));
         }
 
         public byte Dsap
@@ -55,18 +54,18 @@ namespace Ixvalia.Pni.Discovery.Packets
             get
             {
                 return Header.Bytes.ReadUInt24(Header.Offset + LlcFields.OrganizationCodePosition,
-                    Endianness.Big);
+                    Endianness.BigEndian);
             }
             private set
             {
                 UInt24 v = value;
-                Header.Bytes.Write(Header.Offset + LlcFields.OrganizationCodePosition, v, Endianness.Big);
+                Header.Bytes.Write(Header.Offset + LlcFields.OrganizationCodePosition, v, Endianness.BigEndian);
             }
         }
 
         private PacketOrByteArraySegment ParseEncapsulatedBytes(ByteArraySegment header)
         {
-            var payload = header.EncapsulatedBytes();
+            var payload = header.NextSegment();
             return new PacketOrByteArraySegment
             {
                 Packet = new RcdpV3Packet(payload)

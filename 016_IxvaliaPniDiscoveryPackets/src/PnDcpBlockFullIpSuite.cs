@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet.Utils.Converters;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -60,9 +60,9 @@ namespace Ixvalia.Pni.Discovery.Packets
         private void ParseValues()
         {
             BlockInfo = _Payload.ReadUShort(Offset.BlockInfo, Endianness.BigEndian);
-            IpAddress = _Payload.ReadIpV4Address(Offset.IpAddress, Endianness.BigEndian);
-            SubnetMask = _Payload.ReadIpV4Address(Offset.SubnetMask, Endianness.BigEndian);
-            StandardGateway = _Payload.ReadIpV4Address(Offset.StandardGateway, Endianness.BigEndian);
+            IpAddress = _Payload.ReadIpV4Address(Offset.IpAddress, Endianness.LittleEndian);
+            SubnetMask = _Payload.ReadIpV4Address(Offset.SubnetMask, Endianness.LittleEndian);
+            StandardGateway = _Payload.ReadIpV4Address(Offset.StandardGateway, Endianness.LittleEndian);
             int dnsOffset = Offset.DnsAddresses;
             List<IPAddress> dnsList = new List<IPAddress>();
             // DNS entries fill the rest of the block in 4-byte steps and are bounded by both the
@@ -72,7 +72,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             int end = Math.Min(DcpBlockLength, _Payload.Length);
             while (end - dnsOffset >= 4)
             {
-                dnsList.Add(_Payload.ReadIpV4Address(dnsOffset, Endianness.BigEndian));
+                dnsList.Add(_Payload.ReadIpV4Address(dnsOffset, Endianness.LittleEndian));
                 dnsOffset += sizeof(uint);
             }
             DnsAddresses = dnsList.ToArray();

@@ -1,5 +1,5 @@
 using System.Net;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet.Utils.Converters;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -60,8 +60,6 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         private void ParseBlocks()
         {
-            // The addresses are read with the little-endian flag, unlike the big-endian read in
-            // the full IP suite block; changing one without the other alters the address order.
             BlockQualifier = (IpSetOption)_Payload.ReadUShort(OffsetIpv4.BlockQualifier, Endianness.BigEndian);
             IpAddress = _Payload.ReadIpV4Address(OffsetIpv4.IpAddress, Endianness.LittleEndian);
             SubnetMask = _Payload.ReadIpV4Address(OffsetIpv4.SubnetMask, Endianness.LittleEndian);

@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet.Utils.Converters;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -54,7 +54,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             bytes[offset++] = (byte)Option;
             bytes[offset++] = SubOption;
             //- block length
-            bytes.Write(offset, (ushort)(NameOfStation.Length + 2), Endianness.BigEndian);
+            bytes.Write(offset, (ushort)(NameOfStationBytes.Length + 2), Endianness.BigEndian);
             offset += 2;
             bytes.Write(offset, BlockInfo, Endianness.BigEndian);
             offset += 2;

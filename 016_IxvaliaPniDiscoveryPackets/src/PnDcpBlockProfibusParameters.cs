@@ -81,34 +81,34 @@ namespace Ixvalia.Pni.Discovery.Packets
         {
             bytes[offset++] = (byte)Option;
             bytes[offset++] = SubOption;
-            bytes.Write(ref offset, DcpBlockLength, PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian);
-            bytes.Write(ref offset, BlockQualifier, PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian);
-            bytes.Write(ref offset, ManufacturerOui, PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian);
-            bytes.Write(ref offset, SyntaxId, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
+            bytes.Write(ref offset, DcpBlockLength, PacketDotNet.Utils.Converters.Endianness.BigEndian);
+            bytes.Write(ref offset, BlockQualifier, PacketDotNet.Utils.Converters.Endianness.BigEndian);
+            bytes.Write(ref offset, ManufacturerOui, PacketDotNet.Utils.Converters.Endianness.BigEndian);
+            bytes.Write(ref offset, SyntaxId, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
             bytes[offset++] = (byte)BusProfile;
             bytes[offset++] = NumberMasterCl2Allowed;
             bytes[offset++] = Address;
             bytes[offset++] = (byte)TransmissionRate;
-            bytes.Write(ref offset, Tsl, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
-            bytes.Write(ref offset, TsdrMin, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
-            bytes.Write(ref offset, TsdrMax, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
+            bytes.Write(ref offset, Tsl, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
+            bytes.Write(ref offset, TsdrMin, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
+            bytes.Write(ref offset, TsdrMax, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
             bytes[offset++] = Tqui;
             bytes[offset++] = Tset;
-            bytes.Write(ref offset, Ttr, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
+            bytes.Write(ref offset, Ttr, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
             bytes[offset++] = GapFactor;
             bytes[offset++] = HighestAddress;
             bytes[offset++] = RetryLimit;
             bytes[offset++] = RetryCtrToken;
-            bytes.Write(ref offset, TbusControlInRing, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
-            bytes.Write(ref offset, TbusControlOutRing, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
-            bytes.Write(ref offset, TreportSend, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
+            bytes.Write(ref offset, TbusControlInRing, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
+            bytes.Write(ref offset, TbusControlOutRing, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
+            bytes.Write(ref offset, TreportSend, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
         }
 
         private void ParseValues()
         {
-            BlockQualifier = _Payload.ReadUShort(Offset.BlockQualifier, PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian);
-            ManufacturerOui = _Payload.ReadUInt24(Offset.ManufacturerOui, PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian);
-            SyntaxId = _Payload.ReadUShort(Offset.SyntaxId, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
+            BlockQualifier = _Payload.ReadUShort(Offset.BlockQualifier, PacketDotNet.Utils.Converters.Endianness.BigEndian);
+            ManufacturerOui = _Payload.ReadUInt24(Offset.ManufacturerOui, PacketDotNet.Utils.Converters.Endianness.BigEndian);
+            SyntaxId = _Payload.ReadUShort(Offset.SyntaxId, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
             BusProfile = (ProfinetBusProfile)_Payload.ReadByte(Offset.ProfileId);
             NumberMasterCl2Allowed = _Payload.ReadByte(Offset.NumberMasterCl2Allowed);
             Address = _Payload.ReadByte(Offset.Address);
@@ -118,19 +118,19 @@ namespace Ixvalia.Pni.Discovery.Packets
                 TransmissionRate = ProfibusBaudrate.FortyFivePointFourFiveKbps;
             }
 
-            Tsl = _Payload.ReadUShort(Offset.Tsl, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
-            TsdrMin = _Payload.ReadUShort(Offset.TsdrMin, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
-            TsdrMax = _Payload.ReadUShort(Offset.TsdrMax, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
+            Tsl = _Payload.ReadUShort(Offset.Tsl, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
+            TsdrMin = _Payload.ReadUShort(Offset.TsdrMin, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
+            TsdrMax = _Payload.ReadUShort(Offset.TsdrMax, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
             Tqui = _Payload.ReadByte(Offset.Tqui);
             Tset = _Payload.ReadByte(Offset.Tset);
-            Ttr = _Payload.ReadUInt(Offset.Ttr, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
+            Ttr = _Payload.ReadUInt(Offset.Ttr, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
             GapFactor = _Payload.ReadByte(Offset.GapFactor);
             HighestAddress = _Payload.ReadByte(Offset.HighestAddress);
             RetryLimit = _Payload.ReadByte(Offset.RetryLimit);
             RetryCtrToken = _Payload.ReadByte(Offset.RetryCtrToken);
-            TbusControlInRing = _Payload.ReadUShort(Offset.TbusControlInRing, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
-            TbusControlOutRing = _Payload.ReadUShort(Offset.TbusControlOutRing, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
-            TreportSend = _Payload.ReadUShort(Offset.TreportSend, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
+            TbusControlInRing = _Payload.ReadUShort(Offset.TbusControlInRing, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
+            TbusControlOutRing = _Payload.ReadUShort(Offset.TbusControlOutRing, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
+            TreportSend = _Payload.ReadUShort(Offset.TreportSend, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
         }
 
         private void CalculateAdditionalValues()

@@ -19,13 +19,13 @@ namespace Ixvalia.Pni.Discovery.Packets
         {
             bytes[offset++] = (byte)Option;
             bytes[offset++] = SubOption;
-            bytes.Write(ref offset, DcpBlockLength, PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian);
-            bytes.Write(ref offset, BlockQualifier, PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian);
+            bytes.Write(ref offset, DcpBlockLength, PacketDotNet.Utils.Converters.Endianness.BigEndian);
+            bytes.Write(ref offset, BlockQualifier, PacketDotNet.Utils.Converters.Endianness.BigEndian);
         }
 
         private void ParseValues()
         {
-            BlockQualifier = _Payload.ReadUShort(Offset.BlockQualifier, PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian);
+            BlockQualifier = _Payload.ReadUShort(Offset.BlockQualifier, PacketDotNet.Utils.Converters.Endianness.BigEndian);
         }
 
         private static class Offset

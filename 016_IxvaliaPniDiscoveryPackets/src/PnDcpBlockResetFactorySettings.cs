@@ -17,8 +17,8 @@ namespace Ixvalia.Pni.Discovery.Packets
         {
             bytes[offset++] = (byte)Option;
             bytes[offset++] = SubOption;
-            bytes.Write(ref offset, DcpBlockLength, PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian);
-            bytes.Write(ref offset, Data, PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian);
+            bytes.Write(ref offset, DcpBlockLength, PacketDotNet.Utils.Converters.Endianness.BigEndian);
+            bytes.Write(ref offset, Data, PacketDotNet.Utils.Converters.Endianness.BigEndian);
         }
 
     }

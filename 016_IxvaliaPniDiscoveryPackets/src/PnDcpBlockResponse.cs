@@ -25,7 +25,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         {
             bytes[offset++] = (byte)Option;
             bytes[offset++] = SubOption;
-            bytes.Write(ref offset, DcpBlockLength, PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian);
+            bytes.Write(ref offset, DcpBlockLength, PacketDotNet.Utils.Converters.Endianness.BigEndian);
             bytes[offset++] = Response;
             bytes[offset++] = ResponseSubOption;
             bytes[offset++] = (byte)BlockError;

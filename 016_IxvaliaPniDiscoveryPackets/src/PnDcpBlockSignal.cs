@@ -13,7 +13,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             : base(option, subOption, dcpBlockLength)
         {
             var bytes = payload;
-            BlockQualifier = bytes.ReadUShort(Offset.BlockQualifier, PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian);
+            BlockQualifier = bytes.ReadUShort(Offset.BlockQualifier, PacketDotNet.Utils.Converters.Endianness.BigEndian);
             Data = bytes.ReadBytes(Offset.Data, (bytes.Length - 2));
         }
 
@@ -35,8 +35,8 @@ namespace Ixvalia.Pni.Discovery.Packets
         {
             bytes[offset++] = (byte)Option;
             bytes[offset++] = SubOption;
-            bytes.Write(ref offset, DcpBlockLength, PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian);
-            bytes.Write(ref offset, BlockQualifier, PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian);
+            bytes.Write(ref offset, DcpBlockLength, PacketDotNet.Utils.Converters.Endianness.BigEndian);
+            bytes.Write(ref offset, BlockQualifier, PacketDotNet.Utils.Converters.Endianness.BigEndian);
             Array.Copy(Data, 0, bytes, offset, Data.Length);
             offset += Data.Length;
         }

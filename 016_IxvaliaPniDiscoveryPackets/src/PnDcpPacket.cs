@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using PacketDotNet0200;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet;
+using PacketDotNet.Utils.Converters;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -9,12 +9,12 @@ namespace Ixvalia.Pni.Discovery.Packets
     {
         private bool _AllBlocksRead;
         private bool _IsInitialized;
-        private List<(DcpOption option, byte subOption)> _Metadata;
+        private List<(DcpOption DcpOption, byte DcpSuboption)> _Metadata;
 
 
-        public PnDcpPacket(PacketDotNet0200.Utils.ByteArraySegment bas)
+        public PnDcpPacket(PacketDotNet.Utils.ByteArraySegment bas)
         {
-            Header = new PacketDotNet0200.Utils.ByteArraySegment(bas)
+            Header = new PacketDotNet.Utils.ByteArraySegment(bas)
                      { Length = PnDcpFields.HeaderLength };
 
             _IsInitialized = false;
@@ -24,7 +24,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         public DcpServiceId ServiceId
         {
             get =>
-                (DcpServiceId)((EndianBitConverter.Big.ToUInt16(value: Header.Bytes,
+                (DcpServiceId)((EndianBitConverter.Big.ToUInt16(buffer: Header.Bytes,
                                     startIndex: Header.Offset + PnDcpFields.ServiceIdPosition)
                                   & 0xFF00) >> 8);
             private set
@@ -40,7 +40,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         public DcpServiceType ServiceType
         {
             get =>
-                (DcpServiceType)((EndianBitConverter.Big.ToUInt16(value: Header.Bytes,
+                (DcpServiceType)((EndianBitConverter.Big.ToUInt16(buffer: Header.Bytes,
                                     startIndex: Header.Offset + PnDcpFields.ServiceTypePosition)
                                   & 0xFF00) >> 8);
             private set
@@ -55,7 +55,7 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         public uint Xid
         {
-            get => EndianBitConverter.Big.ToUInt32(value: Header.Bytes,
+            get => EndianBitConverter.Big.ToUInt32(buffer: Header.Bytes,
                 startIndex: Header.Offset + PnDcpFields.XidPosition);
             private set
             {
@@ -69,7 +69,7 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         public ushort ResponseDelay
         {
-            get => EndianBitConverter.Big.ToUInt16(value: Header.Bytes,
+            get => EndianBitConverter.Big.ToUInt16(buffer: Header.Bytes,
                 startIndex: Header.Offset + PnDcpFields.ResponseDelayPosition);
             private set
             {
@@ -82,7 +82,7 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         public ushort DcpDataLength
         {
-            get => EndianBitConverter.Big.ToUInt16(value: Header.Bytes,
+            get => EndianBitConverter.Big.ToUInt16(buffer: Header.Bytes,
                 startIndex: Header.Offset + PnDcpFields.DcpDataLengthPosition);
             private set
             {
@@ -124,7 +124,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         public List<PnDcpBlock> DcpGetBlocks { get; private set; }
 
 
-        public List<(DcpOption option, byte subOption)> Metadata
+        public List<(DcpOption DcpOption, byte DcpSuboption)> Metadata
         {
             get
             {
@@ -175,7 +175,7 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         private void ReadAllPacketData(int offset)
         {
-            _Metadata = new List<(DcpOption option, byte subOption)>();
+            _Metadata = new List<(DcpOption DcpOption, byte DcpSuboption)>();
 
             var startOffset = offset;
 
@@ -327,9 +327,9 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         private void ResolveProfibusOption(DcpOption option, byte subOption, ushort dcpBlockLength, byte[] payload)
         {
-            switch ((DcpProfibusOption)subOption)
+            switch ((ProfibusSubOption)subOption)
             {
-                case DcpProfibusOption.DpParameters:
+                case ProfibusSubOption.ProfibusParameters:
                     BlockProfibusParameters = new PnDcpBlockProfibusParameters(option, subOption, dcpBlockLength,
                         payload);
                     break;
@@ -360,7 +360,7 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         private ushort GetDcpBlockLength(ref int currentOffset)
         {
-            var length = EndianBitConverter.Big.ToUInt16(value: Header.Bytes,
+            var length = EndianBitConverter.Big.ToUInt16(buffer: Header.Bytes,
                 startIndex: currentOffset);
             currentOffset += sizeof(byte) * 2;
 

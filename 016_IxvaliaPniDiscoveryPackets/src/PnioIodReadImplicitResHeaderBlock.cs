@@ -1,5 +1,5 @@
 using System;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet.Utils.Converters;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -25,12 +25,12 @@ namespace Ixvalia.Pni.Discovery.Packets
         {
             // AdditionalValue fields sit at the write layout's response offsets, so they share
             // positions with the write response header.
-            get => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.AdditionalValue1Offset, Endianness.Big);
+            get => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.AdditionalValue1Offset, Endianness.BigEndian);
         }
 
         public UInt16 AdditionalValue2
         {
-            get => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.AdditionalValue2Offset, Endianness.Big);
+            get => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.AdditionalValue2Offset, Endianness.BigEndian);
         }
 
         public byte[] Padding2

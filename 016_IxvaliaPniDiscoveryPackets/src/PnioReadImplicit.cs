@@ -1,7 +1,7 @@
 using System;
-using PacketDotNet0200;
-using PacketDotNet0200.MiscUtil.Conversion;
-using PacketDotNet0200.Utils;
+using PacketDotNet;
+using PacketDotNet.Utils.Converters;
+using PacketDotNet.Utils;
 
 namespace Ixvalia.Pni.Discovery.Packets
 {

@@ -1,7 +1,7 @@
 using System;
-using PacketDotNet0200;
-using PacketDotNet0200.MiscUtil.Conversion;
-using PacketDotNet0200.Utils;
+using PacketDotNet;
+using PacketDotNet.Utils.Converters;
+using PacketDotNet.Utils;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -26,20 +26,20 @@ namespace Ixvalia.Pni.Discovery.Packets
         /// </summary>
         public IodBlockHeader IodBlockHeader => _IodBlockHeader ?? (_IodBlockHeader = new IodBlockHeader(Header.Bytes, Header.Offset, PnioConstants.IodBlockHeaderBlockLength));
 
-        public ushort Reserved1 => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODReleaseFields.Reserved1Offset, Endianness.Big);
+        public ushort Reserved1 => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODReleaseFields.Reserved1Offset, Endianness.BigEndian);
 
-        public RpcObjectUuid ArUuid => _ArUuid ?? (_ArUuid = new RpcObjectUuid(ByteArrayExtensions.ReadBytes(Header.Bytes, Header.Offset + PnioIODReleaseFields.AruuidOffset, PnioIODReleaseFields.AruuidLength), Endianness.Big));
+        public RpcObjectUuid ArUuid => _ArUuid ?? (_ArUuid = new RpcObjectUuid(ByteArrayExtensions.ReadBytes(Header.Bytes, Header.Offset + PnioIODReleaseFields.AruuidOffset, PnioIODReleaseFields.AruuidLength), Endianness.BigEndian));
 
-        public ushort SessionKey => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODReleaseFields.SessionKeyOffset, Endianness.Big);
+        public ushort SessionKey => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODReleaseFields.SessionKeyOffset, Endianness.BigEndian);
 
-        public ushort Reserved2 => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODReleaseFields.Reserved2Offset, Endianness.Big);
+        public ushort Reserved2 => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODReleaseFields.Reserved2Offset, Endianness.BigEndian);
 
         /// <summary>
         /// The control command is cached on first access, the same as the UUID.
         /// </summary>
-        public PnioControlCommand ControlCommand => _ControlCommand ?? (_ControlCommand = new PnioControlCommand(ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODReleaseFields.ControlCommandOffset, Endianness.Big)));
+        public PnioControlCommand ControlCommand => _ControlCommand ?? (_ControlCommand = new PnioControlCommand(ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODReleaseFields.ControlCommandOffset, Endianness.BigEndian)));
 
-        public ushort ControlBlockProperties => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODReleaseFields.ControlBlockPropertiesOffset, Endianness.Big);
+        public ushort ControlBlockProperties => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODReleaseFields.ControlBlockPropertiesOffset, Endianness.BigEndian);
 
     }
 

@@ -1,7 +1,7 @@
 using System;
-using PacketDotNet0200;
-using PacketDotNet0200.MiscUtil.Conversion;
-using PacketDotNet0200.Utils;
+using PacketDotNet;
+using PacketDotNet.Utils.Converters;
+using PacketDotNet.Utils;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 
 namespace Ixvalia.Pni.Discovery.Packets
@@ -22,21 +22,21 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         public IodBlockHeader IodBlockHeader => _IodBlockHeader ?? (_IodBlockHeader = new IodBlockHeader(Header.Bytes, Header.Offset, PnioConstants.IodBlockHeaderBlockLength));
 
-        public ushort SeqNumber => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.SeqNumOffset, Endianness.Big);
+        public ushort SeqNumber => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.SeqNumOffset, Endianness.BigEndian);
 
-        public RpcObjectUuid ArUuid => _ArUuid ?? (_ArUuid = new RpcObjectUuid(ByteArrayExtensions.ReadBytes(Header.Bytes, Header.Offset + PnioIODWriteFields.AruuidOffset, PnioIODWriteFields.AruuidLength), Endianness.Big));
+        public RpcObjectUuid ArUuid => _ArUuid ?? (_ArUuid = new RpcObjectUuid(ByteArrayExtensions.ReadBytes(Header.Bytes, Header.Offset + PnioIODWriteFields.AruuidOffset, PnioIODWriteFields.AruuidLength), Endianness.BigEndian));
 
-        public uint Api => ByteArrayExtensions.ReadUInt(Header.Bytes, Header.Offset + PnioIODWriteFields.ApiOffset, Endianness.Big);
+        public uint Api => ByteArrayExtensions.ReadUInt(Header.Bytes, Header.Offset + PnioIODWriteFields.ApiOffset, Endianness.BigEndian);
 
-        public ushort SlotNumber => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.SlotNumberOffset, Endianness.Big);
+        public ushort SlotNumber => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.SlotNumberOffset, Endianness.BigEndian);
 
-        public ushort SubSlotNumber => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.SubSlotNumberOffset, Endianness.Big);
+        public ushort SubSlotNumber => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.SubSlotNumberOffset, Endianness.BigEndian);
 
-        public ushort Padding1 => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.Padding1Offset, Endianness.Big);
+        public ushort Padding1 => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.Padding1Offset, Endianness.BigEndian);
 
-        public ushort Index => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.IndexOffset, Endianness.Big);
+        public ushort Index => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.IndexOffset, Endianness.BigEndian);
 
-        public uint RecordDataLength => ByteArrayExtensions.ReadUInt(Header.Bytes, Header.Offset + PnioIODWriteFields.RecordDataLenOffset, Endianness.Big);
+        public uint RecordDataLength => ByteArrayExtensions.ReadUInt(Header.Bytes, Header.Offset + PnioIODWriteFields.RecordDataLenOffset, Endianness.BigEndian);
 
         /// <summary>
         /// Emits the fields in wire order and returns the offset just past the last one, so derived
@@ -142,7 +142,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         /// Only the first 2 bytes of the padding area are read and written back. The remaining
         /// padding bytes are not emitted.
         /// </summary>
-        public ushort Padding2 => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.RecordDataLenOffset + PnioIODWriteFields.RecordDataLenLength, Endianness.Big);
+        public ushort Padding2 => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.RecordDataLenOffset + PnioIODWriteFields.RecordDataLenLength, Endianness.BigEndian);
 
         public override int Write(byte[] buffer, int startOffset, Endianness endianness)
         {
@@ -160,7 +160,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         /// </summary>
         public override void WriteToByteArray(byte[] bytes, ref int offset)
         {
-            offset = Write(bytes, offset, Endianness.Big);
+            offset = Write(bytes, offset, Endianness.BigEndian);
         }
     }
 
@@ -173,9 +173,9 @@ namespace Ixvalia.Pni.Discovery.Packets
         {
         }
 
-        public ushort AdditionalValue1 => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.AdditionalValue1Offset, Endianness.Big);
+        public ushort AdditionalValue1 => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.AdditionalValue1Offset, Endianness.BigEndian);
 
-        public ushort AdditionalValue2 => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.AdditionalValue2Offset, Endianness.Big);
+        public ushort AdditionalValue2 => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.AdditionalValue2Offset, Endianness.BigEndian);
 
         /// <summary>
         /// Built from the four status bytes in reverse order (offset+3 down to offset) and cached
@@ -193,7 +193,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             }
         }
 
-        public ushort Padding2 => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.Padding2ResOffset, Endianness.Big);
+        public ushort Padding2 => ByteArrayExtensions.ReadUShort(Header.Bytes, Header.Offset + PnioIODWriteFields.Padding2ResOffset, Endianness.BigEndian);
 
         public override int Write(byte[] buffer, int startOffset, Endianness endianness)
         {

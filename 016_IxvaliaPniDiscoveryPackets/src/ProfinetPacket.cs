@@ -1,8 +1,8 @@
 using System;
 using System.Text;
-using PacketDotNet0200;
-using PacketDotNet0200.Utils;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet;
+using PacketDotNet.Utils;
+using PacketDotNet.Utils.Converters;
 
 namespace Ixvalia.Pni.Discovery.Packets
 {
@@ -49,10 +49,10 @@ namespace Ixvalia.Pni.Discovery.Packets
             Header.Length = ProfinetFields.HeaderLength;
             // Lazy, so the payload is only decoded on first access. Every frame id is treated as
             // DCP here.
-            PayloadPacketOrData = new Lazy<PacketOrByteArraySegment>(() => ParseEncapsulatedBytes(Header));
+            PayloadPacketOrData = new LazySlim<PacketOrByteArraySegment>(() => ParseEncapsulatedBytes(Header));
         }
 
-        public virtual EthernetPacketType Type => EthernetPacketType.ProfinetProtocol;
+        public virtual EthernetType Type => EthernetType.Profinet;
 
         public PnioFrameId PnioFrameId
         {
@@ -129,7 +129,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         /// </summary>
         internal static new PacketOrByteArraySegment ParseEncapsulatedBytes(ByteArraySegment header)
         {
-            ByteArraySegment encapsulatedBytes = header.EncapsulatedBytes();
+            ByteArraySegment encapsulatedBytes = header.NextSegment();
 
             return new PacketOrByteArraySegment
             {

@@ -8,6 +8,9 @@ namespace Ixvalia.Pni.Discovery.Packets
     {
         // service data is a SNMP packet
         Snmp = 0x00,
+        // a get response carries SNMP data
+        GetResponse = Snmp,
+        SnmpResponse = Snmp,
 
         // service has to return a standard field
         // otherwise it is not a RCDP packet; service returns
@@ -16,6 +19,7 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         /// Response to Discover
         DiscoveryAck = 0x02,
+        ScanResponse = DiscoveryAck,
 
         // unknown request or DB error encountered by service
         Error = 0x03,

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using PacketDotNet0200;
-using PacketDotNet0200.MiscUtil.Conversion;
-using PacketDotNet0200.Utils;
+using PacketDotNet;
+using PacketDotNet.Utils.Converters;
+using PacketDotNet.Utils;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 using Lextm.SharpSnmpLib;
 
@@ -190,9 +190,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         {
             get
             {
-                // This reads the same identifier as DevicePendingBootSwVersion, so both properties
-                // always return the same text.
-                var snmpKey = new ObjectIdentifier("1.3.6.1.4.1.15004.4.2.3.6.0");
+                var snmpKey = new ObjectIdentifier("1.3.6.1.4.1.15004.4.2.3.7.0");
                 if (_SnmpData.ContainsKey(snmpKey))
                     return _SnmpData[snmpKey].ToString();
                 return string.Empty;
