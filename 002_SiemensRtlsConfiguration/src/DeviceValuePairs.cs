@@ -46,7 +46,7 @@ namespace Siemens.Rtls.Configuration
                 string value = null;
                 if (Values[i] is byte[])
                 {
-                    value = Utils.ByteArrayToAsciiString((byte[])Values[i], Utils.Style.Space);
+                    value = Encoding.ASCII.GetString((byte[])Values[i]);
                 }
                 else
                 {

@@ -53,7 +53,7 @@ namespace Siemens.Rtls.Configuration
         /// Built from the working directory at type initialization, so changing the current
         /// directory later does not move the log folder.
         /// </summary>
-        private static readonly string logDir = Environment.CurrentDirectory + "\\Log\\";
+        private static readonly string logDir = Path.Combine(Environment.CurrentDirectory, "Log") + Path.DirectorySeparatorChar;
 
         /// <summary>
         /// Recomputed on every write, so entries after midnight go to a new file, e.g.

@@ -51,9 +51,7 @@ namespace Siemens.Rtls.Configuration
                 actorRefs = new List<IActorRef>();
             }
 
-            // Lookup is a substring match on the actor name, so an IP that is contained in another
-            // registered name counts as already present.
-            if (actorRefs.Find(x => x.Path.Name.Contains(IP)) == null)
+            if (GetActorByIP(IP) == null)
             {
                 Console.WriteLine($"Adding a new device {IP} {port} to the RTLSConfiguration.");
                 // Actor name is IP plus operation identifier; names must be unique within the
@@ -303,7 +301,7 @@ namespace Siemens.Rtls.Configuration
         {
             foreach (var actor in actorRefs)
             {
-                if (actor.Path.Name.Contains(IP))
+                if (actor.Path.Name == IP + OperationsIdentifer)
                 {
                     return actor;
                 }

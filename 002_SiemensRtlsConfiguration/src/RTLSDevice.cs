@@ -84,7 +84,7 @@ namespace Siemens.Rtls.Configuration
 					{
 						if(CurrentDeviceState.TCPConnected)
 						{
-							parent.Tell(true);
+							parent.Tell(RTLSDeviceAction.TCPConnected);
 						}
 						else
 						{
@@ -592,7 +592,7 @@ namespace Siemens.Rtls.Configuration
 			currentMessage.OutgoingMessage.SMGRData = smgr;
 
 			// Port 2 here is the port HandleIncomingData accepts replies on.
-			var pmgr = new PMGR(smgr.Data, DestinationAddress,port:2, fromID: 3328);
+			var pmgr = new PMGR(smgr.Data, DestinationAddress,port:2, flags: 3328);
 
 			var data = pmgr.FramedData;
 

@@ -569,8 +569,8 @@ namespace Siemens.Rtls.Configuration.Common
             }
 
             // Each dotted part is parsed as an int to drop leading zeros, for example "01.02.003"
-            // becomes "v1.2.3". A non-numeric part makes int.Parse throw.
-            string[] splittedFirmwareVersion = (deserializedFwData == null ? null : deserializedFwData["version"]?.ToString().Split(".")) ?? Array.Empty<string>();
+            // becomes "v1.2.3". Empty parts are skipped; a non-numeric part makes int.Parse throw.
+            string[] splittedFirmwareVersion = (deserializedFwData == null ? null : deserializedFwData["version"]?.ToString().Split(".", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)) ?? Array.Empty<string>();
             string[] firmwareIntegers = new string[splittedFirmwareVersion.Length];
             int i = 0;
 

@@ -18,7 +18,7 @@ namespace Siemens.Rtls.Configuration.Common
             string folderPath = Directory.GetParent(Assembly.GetExecutingAssembly().Location).ToString();
             // The JSON file must sit next to the executing assembly; a missing or malformed file
             // throws from here.
-            var jsonString = File.ReadAllText(folderPath + "\\" + @"RtlsMlfbAndDeviceTypes.json");
+            var jsonString = File.ReadAllText(Path.Combine(folderPath, "RtlsMlfbAndDeviceTypes.json"));
             var jsonObject = JObject.Parse(jsonString);
             foreach (var jsonData in jsonObject)
             {

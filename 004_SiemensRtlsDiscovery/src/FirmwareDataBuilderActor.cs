@@ -92,15 +92,15 @@ namespace Siemens.Rtls.Discovery
             if (firstKey!=null && firstKey.Equals((uint) OperationCode.FirmwareInformation))
             {
                 // The payload after the opcode must hold at least 26 bytes for the unpack format.
-                // Any extra bytes are passed along to Unpack.
+                // Any extra bytes are ignored.
                 if (deviceResponseData.Length - OperationCodeSize < FirmwareInfoSize)
                 {
                     _Log.DebugEvent(LogScenarioEvent.BUSINESS_FLOW, "Ignoring firmware response of {length} bytes from {deviceIp}", deviceResponseData.Length, endPointAddres);
                     return;
                 }
 
-                var firmwareData = new byte[deviceResponseData.Length - 4];
-                Array.ConstrainedCopy(deviceResponseData, 4, firmwareData, 0, (int) deviceResponseData.Length - 4);
+                var firmwareData = new byte[FirmwareInfoSize];
+                Array.ConstrainedCopy(deviceResponseData, 4, firmwareData, 0, FirmwareInfoSize);
 
                 var rawExtractResult = PacketBuilderExtractor.Unpack(FirmwareInfoFormat, firmwareData);
                 var info = FetchFirmwareInfo(rawExtractResult);

@@ -242,9 +242,9 @@ namespace Siemens.Rtls.Discovery
                     case 'H':
                         return BitConverter.GetBytes(Convert.ToUInt16(item, CultureInfo.InvariantCulture)).Reverse().ToArray();
                     case 'b':
-                        return BitConverter.GetBytes(Convert.ToSByte(item, CultureInfo.InvariantCulture)).Reverse().ToArray();
+                        return new[] { (byte)Convert.ToSByte(item, CultureInfo.InvariantCulture) };
                     case 'B':
-                        return BitConverter.GetBytes(Convert.ToByte (item, CultureInfo.InvariantCulture)).Reverse().ToArray();
+                        return new[] { Convert.ToByte(item, CultureInfo.InvariantCulture) };
                     case 'x':
                         return Array.Empty<byte>();
                     case 's':

@@ -28,7 +28,14 @@ namespace Siemens.Rtls.Discovery
         /// </summary>
         internal static int discoveredDevicesCount;
 
-        internal static RtlsDiscoveryState _DiscoveryState;
+        internal RtlsDiscoveryState _DiscoveryState;
+
+        /// <summary>
+        /// The communicators of all scanned interfaces, and the builders that have not yet reported
+        /// the end of their reply window.
+        /// </summary>
+        private List<IActorRef> _DeviceCommunicatorActors = new List<IActorRef>();
+        private int _PendingBuilders;
 
         private EventLogger _Log;
 
@@ -46,8 +53,8 @@ namespace Siemens.Rtls.Discovery
             _DiscoveredRtlsDevices = new Dictionary<IPAddress, (RtlsDiscoveryState, RtlsDeviceData)>();
             Receive<(IActorRef, IList<UnicastIPAddressInformation>)>(scanData =>
             {
-                // Each interface gets its own communicator and builders. The field references are
-                // overwritten, so they point only to the last interface's actors.
+                // Each interface gets its own communicator and builders. The field references point
+                // to the last interface's actors; the list keeps every communicator.
                 foreach (var address in scanData.Item2)
                 {
                     _Log.InfoEvent(LogScenarioEvent.User1, "Inside the rtls device discovery, received scan request on the network {netIP}, in the subnet {subnet}",address.Address, address.IPv4Mask); 
@@ -57,6 +64,8 @@ namespace Siemens.Rtls.Discovery
                     _SetupBuilderActor.Tell(_DeviceCommunicatorActor);
                     _FirmwareBuilderActor = Context.ActorOf(Props.Create(()=>new FirmwareDataBuilderActor(Self, _FirmwareDataReceivedForDevices,_Log)),null);
                     _FirmwareBuilderActor.Tell(_DeviceCommunicatorActor);
+                    _DeviceCommunicatorActors.Add(_DeviceCommunicatorActor);
+                    _PendingBuilders += 2;
                     // Adds a short pause between starting the scan on one interface and the next.
                     Thread.Sleep(100);
                 }
@@ -73,6 +82,7 @@ namespace Siemens.Rtls.Discovery
                     {
                         MacAddress = fwData.MacAddress,
                         DeviceIpAddress = fwData.DeviceIp,
+                        FirmwareVersion = fwData.FirmwareInfo,
                     };
                     
                     _DiscoveredRtlsDevices.Add(fwData.DeviceIp, (RtlsDiscoveryState.FirmwareDetailsAvailable, rtlsData));
@@ -82,6 +92,7 @@ namespace Siemens.Rtls.Discovery
                     _Log.InfoEvent(LogScenarioEvent.User1,"Already have setup data for this device, updating the firmware info");
                     var (req, deviceData) = _DiscoveredRtlsDevices[fwData.DeviceIp];
                     deviceData.MacAddress = fwData.MacAddress;
+                    deviceData.FirmwareVersion = fwData.FirmwareInfo;
                     // OR-ing in the flag keeps any setup flag that is already set. When both flags
                     // are set the state equals DiscoveryComplete, and the device is reported.
                     req |= RtlsDiscoveryState.FirmwareDetailsAvailable;
@@ -105,7 +116,8 @@ namespace Siemens.Rtls.Discovery
                         SubnetMaskDepth = setupData.SubnetMaskDepth,
                         GatewayIpAddress = setupData.GatewayIpAddress,
                         LocatingManagerIpAddress = setupData.LocatingManagerIpAddress,
-                        OwnPort = setupData.OwnPort
+                        OwnPort = setupData.OwnPort,
+                        EnableDhcp = setupData.IsDhcpEnabled
                     };
                     var state = RtlsDiscoveryState.SetupDetailsAvailable;
                     _Log.InfoEvent(LogScenarioEvent.User1, "The state within the if block in setupdata: {setupData}", setupData);
@@ -123,6 +135,7 @@ namespace Siemens.Rtls.Discovery
                     firmwareData.Item2.GatewayIpAddress = setupData.GatewayIpAddress;
                     firmwareData.Item2.LocatingManagerIpAddress = setupData.LocatingManagerIpAddress;
                     firmwareData.Item2.OwnPort = setupData.OwnPort;
+                    firmwareData.Item2.EnableDhcp = setupData.IsDhcpEnabled;
                     firmwareData.Item1 |= RtlsDiscoveryState.SetupDetailsAvailable;
                     _DiscoveredRtlsDevices[setupData.DeviceIpAddress] = firmwareData;
                     _Log.InfoEvent(LogScenarioEvent.User1,"The state within the else block in setupdata : {deviceState}", firmwareData.Item1);
@@ -134,9 +147,10 @@ namespace Siemens.Rtls.Discovery
                     
             });
             // Builders report when their reply window ends. The scan counts as finished only when
-            // both the setup and firmware flags have been gathered.
+            // every builder of every interface has reported.
             Receive<RtlsDiscoveryState>(receivedState =>
             {
+                _PendingBuilders--;
 
                 if (receivedState.HasFlag(RtlsDiscoveryState.SetupDetailsAvailable))
                 {
@@ -148,10 +162,11 @@ namespace Siemens.Rtls.Discovery
                     _DiscoveryState |= RtlsDiscoveryState.FirmwareDetailsAvailable;
                 }
 
-                if (_DiscoveryState.Equals(RtlsDiscoveryState.DiscoveryComplete))
+                if (_PendingBuilders <= 0 && _DiscoveryState.Equals(RtlsDiscoveryState.DiscoveryComplete))
                 {
                     _Log.InfoEvent(LogScenarioEvent.User1,"Rtls discovery/scan complete!");
-                    _DeviceCommunicatorActor?.Tell(_DiscoveryState);
+                    _DeviceCommunicatorActors.ForEach(communicator => communicator.Tell(_DiscoveryState));
+                    _DeviceCommunicatorActors.Clear();
                     _RtlsServiceActor?.Tell(_DiscoveryState);
                     // Resetting the state lets a later scan gather its flags again from scratch.
                     // Closing the client here is still repaired by the re-initialization in Send.

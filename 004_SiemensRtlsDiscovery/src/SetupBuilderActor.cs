@@ -159,9 +159,8 @@ namespace Siemens.Rtls.Discovery
             // Field 7 is the 48-byte channel block and must be exactly 48 bytes for this format.
             var locatingManagerData = PacketBuilderExtractor.Unpack(LocatinMgrInfoFormat, (byte[])setupRecordData[7]);
             var locatingMgrIp = NetworkAddressUtility.ConvertToIpAddress((byte[])locatingManagerData[5]);
-            // Example: a raw value of 0x1234 becomes 0x34120000 after the int swap, hex
-            // "34120000", trimmed to "3412", parsed as 0x3412.
-            var port = Convert.ToUInt16(IPAddress.NetworkToHostOrder((int)(ushort)locatingManagerData[3]).ToString("X", CultureInfo.CurrentCulture).TrimEnd('0'), 16);
+            // The port is stored little-endian, so the big-endian field is byte-swapped: 10 27 gives 10000.
+            var port = (ushort)((ushort)locatingManagerData[3] >> 8 | (ushort)locatingManagerData[3] << 8);
             return (locatingMgrIp, port);
         }
     }

@@ -45,7 +45,7 @@ namespace Siemens.Rtls.Services
             // The settings file is looked up relative to the executing assembly's folder, not the
             // current working directory.
             string configFilePath = Directory.GetParent(Assembly.GetExecutingAssembly().Location).ToString();
-            fileName = configFilePath + "..\\serilogSettingsProd.json";
+            fileName = Path.Combine(configFilePath, "serilogSettingsProd.json");
 
             // AddJsonFile without optional set throws when the file is absent, so service
             // construction fails if the settings file is missing.

@@ -49,6 +49,9 @@ namespace Siemens.Rtls.Configuration.Communication
                 {
                     case XPortCommands.GetSetupRecord:
                         data = QuerySetupRecord();
+                        // A failed query has already posted Timeout, which reports it.
+                        if (data == null)
+                            break;
 
                         log.Info(Utils.ByteArrayToString(data, false, 28, 29));
                         result.Action = XPortState.SetupRecordReceived;
@@ -240,9 +243,7 @@ namespace Siemens.Rtls.Configuration.Communication
             {
                 return null;
             }
-            // Index 29 is also written, so a record of exactly 29 bytes would throw
-            // IndexOutOfRangeException here.
-            if (setupRecord.Length >= 29)
+            if (setupRecord.Length > 29)
             {
                 // Clears the low nibble of byte 28, which XPortResult reads as the auto-start
                 // setting, so AutoStartEnabled becomes false.
@@ -267,7 +268,7 @@ namespace Siemens.Rtls.Configuration.Communication
 
             log.Info(Utils.ByteArrayToString(setupRecord, false, 28, 29));
 
-            if (setupRecord.Length >= 29)
+            if (setupRecord.Length > 29)
             {
                 // OR sets bits 0 and 2 in the low nibble so it reads 5 when it was 0, but any bits
                 // already set are kept.
