@@ -8,9 +8,13 @@
 //   calls that read (APK 0x21 network, 0x23 identity) or write (APK 0x22, 4 bytes at an offset) the
 //   values of the dataset Siemens.Rtls.Configuration ships (LOCATOR_0001_01000000), save (0x30, 0x31)
 //   and soft reset (0x32: drops the link and listens again on the new address).
-// Run (as root, for port 1010; on loopback, or in a network namespace whose interface holds the IPs):
-//   dotnet RtlsDevice.dll [--ip 127.0.0.11] [--devices 2] [--port 10001] [--depth 8] [--gateway 127.0.0.254]
-//       [--lm 127.0.0.1] [--no-tcp n]
+// Run as root (port 1010), on loopback (scan interface lo: all of 127/8 is local):
+//   dotnet RtlsDevice.dll [--ip 127.0.0.11] [--devices 2] [--port 10001] [--depth 8 (host bits)]
+//       [--gateway 127.0.0.254] [--lm 127.0.0.1] [--no-tcp n]
+// or in the PROFINET stand-in's namespace (scan interface pni0; the discovery broadcast goes to
+// 192.168.250.255), where a local route makes the devices' addresses local without touching .1, .2, .11..:
+//   ip netns exec pnidev ip route add local 192.168.250.96/27 dev lo
+//   ip netns exec pnidev dotnet RtlsDevice.dll --ip 192.168.250.101 --gateway 192.168.250.1 --lm 192.168.250.1
 // Device n takes the n-th address from --ip, port --port + n - 1 and MAC 02:52:54:4C:53:0n. Device --no-tcp
 // answers discovery but no TCP connect. A soft reset moves a device to its new IP, which must be local too.
 using System;
