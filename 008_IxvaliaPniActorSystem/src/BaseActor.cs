@@ -54,6 +54,8 @@ namespace Ixvalia.Pni.ActorSystem
       _Log?.VerboseEvent(LogScenarioEvent.ObjectOperations, $"{{Message}} message received by {{Actor}}[{{Thread}}]", typeof(T).Name, Self.Path.Name, Thread.CurrentThread.ManagedThreadId);
     }
 
+    protected void LogMessageReceived() => LogMessageReceived<object>();
+
     private void ReceiveBaseMessages()
     {
       Receive<BaseMessage>(msg =>

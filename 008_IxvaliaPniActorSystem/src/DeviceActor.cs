@@ -55,12 +55,11 @@ namespace Ixvalia.Pni.ActorSystem
             // The behaviour is switched before any child is started, so results from children are
             // handled even if they arrive at once.
             Become(ReceiveOperationStatuses);
-            // An empty list notifies completion here, and then the queue may be asked again, so
-            // the parent can get DeviceOperationsCompleted more than once. A null list skips this
-            // check.
+            // An empty list notifies completion here once. A null list skips this check.
             if (deviceOperations != null && deviceOperations.Count <= 0)
             {
                 NotifyDeviceOperationsCompleted();
+                return;
             }
 
             _Log?.DebugEvent(LogScenarioEvent.Misc, $"Initializing Operations Queue for {{Device}}", _Device.MacAddress);
@@ -88,8 +87,8 @@ namespace Ixvalia.Pni.ActorSystem
             foreach (DeviceOperation deviceOperation in nextAvailableOperation)
             {
                 IActorRef operationActor = DeviceOperationActorFactory.GetOperationActor(Context, deviceOperation);
-                // When no actor type is registered for the operation, only a warning is logged;
-                // the operation is still recorded as running below.
+                // When no actor type is registered for the operation, a warning is logged and the
+                // operation is reported below as failed, so its batch still finishes.
                 if (operationActor == null)
                 {
                     _Log.WarningEvent(LogScenarioEvent.Misc, $"{{ActorCreationStatus}} for {{Operation}} on {{Device}}", "ActorCreationFailed", $"{deviceOperation?.OperationType}-{deviceOperation?.OperationName}", _Device.MacAddress);
@@ -107,6 +106,7 @@ namespace Ixvalia.Pni.ActorSystem
                 // become Initialized.
                 operationActor?.Tell(new InitializeDeviceOperation(deviceOperation));
                 operationActor?.Tell(new StartOperationExecution());
+                if (operationActor == null) Self.Tell(new DeviceOperationStatus(DeviceStatusType.OperationFailed, new IOActionResultData { Status = NetworkActionStatus.Failure, DeviceIdentifier = _Device.IpConfiguration?.IpAddress }, deviceOperation, true));
             }
         }
 
@@ -142,8 +142,7 @@ namespace Ixvalia.Pni.ActorSystem
 
             Context.Parent.Tell(new DeviceStatus(operation.Device.MacAddress, statusType, "", "", false) { RequireNotification = requireNotification });
 
-            // The next batch starts only when no operation of the current one is still pending. An
-            // operation whose actor failed to start never reports, so its batch never finishes.
+            // The next batch starts only when no operation of the current one is still pending.
             bool allOperationsExecuted = !_CurrentOperationsStatus.Any(x => x.Value.Equals(false));
             if (allOperationsExecuted)
             {

@@ -12,7 +12,17 @@ namespace Ixvalia.Pni.ActorSystem
     {
         None,
         ExecuteWithNonDefaultCredentials,
-        ExecuteWithDefaultCredentials
+        ExecuteWithDefaultCredentials,
+        Setup = None,
+        NotInitialized = None,
+        Communicate = None,
+        Completed = None,
+        Login = ExecuteWithNonDefaultCredentials,
+        NonDefaultCredentials = ExecuteWithNonDefaultCredentials,
+        UpdateLoginCredentials = ExecuteWithNonDefaultCredentials,
+        CleanUp = ExecuteWithDefaultCredentials,
+        DefaultCredentials = ExecuteWithDefaultCredentials,
+        EndHandling = ExecuteWithDefaultCredentials
     }
 
     public class DeviceOperationTaskActor : DeviceBaseOperationTaskActor

@@ -2,6 +2,7 @@ using System.Linq.Expressions;
 using Akka.Actor;
 using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.IO;
+using Ixvalia.Pni.Logger;
 
 namespace Ixvalia.Pni.ActorSystem
 {

@@ -19,7 +19,7 @@ namespace Ixvalia.Pni.BL.RequestHandlers
         public ConfigureDeviceListColumnHandlers(IUserManagement userManagement, ILoggerService loggerService)
         {
             _UserManagement = userManagement;
-            _Log = loggerService?.EventLogger?.ForClass<ValidateIpRangeImportFileHandler>()
+            _Log = loggerService?.EventLogger?.ForClass<ConfigureDeviceListColumnHandlers>()
                 .ForScenario(LogScenario.UserMgmt)
                 .ForSession(string.Empty);
         }

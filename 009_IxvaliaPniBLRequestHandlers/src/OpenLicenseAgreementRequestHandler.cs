@@ -14,18 +14,18 @@ namespace Ixvalia.Pni.BL.RequestHandlers
     /// </summary>
     public class OpenLicenseAgreementRequestHandler : RequestHandler<OpenLicenseAgreementRequest>
     {
-        private const string OssLicenseEnglishFilePath = @"..\SoftwareAgreement\OSS_IXVALIA-PNI_76.pdf"; //OSS license agreement path
-        private const string OssLicenseGermanFilePath = @"..\SoftwareAgreement\OSS_IXVALIA-PNI_0.pdf"; //OSS license agreement path
-        private const string SecurityGuidelinesEnglishFilePath = @"..\SoftwareAgreement\License_76.pdf"; //Security guidelines license agreement path
-        private const string SecurityGuideLinesGermanFilePath = @"..\SoftwareAgreement\License_0.pdf"; //Security guidelines license agreement path
-        private const string GplFilePath = @"..\SoftwareAgreement\LGPL"; //GPL license agreement path
+        private static readonly string OssLicenseEnglishFilePath = Path.Combine("..", "SoftwareAgreement", "OSS_IXVALIA-PNI_76.pdf"); //OSS license agreement path
+        private static readonly string OssLicenseGermanFilePath = Path.Combine("..", "SoftwareAgreement", "OSS_IXVALIA-PNI_0.pdf"); //OSS license agreement path
+        private static readonly string SecurityGuidelinesEnglishFilePath = Path.Combine("..", "SoftwareAgreement", "License_76.pdf"); //Security guidelines license agreement path
+        private static readonly string SecurityGuideLinesGermanFilePath = Path.Combine("..", "SoftwareAgreement", "License_0.pdf"); //Security guidelines license agreement path
+        private static readonly string GplFilePath = Path.Combine("..", "SoftwareAgreement", "LGPL"); //GPL license agreement path
         private const int EnglishLcid = 1033;
         private const int GermanLcid = 1031;
         private EventLogger _Log;
 
         public OpenLicenseAgreementRequestHandler(ILoggerService logger)
         {
-            _Log = logger?.EventLogger?.ForClass<ValidateIpRangeImportFileHandler>().ForScenario(LogScenario.UserMgmt).ForSession(string.Empty);
+            _Log = logger?.EventLogger?.ForClass<OpenLicenseAgreementRequestHandler>().ForScenario(LogScenario.UserMgmt).ForSession(string.Empty);
         }
 
         protected override void Handle(OpenLicenseAgreementRequest request)

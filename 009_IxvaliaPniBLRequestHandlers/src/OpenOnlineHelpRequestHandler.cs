@@ -12,8 +12,8 @@ namespace Ixvalia.Pni.BL.RequestHandlers
     /// </summary>
     public class OpenOnlineHelpRequestHandler : RequestHandler<OpenOnlineHelpRequest>
     {
-        private const string GermanFilePath = @"\online-help\OH_IXVALIA-PNI_HTML5\de-DE\index.html"; //German user manual path
-        private const string EnglishFilePath = @"\online-help\OH_IXVALIA-PNI_HTML5\en-En\index.html"; //English user manual path
+        private static readonly string GermanFilePath = Path.Combine("online-help", "OH_IXVALIA-PNI_HTML5", "de-DE", "index.html"); //German user manual path
+        private static readonly string EnglishFilePath = Path.Combine("online-help", "OH_IXVALIA-PNI_HTML5", "en-En", "index.html"); //English user manual path
         private const int EnglishLcid = 1033;
         private const int GermanLcid = 1031;
         private EventLogger _Log;
@@ -32,12 +32,12 @@ namespace Ixvalia.Pni.BL.RequestHandlers
             string language = string.Empty;
             if (userData.UserLanguage == GermanLcid)
             {
-                filePath += GermanFilePath;
+                filePath = Path.Combine(filePath, GermanFilePath);
                 language = "German";
             }
             else if (userData.UserLanguage == EnglishLcid)
             {
-                filePath += EnglishFilePath;
+                filePath = Path.Combine(filePath, EnglishFilePath);
                 language = "English";
             }
             SystemUtility.OpenDocumentWithSystemDefault(filePath);

@@ -16,7 +16,7 @@ namespace Ixvalia.Pni.BL.RequestHandlers
       public SaveFavouriteMenusHandler( IUserManagement userManagement, ILoggerService loggerService )
       {
          _UserManagement = userManagement;
-         _Log = loggerService?.EventLogger?.ForClass<ValidateIpRangeImportFileHandler>()
+         _Log = loggerService?.EventLogger?.ForClass<SaveFavouriteMenusHandler>()
                                .ForScenario( LogScenario.SaveFavouriteMenus ).ForSession( string.Empty );
       }
 

@@ -1,5 +1,5 @@
 using System;
-using System.Data.Common;
+using Microsoft.EntityFrameworkCore;
 using Ixvalia.Pni.Core.Entities;
 using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Core.Interfaces.Models;
@@ -68,7 +68,7 @@ namespace Ixvalia.Pni.BL.Services
                 _Log?.VerboseEvent(LogScenarioEvent.AppSettingsManagement,
                     "User data updated after App settings save success");
             }
-            catch (DbException e1)
+            catch (DbUpdateException e1)
             {
                 _Log?.ErrorEvent(LogScenarioEvent.AppSettingSaveException, "with DB exception : {Exception}", e1);
                 return ActionStatus.AppSettingsSaveError;

@@ -17,7 +17,7 @@ namespace Ixvalia.Pni.BL.Services
         {
             _NetworkDiscovery = networkDiscovery;
             _IoService = ioService;
-            _Log = logger?.EventLogger?.ForClass<ApplicationIntegrityChecker>()
+            _Log = logger?.EventLogger?.ForClass<ApplicationPreRequisitesService>()
                 ?.ForScenario(LogScenario.SystemSetup)?.ForSession(string.Empty);
         }
 
@@ -28,7 +28,7 @@ namespace Ixvalia.Pni.BL.Services
                 if (string.IsNullOrEmpty(_PreRequisitesPath))
                 {
                     var workingDirectory = Directory.GetParent(Assembly.GetExecutingAssembly().Location).ToString();
-                    _PreRequisitesPath = Path.Combine(workingDirectory, "..\\PreRequisites\\");
+                    _PreRequisitesPath = Path.Combine(workingDirectory, "..", "PreRequisites");
                 }
 
                 return _PreRequisitesPath;
@@ -49,6 +49,12 @@ namespace Ixvalia.Pni.BL.Services
 
         public int CheckVcppInstalled()
         {
+            // The VC++ runtime and its registry key exist on Windows only; elsewhere there is none to install.
+            if (!OperatingSystem.IsWindows())
+            {
+                return 1;
+            }
+
             RegistryKey keys =
                 Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\DevDiv\\VC\\Servicing\\14.0\\RuntimeMinimum", false);
 

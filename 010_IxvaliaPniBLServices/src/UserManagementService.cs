@@ -1,5 +1,5 @@
 using System;
-using System.Data.Common;
+using Microsoft.EntityFrameworkCore;
 using Ixvalia.Pni.Core.Entities;
 using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Core.Interfaces.Services;
@@ -14,7 +14,7 @@ namespace Ixvalia.Pni.BL.Services
         public UserManagementService(IAppPersistence persistence, ILoggerService logger)
         {
             _persistence = persistence;
-            _Log = logger?.EventLogger.ForClass<UserManagementService>().ForScenario(LogScenario.TimeSynchronization)
+            _Log = logger?.EventLogger.ForClass<UserManagementService>().ForScenario(LogScenario.UserMgmt)
                 .ForSession(string.Empty);
         }
 
@@ -23,7 +23,7 @@ namespace Ixvalia.Pni.BL.Services
             //Check User and Fetch User Data
             var user = _persistence.Find<User>(x => updatePasswordData.UserName.Equals(x.Name));
 
-            _Log?.ErrorEvent(LogScenarioEvent.UserPasswordChange, "{User}", updatePasswordData.UserName);
+            _Log?.InfoEvent(LogScenarioEvent.UserPasswordChange, "{User}", updatePasswordData.UserName);
 
             //Check Old password
             var oldPasswordHash = PersisenceUtils.CalculateHash(updatePasswordData.Password, user.Salt);
@@ -67,7 +67,7 @@ namespace Ixvalia.Pni.BL.Services
                     AgreedOssLicence = user.AgreedOssLicence,
                     AgreedSecurityGuidelines = user.AgreedSecurityGuidelines,
                     IsAppSettingsAvailable = user.IsAppSettingsAvailable,
-                    UserDeviceListColumn = (Enums.DeviceListColumn) user.UserDeviceListColumn,
+                    UserDeviceListColumn = (Core.Interfaces.Enums.DeviceListColumn) user.UserDeviceListColumn,
                     UserFavouriteMenus = user.UserFavouriteMenus
                 };
 
@@ -93,7 +93,7 @@ namespace Ixvalia.Pni.BL.Services
                 _persistence.SaveChanges();
                 _Log?.InfoEvent(LogScenarioEvent.UserLanguage, "for {User} with {Language}", userName, languageCode);
             }
-            catch (DbException e)
+            catch (DbUpdateException e)
             {
                 _Log?.ErrorEvent(LogScenarioEvent.UserDataClose, "for {User} with {Language} with exception : {Exception}",
                     userName, languageCode, e);
@@ -137,7 +137,7 @@ namespace Ixvalia.Pni.BL.Services
                     _Log?.InfoEvent(LogScenarioEvent.UserDataUpdateSuccess, "for {User}", userData.UserName);
                     return true;
                 }
-                catch (DbException e1)
+                catch (DbUpdateException e1)
                 {
                     _Log?.InfoEvent(LogScenarioEvent.UserDataUpdateFailed, "for {User} with exception: {Exception}",
                         userData.UserName, e1);
@@ -167,7 +167,7 @@ namespace Ixvalia.Pni.BL.Services
                 _persistence.SaveChanges();
                 _Log?.InfoEvent(LogScenarioEvent.UserPassword, "for {User}", user.Name);
             }
-            catch (DbException e)
+            catch (DbUpdateException e)
             {
                 _Log?.ErrorEvent(LogScenarioEvent.UserPasswordCloseFailed, "for {User} with exception : {Exception}",
                     user.Name, e);

@@ -54,9 +54,9 @@ namespace Ixvalia.Pni.DeviceConfigurations
                 () => new DeviceConfigurationsNotifierActor(jobData.ClientContext), $"DeviceConfigurationsNotifierActor:{Guid.NewGuid()}");
 
             _Log?.DebugEvent(LogScenarioEvent.NotApplicable, "Created Notifier Actor {ActorName}", _Notifier?.Path.Name);
-            // A null operations map still completes the job, so the client and the parent are
-            // always told that the job has finished.
-            if (_TotalDeviceOperations == null)
+            // A null or empty operations map still completes the job, so the client and the parent
+            // are always told that the job has finished.
+            if (!(_TotalDeviceOperations?.Count > 0))
             {
                 _Log?.WarningEvent(LogScenarioEvent.Finished, "No Operations, Completing Job {Identifier}", jobData.Identifier);
                 NotifyAllOperationsComplete();
@@ -105,13 +105,9 @@ namespace Ixvalia.Pni.DeviceConfigurations
         {
             CurrentBatchNumber++;
             _Log?.InfoEvent(LogScenarioEvent.Started, "Batch {BatchNumber} with {Count} Elements", CurrentBatchNumber, _CurrentDeviceOperations?.Count);
-            if (_CurrentDeviceOperations?.Keys.Count <= 0)
-                FinishProcessing(true);
-
-            if (_CurrentDeviceOperations==null)
-            {
-                FinishProcessing(true);
-            }
+            // A job without operations was already completed in TransformJobData.
+            if (!(_CurrentDeviceOperations?.Count > 0))
+                return;
             // The actor switches behaviour before any device actor is told, so status replies are
             // handled by ReceiveDeviceStatuses.
             Become(ReceiveDeviceStatuses);

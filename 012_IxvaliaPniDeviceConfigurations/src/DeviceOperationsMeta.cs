@@ -1,5 +1,4 @@
 using Ixvalia.Pni.Core.Interfaces;
-using Ixvalia.Pni.Core.Interfaces.Configurations;
 using Ixvalia.Pni.IO.FirmwareManagement;
 using System.Collections.Generic;
 
@@ -20,7 +19,7 @@ namespace Ixvalia.Pni.DeviceConfigurations
         {
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_ANY,
-                DeviceFamily.SCALANCE_ROX2,
+                DeviceFamily.NornedexROX2,
                 DeviceOperationType.SET,
                 DeviceOperationName.SET_IP_ADDRESS,
                 typeof(SetIpAddressROX2DeviceOperationActor)
@@ -30,49 +29,49 @@ namespace Ixvalia.Pni.DeviceConfigurations
             // Firmware Updates
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_MSPS,
+                DeviceFamily.ScalanceMsps,
                 DeviceOperationType.UPDATE,
                 DeviceOperationName.DEVICE_FIRMWARE_UPDATE,
                 typeof(FirmwareUpdateMspsOperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_VXW,
+                DeviceFamily.ScalanceVxWorks200W,
                 DeviceOperationType.UPDATE,
                 DeviceOperationName.DEVICE_FIRMWARE_UPDATE,
                 typeof(FirmwareUpdateVxWorksWOperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_VXW200,
+                DeviceFamily.ScalanceVxWorks200,
                 DeviceOperationType.UPDATE,
                 DeviceOperationName.DEVICE_FIRMWARE_UPDATE,
                 typeof(FirmwareUpdateVxWorks200OperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_VXW300400,
+                DeviceFamily.ScalanceVxWorks300400,
                 DeviceOperationType.UPDATE,
                 DeviceOperationName.DEVICE_FIRMWARE_UPDATE,
                 typeof(FirmwareUpdateVxWorks300400OperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_ANY,
-                DeviceFamily.SCALANCE_ROX2,
+                DeviceFamily.NornedexROX2,
                 DeviceOperationType.UPDATE,
                 DeviceOperationName.DEVICE_FIRMWARE_UPDATE,
                 typeof(FirmwareUpdateRox2OperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_ROS6,
-                DeviceFamily.SCALANCE_ROS,
+                DeviceFamily.NornedexROS,
                 DeviceOperationType.UPDATE,
                 DeviceOperationName.DEVICE_FIRMWARE_UPDATE,
                 typeof(FirmwareUpdateRosOperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_MSPSW,
+                DeviceFamily.ScalanceMspsW,
                 DeviceOperationType.UPDATE,
                 DeviceOperationName.DEVICE_FIRMWARE_UPDATE,
                 typeof(FirmwareUpdateMspsOperationActor)
@@ -81,49 +80,49 @@ namespace Ixvalia.Pni.DeviceConfigurations
             // Restart device
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_MSPS,
+                DeviceFamily.ScalanceMsps,
                 DeviceOperationType.RESTART,
                 DeviceOperationName.DEVICE_RESTART,
                 typeof(RestartDeviceMspsOperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_VXW,
+                DeviceFamily.ScalanceVxWorks200W,
                 DeviceOperationType.RESTART,
                 DeviceOperationName.DEVICE_RESTART,
                 typeof(RestartDeviceVxWorksWOperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_VXW200,
+                DeviceFamily.ScalanceVxWorks200,
                 DeviceOperationType.RESTART,
                 DeviceOperationName.DEVICE_RESTART,
                 typeof(RestartDeviceVxWorks200OperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_VXW300400,
+                DeviceFamily.ScalanceVxWorks300400,
                 DeviceOperationType.RESTART,
                 DeviceOperationName.DEVICE_RESTART,
                 typeof(RestartDeviceVxWorks300400OperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_ANY,
-                DeviceFamily.SCALANCE_ROX2,
+                DeviceFamily.NornedexROX2,
                 DeviceOperationType.RESTART,
                 DeviceOperationName.DEVICE_RESTART,
                 typeof(RestartDeviceRox2OperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_ROS6,
-                DeviceFamily.SCALANCE_ROS,
+                DeviceFamily.NornedexROS,
                 DeviceOperationType.RESTART,
                 DeviceOperationName.DEVICE_RESTART,
                 typeof(RestartDeviceRosOperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_MSPSW,
+                DeviceFamily.ScalanceMspsW,
                 DeviceOperationType.RESTART,
                 DeviceOperationName.DEVICE_RESTART,
                 typeof(RestartDeviceMspsWOperationActor)
@@ -132,7 +131,7 @@ namespace Ixvalia.Pni.DeviceConfigurations
             //DEVICE FMIM
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.FMIM,
+                DeviceFamily.Any,
                 DeviceOperationType.GET,
                 DeviceOperationName.GET_DEVICE_FAMILY_NAME,
                 typeof(Ixvalia.Pni.DeviceInformationModel.GetDeviceFamilyDeviceOperationActor)
@@ -141,42 +140,42 @@ namespace Ixvalia.Pni.DeviceConfigurations
             // Firmware upload
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_MSPS,
+                DeviceFamily.ScalanceMsps,
                 DeviceOperationType.DOWNLOAD,
                 DeviceOperationName.DEVICE_FIRMWARE_DOWNLOAD,
                 typeof(IO.FileTransferManagement.FileDownloadMspsOperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_MSPSW,
+                DeviceFamily.ScalanceMspsW,
                 DeviceOperationType.DOWNLOAD,
                 DeviceOperationName.DEVICE_FIRMWARE_DOWNLOAD,
                 typeof(IO.FileTransferManagement.FileDownloadMspsOperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_ROS6,
-                DeviceFamily.SCALANCE_ROS,
+                DeviceFamily.NornedexROS,
                 DeviceOperationType.DOWNLOAD,
                 DeviceOperationName.DEVICE_FIRMWARE_DOWNLOAD,
                 typeof(IO.FileTransferManagement.FileDownloadRosOperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_VXW200,
+                DeviceFamily.ScalanceVxWorks200,
                 DeviceOperationType.DOWNLOAD,
                 DeviceOperationName.DEVICE_FIRMWARE_DOWNLOAD,
                 typeof(IO.FileTransferManagement.FileDownloadVxWorks200OperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_VXW,
+                DeviceFamily.ScalanceVxWorks200W,
                 DeviceOperationType.DOWNLOAD,
                 DeviceOperationName.DEVICE_FIRMWARE_DOWNLOAD,
                 typeof(IO.FileTransferManagement.FileDownloadVxWorksWOperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_VXW300400,
+                DeviceFamily.ScalanceVxWorks300400,
                 DeviceOperationType.DOWNLOAD,
                 DeviceOperationName.DEVICE_FIRMWARE_DOWNLOAD,
                 typeof(IO.FileTransferManagement.FileDownloadVxWorks300400OperationActor)
@@ -186,7 +185,7 @@ namespace Ixvalia.Pni.DeviceConfigurations
 
             new DeviceOperationMetaInfo(
             DeviceOperatingSystem.SCALANCE_OS_GRFID_RCCOM,
-            DeviceFamily.SCALANCE_GRFID_RCCOM,
+            DeviceFamily.Ident,
             DeviceOperationType.UPDATE,
             DeviceOperationName.DEVICE_FIRMWARE_UPDATE,
             typeof(FirmwareUpdateRfidOperationActor)
@@ -195,7 +194,7 @@ namespace Ixvalia.Pni.DeviceConfigurations
             // Restart RFID devices
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_GRFID_RCCOM,
-                DeviceFamily.SCALANCE_GRFID_RCCOM,
+                DeviceFamily.Ident,
                 DeviceOperationType.RESTART,
                 DeviceOperationName.DEVICE_RESTART,
                 typeof(RestartDeviceRfidOperationActor)
@@ -204,42 +203,42 @@ namespace Ixvalia.Pni.DeviceConfigurations
             // Firmware configuration upload
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_MSPS,
+                DeviceFamily.ScalanceMsps,
                 DeviceOperationType.UPDATE,
                 DeviceOperationName.DEVICE_FIRMWARE_UPLOAD,
                 typeof(IO.FileTransferManagement.FileUploadMspsOperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_MSPSW,
+                DeviceFamily.ScalanceMspsW,
                 DeviceOperationType.UPDATE,
                 DeviceOperationName.DEVICE_FIRMWARE_UPLOAD,
                 typeof(IO.FileTransferManagement.FileUploadMspsOperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_VXW200,
+                DeviceFamily.ScalanceVxWorks200,
                 DeviceOperationType.UPDATE,
                 DeviceOperationName.DEVICE_FIRMWARE_UPLOAD,
                 typeof(IO.FileTransferManagement.FileUploadVxWorks200OperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_VXW,
+                DeviceFamily.ScalanceVxWorks200W,
                 DeviceOperationType.UPDATE,
                 DeviceOperationName.DEVICE_FIRMWARE_UPLOAD,
                 typeof(IO.FileTransferManagement.FileUploadVxWorksWOperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_EOS,
-                DeviceFamily.SCALANCE_VXW300400,
+                DeviceFamily.ScalanceVxWorks300400,
                 DeviceOperationType.UPDATE,
                 DeviceOperationName.DEVICE_FIRMWARE_UPLOAD,
                 typeof(IO.FileTransferManagement.FileUploadVxWorks300400OperationActor)
             ),
             new DeviceOperationMetaInfo(
                 DeviceOperatingSystem.SCALANCE_OS_ROS6,
-                DeviceFamily.SCALANCE_ROS,
+                DeviceFamily.NornedexROS,
                 DeviceOperationType.UPDATE,
                 DeviceOperationName.DEVICE_FIRMWARE_UPLOAD,
                 typeof(IO.FileTransferManagement.FileUploadRosOperationActor)

@@ -29,7 +29,7 @@ namespace Ixvalia.Pni.DeviceConfigurations
                
             };
              // A null device family throws here.
-             if(!_DeviceFamily.Equals(DeviceFamily.SCALANCE.ToString()))
+             if(!_DeviceFamily.Equals(DeviceFamily.Scalance.ToString()))
             {
                 actionParams.Add(GetActionParameter(DeviceFamilyParameterName, _DeviceFamily));
             }

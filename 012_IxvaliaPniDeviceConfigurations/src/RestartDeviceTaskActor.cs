@@ -4,10 +4,6 @@ using Ixvalia.Pni.IO;
 
 namespace Ixvalia.Pni.DeviceConfigurations
 {
-    /// <summary>
-    /// Restart reports DeviceRestarted for both pass and fail, so the status alone does not tell
-    /// the client whether the restart succeeded.
-    /// </summary>
     public class RestartDeviceOperationActor : DeviceOperationWithDefinedTaskExecutionActor
     {
         public const string Name = nameof(RestartDeviceOperationActor);
@@ -16,7 +12,7 @@ namespace Ixvalia.Pni.DeviceConfigurations
             : base(executionStrategy)
         {
             PassStatus = DeviceStatusType.DeviceRestarted;
-            FailStatus = DeviceStatusType.DeviceRestarted;
+            FailStatus = DeviceStatusType.OperationFailed;
             ProgressSatus = DeviceStatusType.DeviceRestarting;
         }
 

@@ -1,7 +1,6 @@
 using Akka.Actor;
 using Ixvalia.Pni.ActorSystem;
 using Ixvalia.Pni.Core.Interfaces;
-using Ixvalia.Pni.Core.Interfaces.Configurations;
 using Ixvalia.Pni.DeviceInformationModel;
 using Ixvalia.Pni.IO.Common;
 using Ixvalia.Pni.Logger;
@@ -12,10 +11,8 @@ namespace Ixvalia.Pni.DeviceConfigurations
     {
         public SetIpAddressROX2DeviceOperationActor() : base (TaskExecutionStrategy.RunSingle)
         {
-            // PassStatus and FailStatus are both set to PASS, so this operation reports PASS
-            // whether the task succeeds or fails.
             PassStatus = DeviceStatusType.PASS;
-            FailStatus = DeviceStatusType.PASS;
+            FailStatus = DeviceStatusType.OperationFailed;
             ProgressSatus = DeviceStatusType.INPROGRESS;
         }
 

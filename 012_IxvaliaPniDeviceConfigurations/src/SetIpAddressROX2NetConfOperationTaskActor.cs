@@ -1,7 +1,5 @@
 using Ixvalia.Pni.ActorSystem;
 using Ixvalia.Pni.Core.Interfaces;
-using Ixvalia.Pni.Core.Interfaces.Configurations;
-using Ixvalia.Pni.Core.Interfaces.Configurations.IpAddress;
 using Ixvalia.Pni.DeviceInformationModel;
 using Ixvalia.Pni.IO;
 using Ixvalia.Pni.IO.Common;

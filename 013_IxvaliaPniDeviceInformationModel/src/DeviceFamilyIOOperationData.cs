@@ -31,7 +31,7 @@ namespace Ixvalia.Pni.DeviceInformationModel
 
         #endregion
 
-        public DeviceFamilyIOOperationData(DeviceFamily deviceFamily = DeviceFamily.NotInitialized)
+        public DeviceFamilyIOOperationData(DeviceFamily deviceFamily = DeviceFamily.None)
         {
             DeviceFamily = deviceFamily;
         }
@@ -73,24 +73,22 @@ namespace Ixvalia.Pni.DeviceInformationModel
             switch (familyString)
             {
                 case ScalanceMspsFamily:
-                    // Note the cross mapping: "MSPS" means Scalance300400, while "VxWorks 300400"
-                    // means Scalance600.
-                    return DeviceFamily.Scalance300400;
+                    return DeviceFamily.ScalanceMsps;
                 case ScalanceVxWorks300400Family:
-                    return DeviceFamily.Scalance600;
+                    return DeviceFamily.ScalanceVxWorks300400;
                 case ScalanceVxWorks200Family:
-                    return DeviceFamily.Scalance200;
+                    return DeviceFamily.ScalanceVxWorks200;
                 case ScalanceVxWorks200WFamily:
-                    return DeviceFamily.Scalance200W;
+                    return DeviceFamily.ScalanceVxWorks200W;
                 case ScalanceMspsWFamily:
-                    return DeviceFamily.Scalance300W;
+                    return DeviceFamily.ScalanceMspsW;
                 case NornedexRosFamily:
                     return DeviceFamily.NornedexROS;
                 case NornedexRox2Family:
                     return DeviceFamily.NornedexROX2;
             }
 
-            return DeviceFamily.Unsupported;
+            return DeviceFamily.CouldNotDetermine;
         }
 
         /// <summary>
@@ -101,15 +99,15 @@ namespace Ixvalia.Pni.DeviceInformationModel
         {
             switch (family)
             {
-                case DeviceFamily.Scalance300400:
+                case DeviceFamily.ScalanceMsps:
                     return ScalanceMspsFamily;
-                case DeviceFamily.Scalance600:
+                case DeviceFamily.ScalanceVxWorks300400:
                     return ScalanceVxWorks300400Family;
-                case DeviceFamily.Scalance200:
+                case DeviceFamily.ScalanceVxWorks200:
                     return ScalanceVxWorks200Family;
-                case DeviceFamily.Scalance200W:
+                case DeviceFamily.ScalanceVxWorks200W:
                     return ScalanceVxWorks200WFamily;
-                case DeviceFamily.Scalance300W:
+                case DeviceFamily.ScalanceMspsW:
                     return ScalanceMspsWFamily;
                 case DeviceFamily.NornedexROS:
                     return NornedexRosFamily;

@@ -160,7 +160,7 @@ namespace Ixvalia.Pni.DeviceInformationModel
         {
             // A missing or failed result still writes a value, so the device ends up marked
             // Unsupported and not left without one.
-            DeviceFamily deviceFamily = DeviceFamily.Unsupported;
+            DeviceFamily deviceFamily = DeviceFamily.CouldNotDetermine;
             if (ioActionData != null)
             {
                 if (ioActionData.Status.Equals(NetworkActionStatus.Succeeded))

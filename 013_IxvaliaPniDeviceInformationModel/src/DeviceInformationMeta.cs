@@ -37,7 +37,7 @@ namespace Ixvalia.Pni.DeviceInformationModel
         private void ParseMetaData()
         {
             // The relative path depends on the process working directory.
-            var deviceInformationObjects = JsonUtility.ReadJsonFiles<DeviceInformationModelJsonData>("..\\Meta\\DeviceInformation\\Static");
+            var deviceInformationObjects = JsonUtility.ReadJsonFiles<DeviceInformationModelJsonData>(System.IO.Path.Combine("..", "Meta", "DeviceInformation", "Static"));
             lock (_CacheLock)
             {
                 ParseMetaJsonData(deviceInformationObjects);
@@ -75,7 +75,7 @@ namespace Ixvalia.Pni.DeviceInformationModel
             }
             else
             {
-                return DeviceFamily.NotInitialized;
+                return DeviceFamily.None;
             }
         }
 
@@ -168,7 +168,7 @@ namespace Ixvalia.Pni.DeviceInformationModel
 
             // A pair with no entry reports Unsupported, the same value a failed family query
             // writes.
-            return DeviceFamily.Unsupported;
+            return DeviceFamily.CouldNotDetermine;
         }
 
         public DeviceSubFamily GetDeviceSubFamily(string deviceType, string deviceId)

@@ -10,6 +10,8 @@ using Ixvalia.Pni.Utilities;
 namespace Ixvalia.Pni.DeviceInformationModel
 {
     using DeviceInformationModel = Ixvalia.Pni.Core.Interfaces.DeviceInformationModel;
+    using LogScenarios = Ixvalia.Pni.Core.Interfaces.LogScenario;
+    using LogScenarioEvents = Ixvalia.Pni.Core.Interfaces.LogScenarioEvent;
 
     /// <summary>
     /// Caches per-device information keyed by MAC address and resolves each device's family from
@@ -89,15 +91,15 @@ namespace Ixvalia.Pni.DeviceInformationModel
             {
                 if (device.DeviceType.Contains("Ident"))
                 {
-                    UpdateDeviceFamily(device.MacAddress, DeviceFamily.Other);
+                    UpdateDeviceFamily(device.MacAddress, DeviceFamily.Others);
                     return;
                 }
                 if (device.DeviceType.ToLower().Contains("IE/PB LINK".ToLower()))
                 {
-                    UpdateDeviceFamily(device.MacAddress, DeviceFamily.IeOrPbLink);
+                    UpdateDeviceFamily(device.MacAddress, DeviceFamily.IepbLink);
                     return;
                 }
-                UpdateDeviceFamily(device.MacAddress, DeviceFamily.Unknow);
+                UpdateDeviceFamily(device.MacAddress, DeviceFamily.Any);
                 return;
             }
 
@@ -150,7 +152,7 @@ namespace Ixvalia.Pni.DeviceInformationModel
             if (device.IpConfiguration.IpAddress.Equals("0.0.0.0"))
             {
                 _Log?.DebugEvent(LogScenarioEvents.Success, "Cannot send Device Information request of {Device} through Layer3 IO because of Invalid Ip", device.MacAddress);
-                UpdateDeviceFamily(device.MacAddress, DeviceFamily.Unreachable);
+                UpdateDeviceFamily(device.MacAddress, DeviceFamily.CouldNotDetermine);
                 return true;
             }
             return false;
@@ -160,7 +162,7 @@ namespace Ixvalia.Pni.DeviceInformationModel
         {
             var deviceFamily = _DeviceInformationMeta.GetDeviceFamily(device.DeviceType, device.DeviceId);
             // Unreachable here means that meta has no entry for this type and id.
-            if (!deviceFamily.Equals(DeviceFamily.Unreachable))
+            if (!deviceFamily.Equals(DeviceFamily.CouldNotDetermine))
             {
                 _Log?.DebugEvent(LogScenarioEvents.Success, "Updating Device Information of {Device} through {Reason}", device.MacAddress, "Static Meta");
                 UpdateDeviceFamily(device.MacAddress, deviceFamily);
@@ -172,7 +174,7 @@ namespace Ixvalia.Pni.DeviceInformationModel
         private bool CheckWithRegExAndUpdateFamily(IDevice device)
         {
             var deviceFamily = _DeviceInformationRegEx.GetDeviceFamily(device.DeviceType);
-            if (!deviceFamily.Equals(DeviceFamily.Unreachable))
+            if (!deviceFamily.Equals(DeviceFamily.CouldNotDetermine))
             {
                 _Log?.DebugEvent(LogScenarioEvents.Success, "Updating Device Information of {Device} through {Reason}", device.MacAddress, "Regular Expression Meta");
                 UpdateDeviceFamily(device.MacAddress, deviceFamily);
@@ -291,7 +293,7 @@ namespace Ixvalia.Pni.DeviceInformationModel
         /// </summary>
         private bool CheckAndSendRequestForNextWaitingRequest(DeviceFamily deviceFamily, IList<(IDevice, bool)> waitingRequests, IDevice currentDevice)
         {
-            if (waitingRequests != null && waitingRequests.Count > 0 && deviceFamily.Equals(DeviceFamily.Unreachable))
+            if (waitingRequests != null && waitingRequests.Count > 0 && deviceFamily.Equals(DeviceFamily.CouldNotDetermine))
             {
                 waitingRequests.Add((currentDevice, true));
                 var newWaitingRequests = waitingRequests.Where(x => x.Item2.Equals(false)).ToList();
@@ -352,7 +354,7 @@ namespace Ixvalia.Pni.DeviceInformationModel
 
         private void ParseRegExData()
         {
-            var deviceInformationObjects = JsonUtility.ReadJsonFiles<DeviceInformationRegExJsonData>("..\\Meta\\DeviceInformation\\Expressions");
+            var deviceInformationObjects = JsonUtility.ReadJsonFiles<DeviceInformationRegExJsonData>(System.IO.Path.Combine("..", "Meta", "DeviceInformation", "Expressions"));
             ParseRegExJsonData(deviceInformationObjects);
         }
 
@@ -387,7 +389,7 @@ namespace Ixvalia.Pni.DeviceInformationModel
                 }
             }
             // Unreachable stands for no pattern matching the type.
-            return DeviceFamily.Unreachable;
+            return DeviceFamily.CouldNotDetermine;
 
         }
     }

@@ -18,7 +18,7 @@ namespace Ixvalia.Pni.DeviceInformationModel
         protected override IOActionData GetIoActionData()
         {
             // The request carries NotInitialized; the device answer fills in the real family.
-            return new DeviceFamilyIOOperationData(DeviceFamily.NotInitialized);
+            return new DeviceFamilyIOOperationData(DeviceFamily.None);
         }
     }
 }

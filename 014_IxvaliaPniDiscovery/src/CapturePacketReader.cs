@@ -1,8 +1,9 @@
-using PacketDotNet0200;
-using PacketDotNet0200.Utils;
+using PacketDotNet;
+using PacketDotNet.Utils;
 using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
 using Ixvalia.Pni.Discovery.Packets;
+using DhcpSelectedOption = Ixvalia.Pni.Core.Interfaces.DhcpSelectedOption;
 using SharpPcap;
 using System.Net;
 using System.Net.NetworkInformation;
@@ -19,8 +20,8 @@ namespace Ixvalia.Pni.Discovery
         {
             // The first parse only filters. Captures that do not contain a PROFINET payload are
             // dropped before any device is built.
-            var ethernetPacket0200 = Packet.ParsePacket(PacketDotNet0200.LinkLayers.Ethernet, rawCapture.Data);
-            var profinetPacket = (ProfinetPacket)ethernetPacket0200.Extract(typeof(ProfinetPacket));
+            var ethernetPacket0200 = Packet.ParsePacket(PacketDotNet.LinkLayers.Ethernet, rawCapture.Data);
+            var profinetPacket = (ProfinetPacket)ethernetPacket0200.Extract<ProfinetPacket>();
             if (profinetPacket == null)
             {
                 return;
@@ -52,7 +53,7 @@ namespace Ixvalia.Pni.Discovery
         {
             // The source hardware address of the frame becomes the device MAC, whether or not a
             // DCP packet is given.
-            return GetDcpDeviceInformation(dcpPacket, ethernetPacket.SourceHwAddress);
+            return GetDcpDeviceInformation(dcpPacket, ethernetPacket.SourceHardwareAddress);
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
 using Ixvalia.Pni.Discovery.Packets;
 using Ixvalia.Pni.IO.Common;
+using DhcpSelectedOption = Ixvalia.Pni.Core.Interfaces.DhcpSelectedOption;
 
 namespace Ixvalia.Pni.Discovery
 {
@@ -187,7 +188,7 @@ namespace Ixvalia.Pni.Discovery
                 if (blockDhcpOption == null)
                     return false;
 
-                DhcpSelectedOption = blockDhcpOption.DhcpOption;
+                DhcpSelectedOption = (DhcpSelectedOption)blockDhcpOption.DhcpOption;
                 ClientId = blockDhcpOption.ClientId;
                 ResolveDhcpParameters();
             }
@@ -209,7 +210,7 @@ namespace Ixvalia.Pni.Discovery
 
         /// <summary>
         /// Normalises the DHCP state. Disable with no client ID becomes None with an empty string.
-        /// ClientId always ends up empty. Other options are left as they are.
+        /// Other options are left as they are.
         /// </summary>
         private void ResolveDhcpParameters()
         {
@@ -224,14 +225,6 @@ namespace Ixvalia.Pni.Discovery
                             ClientId = string.Empty;
                         }
 
-                        break;
-                    }
-
-                case DhcpSelectedOption.ClientId:
-                    {
-                        // The client ID is discarded even though ClientId is selected, so a value
-                        // read from the packet is not kept.
-                        ClientId = string.Empty;
                         break;
                     }
             }

@@ -5,6 +5,7 @@ using System.Net;
 using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
 using Ixvalia.Pni.Discovery.Packets;
+using DhcpSelectedOption = Ixvalia.Pni.Core.Interfaces.DhcpSelectedOption;
 
 namespace Ixvalia.Pni.Discovery
 {
@@ -49,7 +50,7 @@ namespace Ixvalia.Pni.Discovery
 
             if (dhcpOptions != null)
             {
-                dhcpSelectedOption = dhcpOptions.DhcpOption;
+                dhcpSelectedOption = (DhcpSelectedOption)dhcpOptions.DhcpOption;
                 dhcpClientId = dhcpOptions.ClientId;
             }
             if (pbusOptions != null)

@@ -1,4 +1,4 @@
-using PacketDotNet0200;
+using PacketDotNet;
 using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
 

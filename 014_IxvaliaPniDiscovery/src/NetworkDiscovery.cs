@@ -19,7 +19,6 @@ using Ixvalia.Pni.Rtls.Interfaces;
 using Serilog;
 using Serilog.Events;
 using Serilog.Sinks.SystemConsole.Themes;
-using Ixvalia.Pni.Rtls.Configuration;
 
 namespace Ixvalia.Pni.Discovery
 {
@@ -400,9 +399,9 @@ namespace Ixvalia.Pni.Discovery
         /// <summary>
         /// Captured raw packets are handed to the current scan's result delegate.
         /// </summary>
-        protected virtual void CaptureDeviceOnOnPacketArrival(object sender, CaptureEventArgs e)
+        protected virtual void CaptureDeviceOnOnPacketArrival(object sender, PacketCapture e)
         {
-            var packet = e.Packet;
+            var packet = e.GetPacket();
             _Log?.VerboseEvent(LogScenarioEvent.Icmp,"Raw packet read through PCap : {packet}",packet);
             CapturePacketReader.ReadPacket(packet, _ScanResultDelegate);
         }

@@ -40,7 +40,8 @@ namespace Ixvalia.Pni.Discovery
             scanInterface.CaptureDevice.OnPacketArrival += CaptureDeviceOnOnPacketArrival;
             // The cast yields null when the device is not a live LibPcap device, such as a file
             // reader.
-            _CaptureFileWriter = new CaptureFileWriterDevice(scanInterface.CaptureDevice as LibPcapLiveDevice, _LogFile);
+            _CaptureFileWriter = new CaptureFileWriterDevice(_LogFile, FileMode.OpenOrCreate);
+            _CaptureFileWriter.Open(scanInterface.CaptureDevice as LibPcapLiveDevice);
         }
 
         /// <summary>
@@ -55,9 +56,9 @@ namespace Ixvalia.Pni.Discovery
         /// Each packet is written to the capture file before normal discovery handles it, so
         /// CaptureToFile must set the writer first.
         /// </summary>
-        protected override void CaptureDeviceOnOnPacketArrival(object sender, CaptureEventArgs e)
+        protected override void CaptureDeviceOnOnPacketArrival(object sender, PacketCapture e)
         {
-            RawCapture rawPacket = e.Packet;
+            RawCapture rawPacket = e.GetPacket();
             _CaptureFileWriter.Write(rawPacket);
             base.CaptureDeviceOnOnPacketArrival(sender, e);
         }

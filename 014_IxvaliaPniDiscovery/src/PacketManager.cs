@@ -6,8 +6,8 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Threading;
 using System.Threading.Tasks;
-using PacketDotNet0200;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet;
+using PacketDotNet.Utils.Converters;
 using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
@@ -15,7 +15,7 @@ using Ixvalia.Pni.Discovery.Packets;
 using Ixvalia.Pni.Discovery.PacketHandlers;
 using Ixvalia.Pni.Discovery.Utils;
 using Ixvalia.Pni.Logger;
-using ByteArraySegment = PacketDotNet0200.Utils.ByteArraySegment;
+using ByteArraySegment = PacketDotNet.Utils.ByteArraySegment;
 using SharpPcap;
 
 namespace Ixvalia.Pni.Discovery
@@ -487,7 +487,7 @@ namespace Ixvalia.Pni.Discovery
         internal async void DoSingleOperationAsync(List<DcpControlSubCommand> subCommands, IDcpDevice dcpDevice,
             DcpOperationUnit operationUnit)
         {
-            var packet = DiscoveryServiceUtils.CreatePacket(_ScanInterface, DcpControlCommand.DCPSet,
+            var packet = DiscoveryServiceUtils.CreatePacket(_ScanInterface, DcpControlCommand.Get,
                 subCommands,
                 dcpDevice);
             if (!(packet?.PayloadPacket?.PayloadPacket is PnDcpPacketBuilder dcpPacketBuilder))
@@ -500,7 +500,7 @@ namespace Ixvalia.Pni.Discovery
                 if (operationUnit != null) _DcpXidOperationUnitMapper.Add(xid, operationUnit);
             }
 
-            _Log?.InfoEvent(LogScenarioEvent.Discovery, "Dcp Packet sending for {Command} of {Device}", DcpControlCommand.DCPSet, dcpDevice?.MacAddress);
+            _Log?.InfoEvent(LogScenarioEvent.Discovery, "Dcp Packet sending for {Command} of {Device}", DcpControlCommand.Get, dcpDevice?.MacAddress);
             await DiscoveryServiceUtils.SendPacketAsync(_ScanInterface, packet).ConfigureAwait(false);
         }
 
@@ -742,11 +742,11 @@ namespace Ixvalia.Pni.Discovery
         /// Handles the arrival of a captured packet.
         /// </summary>
         /// <param name="sender">The sender.</param>
-        /// <param name="e">The <see cref="CaptureEventArgs"/> instance containing the event data.</param>
-        protected virtual async void CaptureDeviceOnOnPacketArrival(object sender, CaptureEventArgs e)
+        /// <param name="e">The <see cref="PacketCapture"/> instance containing the event data.</param>
+        protected virtual void CaptureDeviceOnOnPacketArrival(object sender, PacketCapture e)
         {
-            var rawCapture = e.Packet;
-            await Task.Run(() =>
+            var rawCapture = e.GetPacket();
+            Task.Run(() =>
             {
                 try
                 {
@@ -943,7 +943,7 @@ namespace Ixvalia.Pni.Discovery
                 _AllL2Devices.AddRange(_DcpDevices.Values);
             if (_RcdpDevices != null && _RcdpDevices.Count > 0)
                 _AllL2Devices.AddRange(_RcdpDevices.Values);
-            _ScanData.Invoke(ScanStatus.ScanCompleted, _AllL2Devices, "Layer 2 scanning completed");
+            _ScanData.Invoke(ScanStatus.DcpScanEnded, _AllL2Devices, "Layer 2 scanning completed");
             return true;
         }
 
@@ -1107,10 +1107,10 @@ namespace Ixvalia.Pni.Discovery
 
             // Promiscuous capture also sees this host's own requests, which must not be treated as
             // replies.
-            if (captureEthernetPacket.SourceHwAddress.Equals(_ScanInterface.PhysicalAddress))
+            if (captureEthernetPacket.SourceHardwareAddress.Equals(_ScanInterface.PhysicalAddress))
             {
                 _Log?.VerboseEvent(LogScenarioEvent.Discovery, "Ignoring packet as it has this system's source address-{SourceHwAddress}",
-                    captureEthernetPacket.SourceHwAddress);
+                    captureEthernetPacket.SourceHardwareAddress);
                 return;
             }
 
@@ -1118,10 +1118,10 @@ namespace Ixvalia.Pni.Discovery
             var operationPerformed = false;
             switch (captureEthernetPacket.Type)
             {
-                case EthernetPacketType.IPv4:
+                case EthernetType.IPv4:
                     operationPerformed = ReadUdpPacket(captureEthernetPacket);
                     break;
-                case EthernetPacketType.VLanTaggedFrame:
+                case EthernetType.VLanTaggedFrame:
                     operationPerformed = ReadVLanTaggedPacket(captureEthernetPacket);
                     break;
                 default:
@@ -1154,7 +1154,7 @@ namespace Ixvalia.Pni.Discovery
             if (ethernetPacket.HasPayloadPacket)
             {
                 _Log?.DebugEvent(LogScenarioEvent.Discovery, "Reading received VLAN Tagged packet from {SourceHwAddress}",
-                    ethernetPacket.SourceHwAddress);
+                    ethernetPacket.SourceHardwareAddress);
                 VLanTaggedPacket vLanTaggedPacket = null;
                 if (ethernetPacket.HasPayloadData)
                 {
@@ -1174,7 +1174,7 @@ namespace Ixvalia.Pni.Discovery
                     if (dcpPacket.Xid < _MinXid || dcpPacket.Xid > _MaxXid ||
                         dcpPacket.ServiceType == DcpServiceType.Null)
                     {
-                        _Log?.DebugEvent(LogScenarioEvent.Discovery, "Ignoring received VLAN Tagged packet from {SourceHwAddress} as Xid is not in required range", ethernetPacket.SourceHwAddress);
+                        _Log?.DebugEvent(LogScenarioEvent.Discovery, "Ignoring received VLAN Tagged packet from {SourceHwAddress} as Xid is not in required range", ethernetPacket.SourceHardwareAddress);
                         return false;
                     }
 
@@ -1199,7 +1199,7 @@ namespace Ixvalia.Pni.Discovery
                 // dropped early.
                 if (rpcPacket.SequenceNum < _MinRpcSeqNumber || rpcPacket.SequenceNum > _MaxRpcSeqNumber)
                 {
-                    _Log?.WarningEvent(LogScenarioEvent.Discovery, "Ignoring received UDP packet from {SourceHwAddress} as Sequence number is not in required range", ethernetPacket.SourceHwAddress);
+                    _Log?.WarningEvent(LogScenarioEvent.Discovery, "Ignoring received UDP packet from {SourceHwAddress} as Sequence number is not in required range", ethernetPacket.SourceHardwareAddress);
                     return false;
                 }
 
@@ -1208,19 +1208,19 @@ namespace Ixvalia.Pni.Discovery
                 {
                     // Responses are accepted only from devices found by a DCP identify since the
                     // last full scan.
-                    if (_DcpDevices.ContainsKey(ethernetPacket.SourceHwAddress))
+                    if (_DcpDevices.ContainsKey(ethernetPacket.SourceHardwareAddress))
                     {
-                        dcpDevice = _DcpDevices[ethernetPacket.SourceHwAddress];
+                        dcpDevice = _DcpDevices[ethernetPacket.SourceHardwareAddress];
                     }
                 }
 
                 if (dcpDevice == null)
                 {
-                    _Log?.WarningEvent(LogScenarioEvent.Discovery, "Ignoring received UDP packet from {SourceHwAddress} as packet is not from any intended devices", ethernetPacket.SourceHwAddress);
+                    _Log?.WarningEvent(LogScenarioEvent.Discovery, "Ignoring received UDP packet from {SourceHwAddress} as packet is not from any intended devices", ethernetPacket.SourceHardwareAddress);
                     return false;
                 }
 
-                _Log?.DebugEvent(LogScenarioEvent.Discovery, "Reading received UDP packet from {SourceHwAddress}", ethernetPacket.SourceHwAddress);
+                _Log?.DebugEvent(LogScenarioEvent.Discovery, "Reading received UDP packet from {SourceHwAddress}", ethernetPacket.SourceHardwareAddress);
                 // Outside bulk operations, a matching RPC reply only counts as activity and is not
                 // dispatched.
                 if (this._IsBulkOperation)
@@ -1391,11 +1391,11 @@ namespace Ixvalia.Pni.Discovery
                 if (dcpPacket.Xid < _MinXid || dcpPacket.Xid > _MaxXid ||
                     dcpPacket.ServiceType == DcpServiceType.Null)
                 {
-                    _Log?.WarningEvent(LogScenarioEvent.Discovery, "Ignoring received Profinet packet from {SourceHwAddress} as XID is not in required range", ethernetPacket.SourceHwAddress);
+                    _Log?.WarningEvent(LogScenarioEvent.Discovery, "Ignoring received Profinet packet from {SourceHwAddress} as XID is not in required range", ethernetPacket.SourceHardwareAddress);
                     return false;
                 }
 
-                _Log?.DebugEvent(LogScenarioEvent.Discovery, "Reading received Profinet packet from {SourceHwAddress}", ethernetPacket.SourceHwAddress);
+                _Log?.DebugEvent(LogScenarioEvent.Discovery, "Reading received Profinet packet from {SourceHwAddress}", ethernetPacket.SourceHardwareAddress);
                 return ProcessProfinetPacket(ethernetPacket, dcpPacket);
             }
 
@@ -1433,9 +1433,9 @@ namespace Ixvalia.Pni.Discovery
             lock (_ScannedDevicesLock)
             {
                 // Get replies are accepted only from devices found by identify.
-                if (_DcpDevices.ContainsKey(ethernetPacket.SourceHwAddress))
+                if (_DcpDevices.ContainsKey(ethernetPacket.SourceHardwareAddress))
                 {
-                    dcpDevice = _DcpDevices[ethernetPacket.SourceHwAddress];
+                    dcpDevice = _DcpDevices[ethernetPacket.SourceHardwareAddress];
                 }
             }
 
@@ -1446,7 +1446,7 @@ namespace Ixvalia.Pni.Discovery
 
             if (!_IsBulkOperation)
             {
-                _Log?.DebugEvent(LogScenarioEvent.Discovery, "Processing Profinet Get Packet response from {SourceHwAddress}", ethernetPacket.SourceHwAddress);
+                _Log?.DebugEvent(LogScenarioEvent.Discovery, "Processing Profinet Get Packet response from {SourceHwAddress}", ethernetPacket.SourceHardwareAddress);
             }
             else
             {
@@ -1489,9 +1489,9 @@ namespace Ixvalia.Pni.Discovery
             IDcpDevice dcpDevice = null;
             lock (_ScannedDevicesLock)
             {
-                if (_DcpDevices.ContainsKey(ethernetPacket.SourceHwAddress))
+                if (_DcpDevices.ContainsKey(ethernetPacket.SourceHardwareAddress))
                 {
-                    dcpDevice = _DcpDevices[ethernetPacket.SourceHwAddress];
+                    dcpDevice = _DcpDevices[ethernetPacket.SourceHardwareAddress];
                 }
             }
 
@@ -1524,7 +1524,7 @@ namespace Ixvalia.Pni.Discovery
                 }
             }
 
-            _Log?.DebugEvent(LogScenarioEvent.Discovery, "Processing Profinet Set Packet response from {SourceHwAddress}", ethernetPacket.SourceHwAddress);
+            _Log?.DebugEvent(LogScenarioEvent.Discovery, "Processing Profinet Set Packet response from {SourceHwAddress}", ethernetPacket.SourceHardwareAddress);
         }
 
         /// <summary>
@@ -1579,7 +1579,7 @@ namespace Ixvalia.Pni.Discovery
                     }
                 }
 
-                _Log?.DebugEvent(LogScenarioEvent.Discovery, "Processing Profinet Identify Packet response from {SourceHwAddress}", ethernetPacket?.SourceHwAddress);
+                _Log?.DebugEvent(LogScenarioEvent.Discovery, "Processing Profinet Identify Packet response from {SourceHwAddress}", ethernetPacket?.SourceHardwareAddress);
             }
         }
 

@@ -29,18 +29,15 @@ namespace Ixvalia.Pni.Discovery
                 case RcdpControlCommand.Identify:
                     _Logger?.Info("RCDP identify in progress");
                     RcdpCommandParameters rcdpIdentifyArguments = ParseRcdpIdentifyParameters(command, subCommand, parameters);
-                    _Logger?.Debug("Arguments for RCDP identify packet is {@arguments}", rcdpIdentifyArguments);
+                    _Logger?.Debug("Arguments for RCDP identify packet is {@arguments}", new object[] { rcdpIdentifyArguments });
 
                     IPacketBuilder rcdpPacketBuilder = PacketBuilder.BuildRcdpPacket(rcdpIdentifyArguments);
 
                     return rcdpPacketBuilder;
                 case RcdpControlCommand.Get:
                     _Logger?.Info("RCDP get in progress");
-                    // This overload ignores the sub-command and parameters and gets null arguments
-                    // from ParseRcdpGetParameters(). Unlike the other commands, it does not throw
-                    // when the interface is missing.
-                    RcdpCommandParameters rcdpGetArguments = ParseRcdpGetParameters();
-                    _Logger?.Debug("Arguments for RCDP get packet is {@arguments}", rcdpGetArguments);
+                    RcdpCommandParameters rcdpGetArguments = ParseRcdpGetParameters(command, new List<RcdpControlSubCommand> { subCommand }, parameters);
+                    _Logger?.Debug("Arguments for RCDP get packet is {@arguments}", new object[] { rcdpGetArguments });
 
                     IPacketBuilder rcdpGetRequestPacketBuilder = PacketBuilder.BuildRcdpPacket(rcdpGetArguments);
 
@@ -48,7 +45,7 @@ namespace Ixvalia.Pni.Discovery
                 case RcdpControlCommand.Set:
                     _Logger?.Info("RCDP set in progress");
                     RcdpCommandParameters rcdpSetArguments = ParseRcdpSetParameters(command, subCommand, parameters);
-                    _Logger?.Debug("Arguments for RCDP set packet is {@arguments}", rcdpSetArguments);
+                    _Logger?.Debug("Arguments for RCDP set packet is {@arguments}", new object[] { rcdpSetArguments });
 
                     IPacketBuilder rcdpSetRequestPacketBuilder = PacketBuilder.BuildRcdpPacket(rcdpSetArguments);
 
@@ -96,11 +93,6 @@ namespace Ixvalia.Pni.Discovery
         }
 
 
-        private RcdpCommandParameters ParseRcdpGetParameters()
-        {
-            return null;
-        }
-
         private RcdpCommandParameters ParseRcdpSetParameters(RcdpControlCommand command, List<RcdpControlSubCommand> subCommands, params object[] parameters)
         {
             var devices = ParseParameters(parameters);
@@ -108,12 +100,13 @@ namespace Ixvalia.Pni.Discovery
         }
 
         /// <summary>
-        /// Builds the arguments with RcdpOperationCode.Set, the same as the Set path.
+        /// Builds the arguments of a scan (RcdpOperationCode.Discovery) or of an SNMP get.
         /// </summary>
         private RcdpCommandParameters ParseRcdpGetParameters(RcdpControlCommand command, List<RcdpControlSubCommand> subCommands, params object[] parameters)
         {
             var devices = ParseParameters(parameters);
-            return new RcdpCommandParameters(command, subCommands, devices.Item1, RcdpProtocolVersion.V1, RcdpOperationCode.Set, devices.Item2);
+            return new RcdpCommandParameters(command, subCommands, devices.Item1, RcdpProtocolVersion.V1,
+                subCommands.Contains(RcdpControlSubCommand.Scan) ? RcdpOperationCode.Discovery : RcdpOperationCode.Get, devices.Item2);
         }
 
         /// <summary>

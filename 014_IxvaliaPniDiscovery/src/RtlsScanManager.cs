@@ -7,6 +7,7 @@ using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
 using Ixvalia.Pni.Rtls.Interfaces;
 using Siemens.Rtls.Interfaces;
+using IRtlsDevice = Siemens.Rtls.Interfaces.IRtlsDevice;
 
 namespace Ixvalia.Pni.Discovery
 {
@@ -93,7 +94,7 @@ namespace Ixvalia.Pni.Discovery
         {
             lock (_ScanLockObject)
             {
-                _RtlsScanStatus?.Invoke(ScanStatus.Completed, string.Empty, string.Empty);
+                _RtlsScanStatus?.Invoke(ScanStatus.RtlsScanCompleted, string.Empty, string.Empty);
             }
         }
     }

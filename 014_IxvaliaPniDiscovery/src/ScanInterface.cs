@@ -6,7 +6,6 @@ using System.Net.Sockets;
 using Serilog;
 using SharpPcap;
 using SharpPcap.LibPcap;
-using SharpPcap.WinPcap;
 using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Logger;
@@ -83,7 +82,7 @@ namespace Ixvalia.Pni.Discovery
 
         public void NormalOpen(int timeout = 100)
         {
-            CaptureDevice.Open(DeviceMode.Normal, timeout);
+            CaptureDevice.Open(DeviceModes.None, timeout);
         }
 
         public void SetFilter(string filter)
@@ -102,7 +101,7 @@ namespace Ixvalia.Pni.Discovery
             {
                 if (IsActive)
                 {
-                    CaptureDevice.Open(DeviceMode.Promiscuous, timeout);
+                    CaptureDevice.Open(DeviceModes.Promiscuous, timeout);
                 }
                 else return false;
             }
@@ -141,7 +140,7 @@ namespace Ixvalia.Pni.Discovery
                 {
                     try
                     {
-                        CaptureDevice.SendPacket(packetBuilder.BuildPacket());
+                        ((IInjectionDevice)CaptureDevice).SendPacket(packetBuilder.BuildPacket());
                     }
                     catch (Exception e)
                     {
@@ -225,23 +224,11 @@ namespace Ixvalia.Pni.Discovery
         }
 
         /// <summary>
-        /// Tries the WinPcap device type first, then LibPcap. Returns false for any other device
+        /// Only a LibPcap device (which covers Npcap) is bound. Returns false for any other device
         /// type or when no addresses are listed.
         /// </summary>
         private bool InitializeNetAddresses(ICaptureDevice captureDevice)
         {
-            if (captureDevice is WinPcapDevice device)
-            {
-                if (device.Interface?.Addresses != null)
-                {
-                    PcapInterface pCapInterface = device.Interface;
-                    if (SetIpNetMaskValues(pCapInterface))
-                    {
-                        return true;
-                    }
-                }
-            }
-
             if (captureDevice is LibPcapLiveDevice pCapDevice)
             {
                 if (pCapDevice.Interface?.Addresses != null)

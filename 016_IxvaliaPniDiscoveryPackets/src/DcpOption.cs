@@ -19,6 +19,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         DcpIpOption = Ip,
         DcpDeviceOption = DeviceProperties,
         DHCP = Dhcp,
-        ControlClass = Control
+        ControlClass = Control,
+        ManufacturerSpecific = 128
     }
 }

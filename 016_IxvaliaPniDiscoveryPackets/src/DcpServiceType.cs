@@ -6,6 +6,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         /// Request is 0, so a default-initialised value reads as a request.
         /// </summary>
         Request = 0,
-        Response = 1
+        Response = 1,
+        Null = Request
     }
 }

@@ -17,6 +17,20 @@ namespace Ixvalia.Pni.Discovery.Packets
             _Endianness = endianness;
         }
 
+        /// <summary>
+        /// Lookup request for all entries (inquiry type 0, nil object and interface, version option 1,
+        /// one entry at most), continuing from the given context handle, or from the start when it is null.
+        /// </summary>
+        public EpmReqPacket(byte[] handle, Endianness endianness)
+            : this(new ByteArraySegment(new byte[EpmReqFields.HeaderLength]), endianness)
+        {
+            EpmObject = new EpmObject(1, new RpcObjectUuid(new byte[EpmReqFields.EpmObjectUuidLength], endianness));
+            Interface = new EpmInterface(2, new RpcObjectUuid(new byte[EpmReqFields.InterfaceUuidLength], endianness), 0, 0);
+            VersionOption = 1;
+            Handle = handle ?? new byte[EpmReqFields.HandleLength];
+            MaxEntries = 1;
+        }
+
         public uint InquiryType
         {
             get { return Header.Bytes.ReadUInt(Header.Offset + EpmReqFields.InquiryTypePosition, _Endianness); }

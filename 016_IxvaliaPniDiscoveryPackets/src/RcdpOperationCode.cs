@@ -37,6 +37,10 @@ namespace Ixvalia.Pni.Discovery.Packets
         GetOnlyModeRcdp = 0x07,
 
         // this operation is not supported
-        ResetSeqNumber = 0x08
+        ResetSeqNumber = 0x08,
+        Get = Snmp,
+        Set = Snmp,
+        IpConfigurationResponse = Snmp,
+        RcdpIdentify6 = ResetSeqNumber + 1
     }
 }

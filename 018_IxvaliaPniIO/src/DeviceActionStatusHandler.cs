@@ -1,5 +1,3 @@
-using Ixvalia.Pni.IO.Common.Model;
-
 namespace Ixvalia.Pni.IO
 {
     /// <summary>

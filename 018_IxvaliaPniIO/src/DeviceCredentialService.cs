@@ -11,27 +11,27 @@ namespace Ixvalia.Pni.IO
             // These defaults are built once per instance and never change; the getters hand back
             // the same objects on every call.
             _DefaultDeviceSnmpCredentials = new SnmpCredentials(
-                snmpVersion: 2,
-                port: PortNumberData.DefaultSnmpPortNumber,
-                retry: 1,
+                version: 2,
+                port: SnmpCredentials.DefaultPort,
+                retries: 1,
                 timeOut: 3000,
-                readCommunityNumber: "public",
-                writeCommunityNumber: "private",
+                readCommunityString: "public",
+                writeCommunityString: "private",
                 userName: "",
-                encryptionAlgorithm: 0,
+                securityLevel: 0,
                 authenticationAlgorithm: 1,
                 authenticationPassword: "",
-                privacyAlgorithm: 1,
-                privacyPassword: "",
-                contextName: "");
+                encryptionAlgorithm: 1,
+                encryptionPassword: "",
+                contextIdentifier: "");
 
             _DefaultDeviceSshCredentials = new SshCredentials(
-                userName: "admin",
+                userIdentifier: "admin",
                 password: "admin",
-                port: PortNumberData.DefaultSshPortNumber,
-                retry: 1,
-                retryWaitTime: 3,
-                sessionTimeOut: 60);
+                sshPort: SshCredentials.DefaultSshPort,
+                retryCount: 1,
+                retryInterval: 3,
+                timeout: 60);
         }
 
         #endregion Constructors
@@ -63,19 +63,19 @@ namespace Ixvalia.Pni.IO
                 // Port, retry, timeout and context stay fixed even for user-supplied credentials;
                 // only the community strings, user and security settings come from the caller.
                 _NonDefaultDeviceSnmpCredentials = new SnmpCredentials(
-                snmpVersion: snmpVersion,
-                port: PortNumberData.DefaultSnmpPortNumber,
-                retry: 1,
+                version: snmpVersion,
+                port: SnmpCredentials.DefaultPort,
+                retries: 1,
                 timeOut: 3000,
-                readCommunityNumber: readCommunityString,
-                writeCommunityNumber: writeCommunityString,
+                readCommunityString: readCommunityString,
+                writeCommunityString: writeCommunityString,
                 userName: userName,
-                encryptionAlgorithm: 0,
+                securityLevel: 0,
                 authenticationAlgorithm: authenticationAlgorithm,
                 authenticationPassword: authenticationPassword,
-                privacyAlgorithm: encryptionAlgorithm,
-                privacyPassword: encryptionPassword,
-                contextName: "");
+                encryptionAlgorithm: encryptionAlgorithm,
+                encryptionPassword: encryptionPassword,
+                contextIdentifier: "");
                 // The flag is set even if only one of SNMP or SSH has been supplied, so it does
                 // not mean both are non-default.
                 HasNonDefaultCredentials = true;
@@ -88,12 +88,12 @@ namespace Ixvalia.Pni.IO
             lock (_CredentialUpdateLock)
             {
                 _NonDefaultDeviceSshCredentials = new SshCredentials(
-                userName: userName,
+                userIdentifier: userName,
                 password: Password,
-                port: PortNumberData.DefaultSshPortNumber,
-                retry: 1,
-                retryWaitTime: 3,
-                sessionTimeOut: 60);
+                sshPort: SshCredentials.DefaultSshPort,
+                retryCount: 1,
+                retryInterval: 3,
+                timeout: 60);
                 HasNonDefaultCredentials = true;
             }
         }

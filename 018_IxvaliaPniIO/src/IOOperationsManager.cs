@@ -139,6 +139,7 @@ namespace Ixvalia.Pni.IO
             {
                 _Log?.WarningEvent(LogScenarioEvent.AbortLayerOperations, "Aborting Layer operations on {Device}:{IpAddress}", DevicePhysicalAddress, DeviceIpAddress);
                 OperationCompleted?.Invoke(DevicePhysicalAddress);
+                return;
             }
 
             var operations = $"{_IOActionType}-{string.Join('|', _AllActions?.Select(x => x.ioActionName.ToString()))}";
@@ -258,7 +259,7 @@ namespace Ixvalia.Pni.IO
         /// </summary>
         private void AddDeviceInformationToRequest(IList<(IOActionName ioActionName, IIOActionData actionData)> actions, IOActionState actionState)
         {
-            var deviceInformation = new Crux.IO.Common.DeviceInformation(DeviceIpAddress);
+            var deviceInformation = new DeviceInformation(DeviceIpAddress);
             // The credentials are cloned before the timeout, retry and user changes below, so
             // those per-request changes never reach the objects the credential service hands out.
             var snmpCredentials = GetSnmpCredentials(actionState).Clone();
@@ -424,7 +425,7 @@ namespace Ixvalia.Pni.IO
                 if (_PendingIOActions?.Count > 0)
                 {
                     var ioActionInformation = IOActionsMeta.GetIOActionInformation(actionResultdata.ActionName);
-                    var processedAction = _PendingIOActions.FirstOrDefault(x => x.ActionType.Equals(ioActionInformation.actionType) && x.ActionName.Equals(ioActionInformation.ioActionName));
+                    var processedAction = _PendingIOActions.FirstOrDefault(x => x.ActionType.Equals(ioActionInformation.actionType) && x.ActionName.Equals(ioActionInformation.actionName));
                     if (processedAction != null)
                     {
                         HandleIOActionResult(processedAction, actionResultdata);

@@ -17,5 +17,10 @@ namespace Ixvalia.Pni.IO
         ProfinetName,
 
         SystemName,
+
+        IPAddress = IpAddress,
+        MACAddress = MacAddress,
+        DeviceName = SystemName,
+        PortName = ProfinetName,
     }
 }

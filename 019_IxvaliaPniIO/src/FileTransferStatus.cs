@@ -81,5 +81,11 @@ namespace Ixvalia.Pni.IO
         PortUnavailable,
 
         AccessError,
+
+        FileNameInvalid,
+
+        FolderCannotBeAccessed,
+        InvalidRequestData, OperationNotSupported, TftpServerPortUnavailable, StartTftpServerFailed, DestinationFolderDoesNotExist,
+        FileTransferBadData, FileTransferFileNotFound, FileTransferNotSupported, FileTransferTFTPServerPortInUse, FileTransferTFTPServerStartError,
     }
 }

@@ -70,6 +70,13 @@ namespace Ixvalia.Pni.IO
         /// <summary>
         /// Specifies Other files
         /// </summary>
-        Otherfiles
+        Otherfiles,
+
+        /// <summary>
+        /// Files named by the download paths; each name is a distinct member, since the name is part
+        /// of the file names and parameters built from it.
+        /// </summary>
+        Configuration, Certificates, Images, Logs, Lldp, Events_CPU1, RunningConfig, LogLocal, LogDisk, LogDiskBackup,
+        LogLocalBackup, LogBoot, diag_data, RosOtherFiles, Firmware, BootCode, AlarmBuffer, Crashlog, FactoryConfig
     }
 }

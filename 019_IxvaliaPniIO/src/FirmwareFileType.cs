@@ -44,6 +44,14 @@ namespace Ixvalia.Pni.IO
         /// <summary>
         /// Rugged device ZPHS firmware type .bz2(experimental firmware file)
         /// </summary>
-        Bz2
+        Bz2,
+        sfw = Sfw,
+        fwl = Fwl,
+        rox = Rox,
+        bz2 = Bz2,
+        fw,
+        fwpk,
+        tarbz2,
+        Release
     }
 }

@@ -56,6 +56,14 @@ namespace Ixvalia.Pni.IO
         /// <summary>
         /// Device Type is invalid for selected firmware
         /// </summary>
-        InvalidDeviceOs
+        InvalidDeviceOs,
+
+        /// <summary>
+        /// Results reported by the parsers and the parsing service; the name is the text the client
+        /// gets, so each is a distinct member.
+        /// </summary>
+        FileParseSuccess, Successful, ParsingDone, ParsingFailed, ErrorOccured, InvalidFile, InFileCorrupt, FirmwareFileInvalid,
+        AccessDenied, AccessDeniedOrLocked, UnauthorizedAccess, InsufficientPrivileges, DataLoss, FileNotFound, InvalidPath,
+        InvalidDeviceOS, Unsupported
     }
 }

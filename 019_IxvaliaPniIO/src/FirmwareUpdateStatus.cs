@@ -39,6 +39,21 @@ namespace Ixvalia.Pni.IO
 
         SameFirmware,
 
-        InvalidCredentials
+        InvalidCredentials,
+
+        JobInProgress,
+        ProtocolUnSupported,
+        AuthenticationFailure,
+        BadCredentialsError,
+        FirmwareDownlaodProgress,
+        Progress,
+        FirmwareImageAlreadyPresent,
+        FirmwareVersionsSame,
+        FirmwareUpdateFailed,
+        InvalidFirmwareFile,
+        ParseFail,
+        ParseSuccess,
+        PortInUse,
+        RestartPending
     }
 }

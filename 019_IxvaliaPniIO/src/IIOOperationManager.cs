@@ -24,8 +24,8 @@ namespace Ixvalia.Pni.IO
         /// Actions are a list of name and data pairs. The callback's string argument comes before
         /// the result data.
         /// </summary>
-        void Initialize(string deviceIdentifier, string devicePhysicalAddress, string operationsIdentifier, IOActionType actionType, IList<(IOActionName actionName, IIOActionData actionData)> actions, 
-                        (RequestPriorityType RequestPriorityType, RequestPriorityValue RequestPriorityValue) priorityData, OSType deviceOsType, DeviceFamily deviceFamily, Action<string, IOActionResultData> ioActionResultCallback);
+        void Initialize(string deviceIdentifier, string devicePhysicalAddress, string operationsIdentifier, IOActionType actionType, IList<(IOActionName ioActionName, IIOActionData actionData)> actions, 
+                        (RequestPriorityType priorityType, RequestPriorityValue priority) priorityData, OSType deviceOsType, DeviceFamily deviceFamily, Action<string, IOActionResultData> ioActionResultCallback);
 
         /// <summary>
         /// Runs the actions given to Initialize, so Initialize is called first.

@@ -5,7 +5,7 @@ namespace Ixvalia.Pni.IO
 {
     public class IOAction : IIOAction
     {
-        public IOAction(IOProtocolType protocolType, OSType osType, Ixvalia.Pni.Core.Interfaces.DeviceFamily deviceFamily, IOActionType actionType,IOActionName actionName, string ioActionApiName, int priority)
+        public IOAction(IOProtocolType protocolType, OSType osType, Ixvalia.Pni.Core.Interfaces.DeviceFamily deviceFamily, IOActionType actionType,IOActionName actionName, string ioActionApiName, int priority = 1)
         {
             ProtocolType = protocolType;
             OSType = osType;

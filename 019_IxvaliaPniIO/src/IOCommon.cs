@@ -17,6 +17,12 @@ namespace Ixvalia.Pni.IO
         ROX2 = 8,
         Lantronix = 16,
         ThirdParty = 32,
+        Ios = 64,
+        Xnet500 = 128,
+        S7 = 256,
+        Ros = ROS,
+        SCALANCE = Scalance,
+        MSPS = Scalance,
     }
 
     /// <summary>
@@ -35,6 +41,7 @@ namespace Ixvalia.Pni.IO
         Dcp = 6,
         Rcdp = 7,
         Sftp = 8,
+        Undefined = None,
     }
 
     /// <summary>
@@ -111,7 +118,30 @@ namespace Ixvalia.Pni.IO
 
         Profibus,
 
-        LocatingManagerIp
+        LocatingManagerIp,
+
+        GetDeviceLanIPAddress,
+        GetDeviceFoundIPAddress,
+        GetFirmwareVersion,
+        GetRunningConfigUsb,
+        GetClockTime,
+        ReadStagingValue,
+        GetPortStatus,
+        SetDhcpSnmpNtpTimeDST,
+        GetImData,
+        GetAvailableInterfaces,
+        GetPLNetConfig,
+
+        // Names the callers use for the actions above
+        ConfigureNetwork = IpAddress,
+        SetIpConfiguration = IpAddress,
+        SetPasswordConfig = ChangePassword,
+        SetDeviceCredentials = ChangePassword,
+        ReadImData = IMData,
+        DeviceSystemData = SystemData,
+        GetSnmpVersion1 = GetSNMP,
+        SnmpServerVersion3 = SnmpV3User,
+        SnmpReadWrite = SnmpReadWritePermission
     }
 
     /// <summary>
@@ -121,6 +151,11 @@ namespace Ixvalia.Pni.IO
     {
         Get,
         Set,
-        Generate
+        Generate,
+        Getter = Get,
+        Setter = Set,
+        Update = Set,
+        Read = Get,
+        LaunchDeviceDiscovery = Get
     }
 }

@@ -24,13 +24,13 @@ namespace Ixvalia.Pni.IO
                                                 string devicePhysicalAddress, 
                                                 string sessionIdentifier, 
                                                 IOActionType actionType, 
-                                                IList<(IOActionName actionName, IIOActionData actionData)> actions, 
-                                                (RequestPriorityType RequestPriorityType, RequestPriorityValue RequestPriorityValue) priorityData,
+                                                IList<(IOActionName ioActionName, IIOActionData ioActionData)> actions, 
+                                                (RequestPriorityType requestPriorityType, RequestPriorityValue requestPriorityValue) priorityData,
                                                 OSType deviceOsType, DeviceFamily deviceFamily, Action<string, IOActionResultData> ioActionResultCallback);
 
         IIOBulkOperationsManager GetDevicesConfigurationManager(Action<string, IOActionResultData> ioActionResultCallback);
 
-        (IOActionType ActionType, IOActionName ActionName, OSType OSType) GetIOActionInformation(string ioActionName);
+        (IOActionType actionType, IOActionName actionName, OSType osType) GetIOActionInformation(string ioActionName);
     }
 
     /// <summary>

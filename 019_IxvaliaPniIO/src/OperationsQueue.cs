@@ -53,8 +53,7 @@ namespace Ixvalia.Pni.IO
 
         /// <summary>
         /// Splits the operations into batches that follow _OperationsOrder. Batches with no
-        /// matching operations are skipped. An operation that matches no pair is dropped and is
-        /// never queued.
+        /// matching operations are skipped. Operations that match no pair form the last batch.
         /// </summary>
         public void InitializeOperations(IList<DeviceOperation> deviceOperations)
         {
@@ -83,6 +82,7 @@ namespace Ixvalia.Pni.IO
                     }
                 }
             }
+            if (deviceOperationsClone.Count > 0) _OperationsQueue.Enqueue(deviceOperationsClone);
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
             // lookup.
             RosDestinationFileNames = new Dictionary<FilesToTransfer, string>
             {
-                [FilesToTransfer.Config] = "config.csv",
+                [FilesToTransfer.Configuration] = "config.csv",
                 [FilesToTransfer.Firmware] = "main.bin",
                 [FilesToTransfer.BootCode] = "boot.bin",
                 [FilesToTransfer.Syslog] = "syslog.txt",

@@ -20,10 +20,8 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
         /// </summary>
         public FileDownloadOperationActor(TaskExecutionStrategy executionStrategy = TaskExecutionStrategy.Serial): base(executionStrategy)
         {
-            // Pass and fail both map to the same finished state. The outcome is carried by the
-            // status description instead.
             PassStatus = DeviceStatusType.SaveFileFromDeviceFinished;
-            FailStatus = DeviceStatusType.SaveFileFromDeviceFinished;
+            FailStatus = DeviceStatusType.OperationFailed;
             ProgressSatus = DeviceStatusType.SaveFileFromDeviceWait;
         }
 

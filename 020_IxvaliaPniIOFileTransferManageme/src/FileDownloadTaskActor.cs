@@ -6,7 +6,6 @@ using Akka.Actor;
 using Ixvalia.Pni.ActorSystem;
 using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Core.Interfaces.Models;
-using Ixvalia.Pni.Logging;
 
 namespace Ixvalia.Pni.IO.FileTransferManagement
 {
@@ -119,7 +118,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
             }
             catch (ArgumentNullException e)
             {
-                _Log?.ErrorEvent(DefaultLogScenarioEvents.FailedSystemException,
+                _Log?.ErrorEvent(LogScenarioEvent.FileDownloadFailed,
                     "Error in FileDownload with exception: {Exception}", e);
             }
         }
@@ -187,7 +186,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
             }
             catch (ArgumentNullException e)
             {
-                _Log?.ErrorEvent(DefaultLogScenarioEvents.FailedSystemException, "Error in FileDownload with exception: {Exception}", e);
+                _Log?.ErrorEvent(LogScenarioEvent.FileDownloadFailed, "Error in FileDownload with exception: {Exception}", e);
             }
         }
 
@@ -320,7 +319,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                         foreach (var fileType in fileDownloadData.DownloadFilePaths.Keys.ToList())
                         {
                             var path = folderName +
-                                       "\\" +
+                                       Path.DirectorySeparatorChar +
                                        Path.GetFileName(fileDownloadData.DownloadFilePaths[fileType]);
                             fileDownloadData.DownloadFilePaths[fileType] = FileTransferUtility.MoveOrRenameFile(fileDownloadData, path, fileType);
 
@@ -366,10 +365,10 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                     }
                 }
             }
-            // Step the device family down one level: Scalance_Msps becomes Scalance_S, and
+            // Step the device family down one level: ScalanceMsps becomes Scalance_S, and
             // Scalance_S becomes Scalance_X. The operation is then rebuilt so that later steps see
             // the changed data.
-            if (fileDownloadData.Device.DeviceFamily.Equals(DeviceFamily.Scalance_Msps))
+            if (fileDownloadData.Device.DeviceFamily.Equals(DeviceFamily.ScalanceMsps))
             {
                 fileDownloadData.Device.DeviceFamily = DeviceFamily.Scalance_S;
             }
@@ -405,7 +404,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
             fileDownloadData.FilesToDownload.ToList().ForEach(fileType =>
             {
                 var tempFileName = FileTransferUtility.GenerateTemporaryFilename(fileDownloadData.Device.DeviceFamily, fileType, fileDownloadData.Device.DeviceSubFamily);
-                var tmpFilePath = tmpFolder + "\\" + tempFileName;
+                var tmpFilePath = tmpFolder + Path.DirectorySeparatorChar + tempFileName;
                 if (!string.IsNullOrEmpty(tmpFilePath))
                 {
                     // An entry is overwritten rather than added, so a repeated file type or a
@@ -487,7 +486,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                 // RosOtherFilePaths, keyed by file name.
                 if (!fileType.Equals(FilesToTransfer.RosOtherFiles))
                 {
-                    var tmpFilePath = FileTransferUtility.GenerateFilePath(fileDownloadData, fileType, tmpFolder, isSingleFileDownload: false);
+                    var tmpFilePath = FileTransferUtility.GenerateFilePath(fileDownloadData, fileType, tmpFolder);
                     if (!string.IsNullOrEmpty(tmpFilePath))
                     {
                         // Add throws on a duplicate key, unlike the TFTP branches, which
@@ -639,7 +638,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                     #region File download
 
                     if (fileDownloadData.ServerType.Equals(PniFileTransferServerType.Internal) ||
-                    fileDownloadData.Device.DeviceFamily.Equals(DeviceFamily.NorneDex))
+                    fileDownloadData.Device.DeviceFamily.Equals(DeviceFamily.NornedexROS))
                     {
                         if (isTransferFailed)
                         {
@@ -656,7 +655,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                 }
                 catch (ArgumentNullException e)
                 {
-                    _Log?.ErrorEvent(DefaultLogScenarioEvents.FailedSystemException, "Error in File Download with exception: {Exception}", e);
+                    _Log?.ErrorEvent(LogScenarioEvent.FileDownloadFailed, "Error in File Download with exception: {Exception}", e);
                 }
             }
         }
@@ -729,7 +728,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                 taskStatus = "Fail";
                 if (_Operation != null && _Operation.Device != null)
                 {
-                    if (_Operation.Device.Family.Equals(DeviceFamily.NorneDex))
+                    if (_Operation.Device.Family.Equals(DeviceFamily.NornedexROS))
                     {
                         errorInfo = actionResultData.GetErrorInformation();
                         CheckIfValidErrorNotification(ref errorInfo);

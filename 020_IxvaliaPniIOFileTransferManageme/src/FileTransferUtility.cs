@@ -13,7 +13,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
     /// </summary>
     public static class FileTransferUtility
     {
-        private const string DirectoryDelimiter = "\\";
+        private static readonly string DirectoryDelimiter = Path.DirectorySeparatorChar.ToString();
         private const string FileNameDelimiter = "_";
         private const char InvalidFileFolderNameDelimiter = '.';
         private const string TmpFolderPrefix = "TMP";
@@ -85,7 +85,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
             string extension = GetFileExtension(deviceFamily, file, deviceSubFamily);
             // ROS running configs have no extension but still get a name; any other empty
             // extension means the file type is unsupported and yields an empty name.
-            if (!string.IsNullOrEmpty(extension) || (deviceFamily.Equals(DeviceFamily.ScalanceRos) && file.Equals(FilesToTransfer.RunningConfig)))
+            if (!string.IsNullOrEmpty(extension) || (deviceFamily.Equals(DeviceFamily.NornedexROS) && file.Equals(FilesToTransfer.RunningConfig)))
             {
                 // Example: prefix "TMP", file Configuration and ".conf" give
                 // "TMPConfiguration.conf".
@@ -115,11 +115,11 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
             string extension = GetFileExtension(device.DeviceFamily, file, device.DeviceSubFamily);
             // An unsupported family or file type returns an empty path, which callers treat as "no
             // file to produce".
-            if (!string.IsNullOrEmpty(extension) || (device.DeviceFamily.Equals(DeviceFamily.ScalanceRos) && file.Equals(FilesToTransfer.RunningConfig)))
+            if (!string.IsNullOrEmpty(extension) || (device.DeviceFamily.Equals(DeviceFamily.NornedexROS) && file.Equals(FilesToTransfer.RunningConfig)))
             {
                 // For ROS, logs are named after Events_CPU1, while the extension was already taken
                 // from Logs.
-                if ((device.DeviceFamily.Equals(DeviceFamily.ScalanceRos) && (file.Equals(FilesToTransfer.Logs))))
+                if ((device.DeviceFamily.Equals(DeviceFamily.NornedexROS) && (file.Equals(FilesToTransfer.Logs))))
                 {
                     file = FilesToTransfer.Events_CPU1;
                 }
@@ -648,7 +648,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                     return GetMspsFileExtension(file, deviceSubFamily);
                 case DeviceFamily.ScalanceLpe:
                     return GetMspsFileExtension(file);
-                case DeviceFamily.ScalanceRos:
+                case DeviceFamily.NornedexROS:
                     return GetRosFileExtension(file);
             }
             // VxWorks families are found by name because there is more than one enum value for

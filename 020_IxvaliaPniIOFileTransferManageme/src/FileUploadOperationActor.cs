@@ -8,9 +8,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
         public const string Name = "FileUploadOperationActor";
         public FileUploadOperationActor(TaskExecutionStrategy executionStrategy = TaskExecutionStrategy.PerformAll) : base(executionStrategy) { 
             PassStatus = DeviceStatusType.DeviceFileUploadSuccess;
-            // The fail status is set to the same value as the pass status, so the parent gets the
-            // same status either way.
-            FailStatus = DeviceStatusType.DeviceFileUploadSuccess;
+            FailStatus = DeviceStatusType.OperationFailed;
             ProgressSatus = DeviceStatusType.DeviceFileUploadOngoing;
         }
 

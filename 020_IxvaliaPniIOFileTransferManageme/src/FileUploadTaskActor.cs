@@ -2,7 +2,6 @@ using Akka.Actor;
 using Ixvalia.Pni.ActorSystem;
 using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Core.Interfaces.Models;
-using Ixvalia.Pni.Logging;
 
 namespace Ixvalia.Pni.IO.FileTransferManagement
 {

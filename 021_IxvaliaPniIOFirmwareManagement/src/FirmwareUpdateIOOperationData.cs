@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Core.Interfaces.Models;
-using Ixvalia.Pni.IO.Common.RemoteAccessModels;
 
 namespace Ixvalia.Pni.IO.FirmwareManagement
 {
@@ -112,8 +111,8 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
 
         private string GetTransferTimeout()
         {
-            // TFTP always uses the fixed timeout value, ignoring the configured TransferTimeout.
-            if (_FirmwareUpdateData.ServerProtocol.Equals(PniFileTransferProtocol.Tftp))
+            // ROX2 (served over HTTP) always uses the fixed timeout value, ignoring the configured TransferTimeout.
+            if (_FirmwareUpdateData.ServerProtocol.Equals(PniFileTransferProtocol.Http))
             {
                 return Rox2Timeout;
             }
@@ -123,7 +122,7 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
 
         private string GetFileNameParameter()
         {
-            if (_FirmwareUpdateData.ServerProtocol.Equals(PniFileTransferProtocol.Tftp))
+            if (_FirmwareUpdateData.ServerProtocol.Equals(PniFileTransferProtocol.Http))
             {
                 // First throws if FirmwareFiles is empty.
                 var fwFile = _FirmwareUpdateData.FirmwareFiles.First();

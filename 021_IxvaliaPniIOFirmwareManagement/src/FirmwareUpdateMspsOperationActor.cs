@@ -41,19 +41,19 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
 		{
 			// Perform FW update through SNMP & CLI
 			_TaskActors.Add(GlobalActorsStage.CreateActor(
-				this.Context,
+				Context,
 				() => new FirmwareUpdateMspsSnmpCliTaskActor(_Operation),
 				(_Operation.Device.MacAddress) + "-" + ("FirmwareUpdateMspsSnmpCliTaskActor")));
 
             // Perform FW update through Telnet, FTP 
             _TaskActors.Add(GlobalActorsStage.CreateActor(
-                this.Context,
+                Context,
                 () => new FirmwareUpdateVxWorksWSnmpCliTaskActor(_Operation),
                 (_Operation.Device.MacAddress) + "-" + ("FirmwareUpdateVxWorksWSnmpCliTaskActor")));
 
             // Perform FW update through SNMP, Telnet, SFTP 
             _TaskActors.Add(GlobalActorsStage.CreateActor(
-                this.Context,
+                Context,
                 () => new FirmwareUpdateVxWorks300400SnmpCliTaskActor(_Operation),
                 (_Operation.Device.MacAddress) + "-" + ("FirmwareUpdateVxWorksWSnmpCliTaskActor")));
 

@@ -23,9 +23,8 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
 			TaskExecutionStrategy executionStrategy = TaskExecutionStrategy.Sequential)
 			: base(executionStrategy)
 		{
-			// Pass and fail map to Unknown; only progress has its own status.
-			PassStatus = DeviceStatusType.Unknown;
-			FailStatus = DeviceStatusType.Unknown;
+			PassStatus = DeviceStatusType.FirmwareUpdateComplete;
+			FailStatus = DeviceStatusType.OperationFailed;
 			ProgressSatus = DeviceStatusType.Progress;
 		}
 

@@ -23,7 +23,7 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
 			// identifier.
 			_TaskActors.Add(
 				GlobalActorsStage.CreateActor<FirmwareUpdateRfidHttpsTaskActor>(
-					this.Context,
+					Context,
 					() => new FirmwareUpdateRfidHttpsTaskActor((_Operation)),
 					(_Operation.Device.MacAddress) + TaskActorName));
 		}

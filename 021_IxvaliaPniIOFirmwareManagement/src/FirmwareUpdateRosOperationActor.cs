@@ -15,7 +15,7 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
 			// The name includes both the MAC address and the operation identifier.
 			_TaskActors.Add(
 				GlobalActorsStage.CreateActor<FirmwareUpdateRosSftpTaskActor>(
-					this.Context,
+					Context,
 					() => new FirmwareUpdateRosSftpTaskActor(_Operation),
 					(_Operation.Device.MacAddress) + ":" + (_Operation.OperationIdentifier) + "-FirmwareUpdateRosSftpTaskActor"));
 		}

@@ -33,7 +33,7 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
 		{
 			_TaskActors.Add(
 				GlobalActorsStage.CreateActor<FirmwareUpdateRox2NetConfTaskActor>(
-					this.Context,
+					Context,
 					() => new FirmwareUpdateRox2NetConfTaskActor(_Operation),
 					(_Operation.Device.MacAddress) + ":" + (_Operation.OperationIdentifier) + TaskActorName));
 		}

@@ -13,7 +13,7 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
 		protected override void Initialize()
 		{
             _TaskActors.Add(GlobalActorsStage.CreateActor(
-                this.Context,
+                Context,
                 () => new FirmwareUpdateVxWorksWSnmpCliTaskActor(_Operation),
                 (_Operation.Device.MacAddress) + ":" + (_Operation.OperationIdentifier) + "-FirmwareUpdateVxWorksWSnmpCliTaskActor"));
 		}

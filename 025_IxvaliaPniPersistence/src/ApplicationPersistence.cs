@@ -11,8 +11,9 @@ namespace Ixvalia.Pni.Persistence
     {
         public ApplicationPersistence()
         {
-            // No migration is applied here, so the schema must already exist in this file.
             Context = new ApplicationDBContext("PniAppDatabase.db");
+            // Applies pending migrations: creates the Users table with the admin user on a new file.
+            Context.Database.Migrate();
         }
     }
 }

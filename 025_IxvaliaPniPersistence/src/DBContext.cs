@@ -17,8 +17,9 @@ namespace Ixvalia.Pni.Persistence
         {
             // Goes two levels up from the assembly: for C:\App\bin\x.dll this gives C:\App.
             string binPath = Directory.GetParent(Directory.GetParent(Assembly.GetExecutingAssembly().Location).ToString()).ToString();
-            // For example: Data Source=C:\App\Project\PniAppDatabase.db.
-            m_ConnectionString = "Data Source=" + binPath + @"\Project\" + connString;
+            // For example: Data Source=C:\App\Project\PniAppDatabase.db. SQLite does not create the folder.
+            string projectPath = Directory.CreateDirectory(Path.Combine(binPath, "Project")).FullName;
+            m_ConnectionString = "Data Source=" + Path.Combine(projectPath, connString);
         }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)

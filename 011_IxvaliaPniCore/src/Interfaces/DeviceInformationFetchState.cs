@@ -14,6 +14,9 @@ namespace Ixvalia.Pni.Core.Interfaces
         FetchingFamily = 1,
         FetchingCapabiliies = 2,
         FamilyFetched = 3,
-        CapabilitiesFetched = 4
+        CapabilitiesFetched = 4,
+        IoFetched = FamilyFetched,
+        Default = None,
+        DeviceFamilyFetchStarted = FetchingFamily
     }
 }

@@ -26,6 +26,24 @@ namespace Ixvalia.Pni.Core.Interfaces
         VxWorksX500 = 8192,
         RX1400 = 16384,
         RX1500 = 32768,
-        ScalanceXP = 65536
+        ScalanceXP = 65536,
+        ScalanceS600 = 131072,
+        ScalanceS602 = 262144,
+        Unknown = None,
+        Generic = Any,
+        Scalance600S = ScalanceS,
+        Scalance600XeBrk = ScalanceXB,
+        Scalance600XeC = ScalanceXC,
+        Scalance600XeRing = ScalanceXR,
+        Scalance600M = ScalanceM,
+        Scalance600XeSPE = ScalanceXF,
+        Scalance600X = ScalanceX,
+        Scalance600W = ScalanceW,
+        Scalance200 = VxWorksX200,
+        Scalance200W = VxWorksX200W,
+        Scalance300 = VxWorksX300,
+        Scalance400 = VxWorksX400,
+        Scalance500 = VxWorksX500,
+        ScalanceP = ScalanceXP
     }
 }

@@ -8,6 +8,16 @@ namespace Ixvalia.Pni.Core.Interfaces
         ClientId = 0,
         Mac = 1,
         StationName = 2,
-        None = 5
+        None = 5,
+        Dhcp,
+        Disable = None,
+        Unknown = None,
+        Static = None,
+        Disabled = None,
+        SetAndUse = None,
+        MacAddress = Mac,
+        DeviceName = StationName,
+        Obtain = Dhcp,
+        EnabledUntilReceivingDhcpAdress = Dhcp
     }
 }

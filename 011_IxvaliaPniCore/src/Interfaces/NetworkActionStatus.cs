@@ -12,6 +12,10 @@ namespace Ixvalia.Pni.Core.Interfaces
         /// <summary>
         /// operation success
         /// </summary>
-        Success
+        Success,
+        Successful = Success,
+        Succeeded = Success,
+        Fail = Failure,
+        Failed = Failure
     }
 }

@@ -20,7 +20,8 @@ namespace Ixvalia.Pni.Core.Interfaces
         /// <summary>
         /// pause this thread and continue again 
         /// </summary>
-        PauseBackGroundOpertions
+        PauseBackGroundOpertions,
+        Background = ShouldPauseOnForeground
 
 
     }

@@ -16,6 +16,19 @@ namespace Ixvalia.Pni.Core.Interfaces
         /// <summary>
         /// Continues to the execute till the last instance 
         /// </summary>
-        SuccessOnAll
+        SuccessOnAll,
+        NoInterrupt,
+        OneMustPass = SuccessOnOne,
+        OneMustFail = SuccessOnAll,
+        // The operation actors' names; their tasks run one at a time, each after the previous failed
+        Serial = SuccessOnOne,
+        Sequential = SuccessOnOne,
+        SequentialForwardTasksOnly = SuccessOnOne,
+        RunSingle = SuccessOnOne,
+        RunAll = SuccessOnOne,
+        PerformAll = SuccessOnOne,
+        Parallel = SuccessOnOne,
+        Random = SuccessOnOne,
+        TaskPerDevice = SuccessOnOne
     }
 }

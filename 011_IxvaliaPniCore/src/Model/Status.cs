@@ -16,6 +16,10 @@ namespace Ixvalia.Pni.Core.Model
         Completed,
         Successfull = Success,
         Exception = Error,
-        Failed = Error
+        Failed = Error,
+        Fail = Error,
+        NotOk = Error,
+        Ok = Success,
+        ScanStarted = Info
     }
 }

@@ -1,5 +1,7 @@
 namespace Ixvalia.Pni.Discovery.Command
 {
+    public interface ICommandParameters { }
+
     /// <summary>
     /// Parameters that can be used to control the background process.
     /// </summary>

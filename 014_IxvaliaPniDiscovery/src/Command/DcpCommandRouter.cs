@@ -5,6 +5,7 @@ using Ixvalia.Pni.Logger;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DcpDevicePropertiesSubOption = Ixvalia.Pni.Discovery.Packets.DcpDevicePropsSubOption;
 
 namespace Ixvalia.Pni.Discovery.Command
 {

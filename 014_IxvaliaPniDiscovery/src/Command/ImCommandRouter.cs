@@ -27,7 +27,7 @@ namespace Ixvalia.Pni.Discovery.Command
                 case ImControlCommand.EpmLookupRequest:
                     // The initial lookup ignores the parsed port, handle and endianness, and
                     // always uses port 0x8894, no handle and little-endian order.
-                    return RpcLayerBuilder.BuildEpmLookupRequestPacketBuilder(imDataParameters.Interface, imDataParameters.Device, 0x8894, null, PacketDotNet0200.MiscUtil.Conversion.Endianness.LittleEndian);
+                    return RpcLayerBuilder.BuildEpmLookupRequestPacketBuilder(imDataParameters.Interface, imDataParameters.Device, 0x8894, null, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
                 case ImControlCommand.EpmLookupRequestPortUpdated:
                     return RpcLayerBuilder.BuildEpmLookupRequestPacketBuilder(imDataParameters.Interface, imDataParameters.Device, imDataParameters.PortNo, imDataParameters.Handle, imDataParameters.Endianness);
                 case ImControlCommand.CompleteConnectRequest:
@@ -38,8 +38,8 @@ namespace Ixvalia.Pni.Discovery.Command
 
                 case ImControlCommand.CompleteIm0ReadImplicitRequest:
                     {
-                        // Each read case differs only in the record index: 0xF840 for I&M0, and
-                        // 0xAFF0 to 0xAFF3 for I&M1 to I&M4.
+                        // Each read case differs only in the record index: 0xF840 for
+                        // I&M0FilterData, and 0xAFF0 to 0xAFF3 for I&M0 to I&M3.
                         ushort index = 0xf840;
                         return RpcLayerBuilder.BuildCompleteImReadImplicitRequestPacket(
                             imDataParameters.Interface, imDataParameters.Device, 
@@ -129,7 +129,7 @@ namespace Ixvalia.Pni.Discovery.Command
 
             ushort portNo;
             byte[] frameIdentifier = null;
-            PacketDotNet0200.MiscUtil.Conversion.Endianness endianness = 0;
+            PacketDotNet.Utils.Converters.Endianness endianness = 0;
             ushort userInput2 = default;
             // userInput1 defaults to 1 and userInput2 to 0 when the caller does not supply them.
             ushort userInput1 = 1;
@@ -147,18 +147,18 @@ namespace Ixvalia.Pni.Discovery.Command
                     break;
                 case 3:
                     frameIdentifier = (byte[])parameters[1];
-                    endianness =  (PacketDotNet0200.MiscUtil.Conversion.Endianness)parameters[2];
+                    endianness =  (PacketDotNet.Utils.Converters.Endianness)parameters[2];
                     break;
                 case 5:
                     frameIdentifier = (byte[])parameters[1];
-                    endianness = (PacketDotNet0200.MiscUtil.Conversion.Endianness)parameters[2];
+                    endianness = (PacketDotNet.Utils.Converters.Endianness)parameters[2];
                     userInput2 = (ushort)parameters[3];
                     userInput1 = (ushort)parameters[4];
                     break;
                 // With 7 or 9 parameters, parameters[1] is not read, so frameIdentifier stays
                 // null.
                 case 7:
-                    endianness = (PacketDotNet0200.MiscUtil.Conversion.Endianness)parameters[2];
+                    endianness = (PacketDotNet.Utils.Converters.Endianness)parameters[2];
                     userInput2 = (ushort)parameters[3];
                     userInput1 = (ushort)parameters[4];
                     // Calling ToString on a null UUID parameter throws NullReferenceException.
@@ -166,7 +166,7 @@ namespace Ixvalia.Pni.Discovery.Command
                     interfaceUuidString = parameters[6].ToString();
                     break;
                 case 9:
-                    endianness = (PacketDotNet0200.MiscUtil.Conversion.Endianness)parameters[2];
+                    endianness = (PacketDotNet.Utils.Converters.Endianness)parameters[2];
                     userInput2 = (ushort)parameters[3];
                     userInput1 = (ushort)parameters[4];
                     objectUuidString = parameters[5].ToString();

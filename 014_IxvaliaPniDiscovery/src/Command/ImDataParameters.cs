@@ -1,4 +1,4 @@
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet.Utils.Converters;
 using Ixvalia.Pni.Discovery.Interfaces;
 
 namespace Ixvalia.Pni.Discovery.Command

@@ -42,18 +42,18 @@ namespace Ixvalia.Pni.Discovery.Impl
         }
 
         /// <inheritdoc/>
-        public (bool status, string orderId) OrderId { get; internal set; }
+        public (bool isInitialized, string orderId) OrderId { get; internal set; }
         /// <inheritdoc/>
-        public (bool status, string serialNumber) SerialNumber { get; internal set; }
+        public (bool isInitialized, string serialNumber) SerialNumber { get; internal set; }
         /// <inheritdoc/>
-        public (bool status, string firmwareVersion) FirmwareVersion { get; internal set; }
+        public (bool isInitialized, string firmwareVersion) FirmwareVersion { get; internal set; }
         /// <inheritdoc/>
-        public (bool status, string plantDesignation) PlantDesignation { get; internal set; }
+        public (bool isInitialized, string plantDesignation) PlantDesignation { get; internal set; }
         /// <inheritdoc/>
-        public (bool status, string locationIdentifier) LocationIdentifier { get; internal set; }
+        public (bool isInitialized, string locationIdentifier) LocationIdentifier { get; internal set; }
         /// <inheritdoc/>
-        public (bool status, string installationDate) InstallationDate { get; internal set; }
+        public (bool isInitialized, string installationDate) InstallationDate { get; internal set; }
         /// <inheritdoc/>
-        public (bool status, string additionalInfo) AdditionalInfo { get; internal set; }
+        public (bool isInitialized, string additionalInfo) AdditionalInfo { get; internal set; }
     }
 }

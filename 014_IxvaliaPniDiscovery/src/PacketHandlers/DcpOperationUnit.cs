@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using PacketDotNet0200;
+using PacketDotNet;
 using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
@@ -20,7 +20,7 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
     #region Private Fields
 
     private bool _AreGetCommands;
-    private List<DcpControlSubCommand> _ActiveSubCommands;
+    private List<DcpControlSubCommand> _ActiveSubCommands = new List<DcpControlSubCommand>();
     private int _CurrentIndex;
 
     private object _LockObject;

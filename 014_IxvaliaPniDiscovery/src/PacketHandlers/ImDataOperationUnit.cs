@@ -11,8 +11,8 @@ using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
 using Ixvalia.Pni.Discovery.Packets;
 using Ixvalia.Pni.Logger;
-using PacketDotNet0200;
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet;
+using PacketDotNet.Utils.Converters;
 
 namespace Ixvalia.Pni.Discovery.PacketHandlers
 {

@@ -8,6 +8,7 @@ using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
 using Ixvalia.Pni.Discovery.Packets;
 using Ixvalia.Pni.Logger;
+using Ixvalia.Pni.Core.Interfaces;
 
 namespace Ixvalia.Pni.Discovery.PacketHandlers
 {

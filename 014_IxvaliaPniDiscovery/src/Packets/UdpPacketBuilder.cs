@@ -1,5 +1,5 @@
 using Ixvalia.Pni.Discovery.Interfaces;
-using PacketDotNet0200;
+using PacketDotNet;
 
 namespace Ixvalia.Pni.Discovery.Packets
 {

@@ -15,7 +15,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         /// </summary>
         private static ushort _Identifier;
 
-        private readonly PacketDotNet0200.Ieee8021QPacket _VLanTaggedFramePacket;
+        private readonly PacketDotNet.Ieee8021QPacket _VLanTaggedFramePacket;
 
         /// <summary>
         /// The constructor initializes a new instance of the <see cref="VLanTaggedFramePacketBuilder"/> class.
@@ -24,13 +24,13 @@ namespace Ixvalia.Pni.Discovery.Packets
         /// <param name="priorityCode">priority code of VLAN packet.</param>
         /// <param name="canonicalFormatIndicator">canonical format indicator of VLAN packet.</param>
         public VLanTaggedFramePacketBuilder(IPacketBuilder payloadPacket,
-                                            PacketDotNet0200.IeeeP8021PPriorities priorityCode = 0,
+                                            PacketDotNet.IeeeP8021PPriority priorityCode = 0,
                                             bool canonicalFormatIndicator = false)
         {
             PayloadPacket = payloadPacket;
             // The tag header must be built before PayloadData is assigned, because the payload is
             // stored after the four tag bytes.
-            _VLanTaggedFramePacket = new PacketDotNet0200.Ieee8021QPacket(BuildPacketStructure(priorityCode, canonicalFormatIndicator));
+            _VLanTaggedFramePacket = new PacketDotNet.Ieee8021QPacket(BuildPacketStructure(priorityCode, canonicalFormatIndicator));
             // The payload is built once, here, so later changes to the payload builder do not
             // reach the bytes returned by BuildPacket.
             _VLanTaggedFramePacket.PayloadData = PayloadPacket.BuildPacket();
@@ -56,7 +56,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         /// <param name="priorityCode"> passed by user. </param>
         /// <param name="canonicalFormatIndicator"> passed by user. </param>
         /// <returns> ByteArraySegment. </returns>
-        private PacketDotNet0200.Utils.ByteArraySegment BuildPacketStructure(PacketDotNet0200.IeeeP8021PPriorities priorityCode, bool canonicalFormatIndicator)
+        private PacketDotNet.Utils.ByteArraySegment BuildPacketStructure(PacketDotNet.IeeeP8021PPriority priorityCode, bool canonicalFormatIndicator)
         {
             // The tag control word is priority in bits 15 to 13, the format indicator in bit 12
             // and the identifier in bits 11 to 0. For example, priority 6 with the indicator clear
@@ -79,9 +79,9 @@ namespace Ixvalia.Pni.Discovery.Packets
             flags |= (ushort)((canonicalFormatIndicator ? 0x0001 : 0x0000) << 12);
 
             //Create Payload
-            return new PacketDotNet0200.Utils.ByteArraySegment(BytesUtils.BuildBytes
+            return new PacketDotNet.Utils.ByteArraySegment(BytesUtils.BuildBytes
                 (
-                  PacketDotNet0200.MiscUtil.Conversion.Endianness.BigEndian,
+                  PacketDotNet.Utils.Converters.Endianness.BigEndian,
                   flags,
                   //Ethernet Type of PROFINET
                   0x8892

@@ -1,4 +1,4 @@
-using PacketDotNet0200.MiscUtil.Conversion;
+using PacketDotNet.Utils.Converters;
 
 namespace Ixvalia.Pni.Discovery.Utils
 {

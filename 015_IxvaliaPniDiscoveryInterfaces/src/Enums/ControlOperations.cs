@@ -28,5 +28,13 @@ namespace Ixvalia.Pni.Discovery.Interfaces.Enums
     /// ControlOperationsExtensions.
     /// </summary>
     SetLocatingManagerIp = 4096,
+    LadFlash = StartFlashLed,
+    StopLadFlash = StopFlashLed,
+    WriteImData = SetImData,
+    FlashLedReset = StopFlashLed,
+    IMData = ReadImData,
+    GetDhcp = GetDhcpParameters,
+    SetDhcp = SetDhcpParameters,
+    SetLocatingManager = SetLocatingManagerIp
   }
 }

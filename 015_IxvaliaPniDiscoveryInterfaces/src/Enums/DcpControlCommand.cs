@@ -8,5 +8,15 @@ namespace Ixvalia.Pni.Discovery.Interfaces.Enums
     DcpIdentifyCommand = 0,
     DcpGetCommand = 1,
     DcpSetCommand = 2,
+    Identify = DcpIdentifyCommand,
+    Get = DcpGetCommand,
+    Set = DcpSetCommand,
+    DCPGet = Identify,
+    DCPSet = Set,
+    IdentifyAll = Identify,
+    IdentifyRequest = Identify,
+    ResetFactorySettings = Set,
+    Reset = Set,
+    PnDcp_Ctrl_Blink_LED = Set
   }
 }

@@ -19,6 +19,25 @@ namespace Ixvalia.Pni.Discovery.Interfaces.Enums
     /// <summary>
     /// All is 0x7F, the seven defined bits combined; any new bit must also be added here.
     /// </summary>
-    All =           0x7F
+    All =           0x7F,
+    DCP = Dcp,
+    RCDP = Rcdp,
+    Profinet = Dcp,
+    Layer2 = Dcp,
+    Layer3 = Rcdp,
+    PnIo = Icmp,
+    S7Cpu = Rox2WinIcmp,
+    PnRt = ROSIcmp,
+    S7Proprietary = ScalanceIcmp,
+    Unknown = None,
+    RosCli = 0x80,
+    LLrpIxvalia = 0x100,
+    RpcIxvalia = 0x200,
+    WsIxvalia = 0x400,
+    WssIxvalia = 0x800,
+    OpcUa = 0x1000,
+    LLDP = 0x2000,
+    IXVALIA_L2 = 0x4000,
+    PNIO_DCP = 0x8000
   }
 }

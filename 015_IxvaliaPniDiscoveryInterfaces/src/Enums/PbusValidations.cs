@@ -13,6 +13,10 @@ namespace Ixvalia.Pni.Discovery.Interfaces.Enums
     MaxTsdrError = 2,
     MinTsdrError = 4,
     TquiError = 8,
-    TtrError = 16
+    TtrError = 16,
+    HiggerTqui = TquiError,
+    SlotTimeSlong = TSlotError,
+    LowerTsdrm = MinTsdrError,
+    HigherTsdrm = MaxTsdrError
   }
 }

@@ -8,5 +8,10 @@ namespace Ixvalia.Pni.Discovery.Interfaces.Enums
     RcdpDiscoveryCommand = 0,
     RcdpGetCommand = 1,
     RcdpSetCommand = 2,
+    Identify = RcdpDiscoveryCommand,
+    Identification = Identify,
+    Get = RcdpGetCommand,
+    Set = RcdpSetCommand,
+    Setting = Set
   }
 }

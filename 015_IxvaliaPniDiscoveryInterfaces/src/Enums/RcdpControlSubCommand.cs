@@ -13,6 +13,17 @@ namespace Ixvalia.Pni.Discovery.Interfaces.Enums
     SystemLocation = 5,
     SystemContact = 6,
     FlashLedStart = 7,
-    FlashLedStop = 8
+    FlashLedStop = 8,
+    Scan = DiscoverAll,
+    Snmp = DiscoverOneSnmpGetDetails,
+    Identify = ReDiscovery,
+    Identification = Identify,
+    IpAddressSet = IpAddress,
+    IPParameter = IpAddress,
+    NameOfStation = SystemName,
+    FlashLedSet = FlashLedStart,
+    FlashLedReset = FlashLedStop,
+    Help = 9,
+    Identify6
   }
 }

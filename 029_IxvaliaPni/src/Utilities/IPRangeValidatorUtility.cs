@@ -8,7 +8,7 @@ namespace Ixvalia.Pni.Utilities
     {
         static string[] allowedFileTypes = { ".txt", ".csv" };
 
-        public static AppSettingIpRangeValidationData ValidateIpRange(string rangeInput)
+        public static AppSettingIpRangeValidationData ValidateIpRange(this string rangeInput)
         {
             AppSettingIpRangeValidationData response = new AppSettingIpRangeValidationData();
             response.IpRange = string.Empty;
@@ -31,6 +31,7 @@ namespace Ixvalia.Pni.Utilities
                                     if (string.IsNullOrEmpty(validInputs) == false)
                                     {
                                         response.IpRange += validInputs;
+                                        response.HasAnyValidRange = true;
                                     }
                                 }
                             });

@@ -36,7 +36,10 @@ namespace Ixvalia.Pni.Core.Interfaces.Enums
         /// <summary>
         /// Indicates that all configurations are skipped by the device 
         /// </summary>
-        AllOperationsSkipped
+        AllOperationsSkipped,
+        Supported = Applicable,
+        SelectOperationNotSupportedOnDevice = NotSupported,
+        MoveOperationNotSupportedOnDevice = NotSupported
 
     }
 }

@@ -27,6 +27,8 @@ namespace Ixvalia.Pni.Core.Interfaces.Models
         Https,
         TFTP = Tftp,
         SFTP = Sftp,
-        HTTP_HTTPS = Https
+        HTTP_HTTPS = Https,
+        Ftp = Sftp,
+        HttpsHttp2 = 5
     }
 }

@@ -12,6 +12,7 @@ namespace Ixvalia.Pni.Core.Interfaces.Models
         /// <summary>
         /// External file server for example putty
         /// </summary>
-        External =2
+        External =2,
+        UserPortal = 3
     }
 }
