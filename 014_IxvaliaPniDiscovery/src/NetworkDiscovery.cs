@@ -257,12 +257,17 @@ namespace Ixvalia.Pni.Discovery
                 profileLog?.InfoEvent(LogScenarioEvent.L2End);
             }
 
-            // The RTLS scan is skipped on interfaces that are not active.
+            // The RTLS scan is skipped on interfaces that are not active; its end is still reported,
+            // since the caller waits for it.
             if(_ScanProfile.ScanParameters.ScanProfileEnum.HasFlag(IxvaliaProtocolType.Rtls) && scanInterface.IsActive)
             {
                 _ScanResultDelegate.ScanStatus?.Invoke(ScanStatus.L3Start, string.Empty, string.Empty);
                 profileLog?.InfoEvent(LogScenarioEvent.L3Start);
                 _RtlsScanManager.PerformRtlscScan(scanInterface, operationsIdentifier);
+            }
+            else if (_ScanProfile.ScanParameters.ScanProfileEnum.HasFlag(IxvaliaProtocolType.Rtls))
+            {
+                _ScanResultDelegate.ScanStatus?.Invoke(ScanStatus.RtlsScanCompleted, string.Empty, string.Empty);
             }
 
             // ICMP runs only for the listed protocol flags and only when IP ranges are given. If

@@ -679,6 +679,11 @@ namespace Ixvalia.Pni.Discovery
         /// <param name="operationUnit">The operation unit.</param>
         internal void RefreshOperationUnitMapper(IOperationUnit operationUnit)
         {
+            // The last unit of a device to finish completes that device's bulk unit.
+            if (_BulkManager.OperationUnits?.OfType<DcpImBaseOperationUnit>().FirstOrDefault(x => x.Contains(operationUnit)) is { } baseOperationUnit &&
+                !baseOperationUnit.IsDcpOrImOperationUnitsExecuting())
+                NotifyStatus(OverallStatus.OperationCompleted, baseOperationUnit.Device, string.Empty, baseOperationUnit.OperationsIdentifier, string.Empty);
+
             // Removes every key that points to this unit, compared by reference, so late replies
             // to its old XIDs or sequence numbers are no longer routed to it.
             lock (_MapperLock)
@@ -1047,10 +1052,10 @@ namespace Ixvalia.Pni.Discovery
             lock (_XidSeqNoLock)
             {
                 _DcpXid.Add((xid, now));
-                // Only zero counts as unset, so the minimum is the first XID sent after a reset.
-                // The accepted window is therefore [first, max]. For example, sending 100, 101 and
-                // 102 accepts replies 100 to 102.
-                _MinXid = _MinXid == 0 ? xid : _MinXid;
+                // Zero counts as unset. The accepted window is [lowest, highest] of the XIDs sent
+                // since the reset, whatever order the senders register them in. For example,
+                // sending 100, 101 and 102 accepts replies 100 to 102.
+                _MinXid = _MinXid == 0 || xid < _MinXid ? xid : _MinXid;
                 _FirstXid = _FirstXid == 0 ? xid : _FirstXid;
                 // If XIDs wrap around to a smaller value, the maximum is kept, and the window
                 // spans the whole range between them.
@@ -1068,7 +1073,7 @@ namespace Ixvalia.Pni.Discovery
             lock (_XidSeqNoLock)
             {
                 _RcdpSeqNumber.Add((seqNumber, now));
-                _MinRcdpSeqNumber = _MinRcdpSeqNumber == 0 ? seqNumber : _MinRcdpSeqNumber;
+                _MinRcdpSeqNumber = _MinRcdpSeqNumber == 0 || seqNumber < _MinRcdpSeqNumber ? seqNumber : _MinRcdpSeqNumber;
                 _FirstRcdpSeqNumber = _FirstRcdpSeqNumber == 0 ? seqNumber : _FirstRcdpSeqNumber;
                 _MaxRcdpSeqNumber = seqNumber > _MaxRcdpSeqNumber ? seqNumber : _MaxRcdpSeqNumber;
             }
@@ -1084,7 +1089,7 @@ namespace Ixvalia.Pni.Discovery
             lock (_XidSeqNoLock)
             {
                 _RpcSeqNumber.Add((seqNumber, now));
-                _MinRpcSeqNumber = _MinRpcSeqNumber == 0 ? seqNumber : _MinRpcSeqNumber;
+                _MinRpcSeqNumber = _MinRpcSeqNumber == 0 || seqNumber < _MinRpcSeqNumber ? seqNumber : _MinRpcSeqNumber;
                 _FirstRpcSeqNumber = _FirstRpcSeqNumber == 0 ? seqNumber : _FirstRpcSeqNumber;
                 _MaxRpcSeqNumber = seqNumber > _MaxRpcSeqNumber ? seqNumber : _MaxRpcSeqNumber;
             }

@@ -51,6 +51,11 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
             return _OperationUnits.Any(x => !x.IsFinalNotificationSent);
         }
 
+        public bool Contains(IOperationUnit operationUnit)
+        {
+            return _OperationUnits.Contains(operationUnit);
+        }
+
         public bool RetryOperation()
         {
             return _OperationUnits.Select(x => x.RetryOperation()).ToList().Contains(true);

@@ -19,13 +19,13 @@ namespace Ixvalia.Pni.Discovery.Interfaces.Enums
     RtlsScanCompleted = 11,
     GetSystemDataStarted = 12,
     GetSystemDataCompleted = 13,
-    DcpScanStarted = DcpRcdpScanStarted,
-    DcpScanEnded = DcpRcdpCompleted,
-    IcmpScanStarted = IcmpStarted,
-    L3Start = RtlsScanStarted,
-    ScanCompleted = Completed,
     End = 14,
     StartedGettingSystemData = 15,
-    FinishedGettingSystemData = 16
+    FinishedGettingSystemData = 16,
+    DcpScanStarted,
+    DcpScanEnded,
+    IcmpScanStarted,
+    L3Start,
+    ScanCompleted
   }
 }

@@ -28,8 +28,8 @@ namespace Ixvalia.Pni.Tests.Discovery
         private static readonly PhysicalAddress HostMac = PhysicalAddress.Parse("02-50-4E-49-FF-01");
         private static readonly PhysicalAddress DeviceMac = PhysicalAddress.Parse("02-50-4E-49-00-01");
 
-        private static NetworkDiscovery NewDiscovery() =>
-            new NetworkDiscovery(null, null, new LoggerService(new LoggerConfiguration().CreateLogger()));
+        private static Ixvalia.Pni.Discovery.NetworkDiscovery NewDiscovery() =>
+            new Ixvalia.Pni.Discovery.NetworkDiscovery(null, null, new LoggerService(new LoggerConfiguration().CreateLogger()));
 
         private static DcpDevice Device(DhcpSelectedOption dhcp = DhcpSelectedOption.None) =>
             new DcpDevice("stand-in", "pni-dev-1", IPAddress.Parse("192.168.250.21"), IPAddress.Parse("255.255.255.0"),
@@ -68,8 +68,7 @@ namespace Ixvalia.Pni.Tests.Discovery
             Assert.True(discovery.IsPcapInstalled());
             var devices = new ConcurrentQueue<IDiscoveryDevice>();
             var statuses = new ConcurrentQueue<ScanStatus>();
-            var result = ScanResultDelegate.GetInstance((s, d, c, t) => { if (d != null) devices.Enqueue(d); },
-                (s, d, t) => statuses.Enqueue(s));
+            var result = new ResultDelegate((s, d, c, t) => { if (d != null) devices.Enqueue(d); }, (s, d, t) => statuses.Enqueue(s));
 
             // The scan returns once the capture has been idle for 3 s and the layer-2 end was seen.
             Assert.True(Task.Run(() => discovery.StartScan("scan", scanInterface,
@@ -87,6 +86,9 @@ namespace Ixvalia.Pni.Tests.Discovery
             Assert.Equal("pni-standin-1", found.NameOfStation);
             Assert.Equal(new[] { ScanStatus.DcpScanStarted, ScanStatus.ScanCompleted }, statuses.ToArray());
         }
+
+        private record ResultDelegate(Action<OverallStatus, IDiscoveryDevice, string, string> ScanResult,
+            Action<ScanStatus, string, string> ScanStatus) : IScanResultDelegate;
 
         /// <summary>
         /// Records the frames sent. When a capture file is given, the first Identify request is
