@@ -20,7 +20,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
             // Logger may be null; every log call below uses the null-conditional operator for that
             // reason.
             _Log = logger?.EventLogger?.ForClass<CheckConnectionHandler>()
-                .ForScenario(LogScenario.BackgroundOperation).ForSession();
+                .ForScenario(LogScenario.BackgroundOperation).ForSession(string.Empty);
         }
 
         protected override void Handle(CheckConnectionRequest request)

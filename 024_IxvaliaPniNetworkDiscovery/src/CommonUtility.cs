@@ -5,7 +5,10 @@ using Ixvalia.Pni.Core.Interfaces.Services;
 using Ixvalia.Pni.Core.Model;
 using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
+using Ixvalia.Pni.Logger;
+using Ixvalia.Pni.Rtls.Interfaces;
 using System;
+using System.Net;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -13,6 +16,34 @@ namespace Ixvalia.Pni.NetworkDiscovery
 {
     internal static class CommonUtility
     {
+        /// <summary>
+        /// An RTLS device is configured through RtlsConfigurationHandler instead of DCP, addressed at
+        /// the IP the scan stored for it; its changed record is sent once its operations are done.
+        /// Returns false for any other protocol.
+        /// </summary>
+        public static bool ConfigureRtlsDevice(DeviceScanData device, ControlOperations operation, IRtlsConfigService rtlsConfigService,
+            IDeviceInformationModelService informationModelService, ILoggerService logger, IClientContext clientContext)
+        {
+            if (device is null || Extensions.GetProtocolType(device.ScanProtocol) != IxvaliaProtocolType.Rtls)
+            {
+                return false;
+            }
+
+            var scannedDevice = device.Clone();
+            if (IPAddress.TryParse(informationModelService.GetDeviceInformation(device.MacAddress.ToString())?.IpAddress, out var scannedIp))
+            {
+                scannedDevice.IpAddress = scannedIp;
+            }
+
+            new RtlsConfigurationHandler((status, updatedDevice, channel, description) =>
+                {
+                    if (status == OverallStatus.DeviceSummary)
+                        clientContext.NotifyData(updatedDevice.GetModel().ToTransferObjectData(), 1);
+                }, rtlsConfigService, logger?.EventLogger, clientContext.OperationsIdentifier)
+                .Execute(new List<Tuple<DeviceScanData, DeviceScanData, ControlOperations>> { Tuple.Create(scannedDevice, device, operation) });
+            return true;
+        }
+
         /// <summary>
         /// Returns a Fail status when the capture driver is missing, and null when it is installed,
         /// so callers test for null to proceed.
@@ -139,8 +170,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
         /// <summary>
         /// Builds a flags mask from the enabled settings; with nothing enabled the result is None.
-        /// The Dcp setting maps to Pn, Rox2Win to RoxEthernet, RosIcmp to Cp1604_ICmp and
-        /// ScalanceIcmp to Profile_ICmp.
+        /// Each setting maps to the protocol of its name (Rox2Win to Rox2WinIcmp).
         /// </summary>
         public static IxvaliaProtocolType GetSelectedL2Protocols(IAppSettingManagement settingManagement)
         {
@@ -151,7 +181,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
             if (settings.IsDcp)
             {
-                protocolTypeMask |= IxvaliaProtocolType.Pn;
+                protocolTypeMask |= IxvaliaProtocolType.Dcp;
             }
 
             if (settings.IsRcdp)
@@ -164,15 +194,15 @@ namespace Ixvalia.Pni.NetworkDiscovery
             }
             if (settings.IsRox2Win)
             {
-                protocolTypeMask |= IxvaliaProtocolType.RoxEthernet;
+                protocolTypeMask |= IxvaliaProtocolType.Rox2WinIcmp;
             }
             if (settings.IsRosIcmp)
             {
-                protocolTypeMask |= IxvaliaProtocolType.Cp1604_ICmp;
+                protocolTypeMask |= IxvaliaProtocolType.ROSIcmp;
             }
             if (settings.IsScalanceIcmp)
             {
-                protocolTypeMask |= IxvaliaProtocolType.Profile_ICmp;
+                protocolTypeMask |= IxvaliaProtocolType.ScalanceIcmp;
             }
             if (settings.IsRtls)
             {

@@ -72,27 +72,27 @@ namespace Ixvalia.Pni.NetworkDiscovery
         private static IDictionary<(IxvaliaProtocolType, DeviceFamily, DeviceSubFamily), (Operations, Operations)> _DeviceOpNotApplicabilityMetaData = new Dictionary<(IxvaliaProtocolType, DeviceFamily, DeviceSubFamily), (Operations, Operations)>
         {
             #region pn dcp
-            { (IxvaliaProtocolType.Pn, DeviceFamily.None, DeviceSubFamily.None), ((Operations)64, Operations.None) },
+            { (IxvaliaProtocolType.Dcp, DeviceFamily.None, DeviceSubFamily.None), ((Operations)64, Operations.None) },
             #endregion
             #region profile icmp
-            { (IxvaliaProtocolType.Profile_ICmp, DeviceFamily.None, DeviceSubFamily.None), ((Operations)64, (Operations)1292) },
+            { (IxvaliaProtocolType.ScalanceIcmp, DeviceFamily.None, DeviceSubFamily.None), ((Operations)64, (Operations)1292) },
             #endregion
             #region rcdp
             { (IxvaliaProtocolType.Rcdp, DeviceFamily.None, DeviceSubFamily.None), ((Operations)1100, Operations.None) },
             #endregion
             #region rox icmp
-            { (IxvaliaProtocolType.Cp1604_ICmp, DeviceFamily.None, DeviceSubFamily.None), ((Operations)1100, (Operations)256) },
+            { (IxvaliaProtocolType.ROSIcmp, DeviceFamily.None, DeviceSubFamily.None), ((Operations)1100, (Operations)256) },
             #endregion
             #region eth icmp
-            { (IxvaliaProtocolType.RoxEthernet, DeviceFamily.None, DeviceSubFamily.None), ((Operations)1100, (Operations)256) },
+            { (IxvaliaProtocolType.Rox2WinIcmp, DeviceFamily.None, DeviceSubFamily.None), ((Operations)1100, (Operations)256) },
             #endregion
             #region rtls
             { (IxvaliaProtocolType.Rtls, DeviceFamily.None, DeviceSubFamily.None), ((Operations)1100, (Operations)131504) },
             #endregion
             #region pn dcp device families
-            { (IxvaliaProtocolType.Pn, (DeviceFamily)4096, DeviceSubFamily.None), (Operations.None, (Operations)131120) },
-            { (IxvaliaProtocolType.Pn, (DeviceFamily)16384, DeviceSubFamily.None), ((Operations)64, (Operations)32) },
-            { (IxvaliaProtocolType.Pn, (DeviceFamily)4, DeviceSubFamily.None), ((Operations)72, (Operations)48) },
+            { (IxvaliaProtocolType.Dcp, (DeviceFamily)4096, DeviceSubFamily.None), (Operations.None, (Operations)131120) },
+            { (IxvaliaProtocolType.Dcp, (DeviceFamily)16384, DeviceSubFamily.None), ((Operations)64, (Operations)32) },
+            { (IxvaliaProtocolType.Dcp, (DeviceFamily)4, DeviceSubFamily.None), ((Operations)72, (Operations)48) },
             #endregion
         };
     }

@@ -159,11 +159,11 @@ namespace Ixvalia.Pni.NetworkDiscovery
                             case "DeviceContact":
                                 WriteString(device.DeviceContact, writer, firstInLine);
                                 break;
+                            default:
+                                WriteString(string.Empty, writer, firstInLine);
+                                break;
                         }
-                        // Also cleared for keys with no matching case, even though nothing was
-                        // written, so the next value gets a leading comma. E.g. with columns
-                        // {Unknown, DeviceName}, the row starts ",name" while the header line is
-                        // just the DeviceName header.
+                        // Keys with no matching case get an empty cell, as the header line lists them.
                         firstInLine = false;
                     }
                     writer.Write(Environment.NewLine);

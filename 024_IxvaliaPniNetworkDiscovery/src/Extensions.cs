@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Net.NetworkInformation;
+using System.Reflection;
 using System.Net.Sockets;
 using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Core.Interfaces.Models;
@@ -15,6 +17,14 @@ namespace Ixvalia.Pni.NetworkDiscovery
 {
     public static class Extensions
     {
+        /// <summary>
+        /// The protocol's first declared name ("Dcp", "Icmp", ...), the one stored in ScanProtocol;
+        /// ToString may give any other name of the same value.
+        /// </summary>
+        public static string ProtocolName(this IxvaliaProtocolType protocol) =>
+            typeof(IxvaliaProtocolType).GetFields(BindingFlags.Public | BindingFlags.Static)
+                .FirstOrDefault(f => protocol.Equals(f.GetValue(null)))?.Name ?? protocol.ToString();
+
         public static PniScanInterface GetModel(this IScanInterface scanInterface)
         {
             var networkInterface = new PniScanInterface
@@ -42,7 +52,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
             {
                 var pbusParameters = GetBusParameters(dcpDevice.PbusParameters);
                 var imDataParameters = GetImDataParameters(dcpDevice.ImDataInfo);
-                return new DeviceScanData(dcpDevice.IxvaliaProtocol.ToString(), dcpDevice.Manufacturer,
+                return new DeviceScanData(dcpDevice.IxvaliaProtocol.ProtocolName(), dcpDevice.Manufacturer,
                     dcpDevice.NameOfStation, dcpDevice.IpAddress, dcpDevice.SubnetMask, dcpDevice.Gateway,
                     dcpDevice.MacAddress, pbusParameters, imDataParameters, dcpDevice.DhcpSelectedOption, dcpDevice.ClientId)
                 {
@@ -58,7 +68,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 // Anything that splits this field must use the same separator and order.
                 var nameOfStation = rcdpDevice.SystemDescription + "$%" + rcdpDevice.DeviceMainSwVersion + "$%" +
                                     rcdpDevice.DeviceSerialNumber;
-                return new DeviceScanData(rcdpDevice.IxvaliaProtocol.ToString(), nameOfStation, string.Empty,
+                return new DeviceScanData(rcdpDevice.IxvaliaProtocol.ProtocolName(), nameOfStation, string.Empty,
                     rcdpDevice.IpAddress, rcdpDevice.SubnetMask, rcdpDevice.Gateway, rcdpDevice.MacAddress, null,
                     null, DhcpSelectedOption.Disabled, null)
                 {
@@ -70,13 +80,13 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
             if (discoveredDevice is IoDevice ioDevice &&
                 (discoveredDevice.IxvaliaProtocol.Equals(IxvaliaProtocolType.Icmp) ||
-                 discoveredDevice.IxvaliaProtocol.Equals(IxvaliaProtocolType.ROX2WinIcmp) ||
+                 discoveredDevice.IxvaliaProtocol.Equals(IxvaliaProtocolType.Rox2WinIcmp) ||
                  discoveredDevice.IxvaliaProtocol.Equals(IxvaliaProtocolType.ROSIcmp) ||
                  discoveredDevice.IxvaliaProtocol.Equals(IxvaliaProtocolType.ScalanceIcmp)))
             {
                 var deviceFamily = GetDeviceFamily(ioDevice.DeviceFamily);
 
-                var icmpDevice = new DeviceScanData(ioDevice.IxvaliaProtocol.ToString(), ioDevice.DeviceType,
+                var icmpDevice = new DeviceScanData(ioDevice.IxvaliaProtocol.ProtocolName(), ioDevice.DeviceType,
                     string.Empty,
                     ioDevice.IpAddress, ioDevice.SubnetMask, ioDevice.Gateway, ioDevice.MacAddress, null, null,
                     ioDevice.DhcpSelectedOption, ioDevice.ClientId)
@@ -100,7 +110,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
             if (discoveredDevice is RtlsDevice rtlsDevice && discoveredDevice.IxvaliaProtocol.Equals(IxvaliaProtocolType.Rtls))
             {
-                return new DeviceScanData(rtlsDevice.IxvaliaProtocol.ToString(), rtlsDevice.Manufacturer,
+                return new DeviceScanData(rtlsDevice.IxvaliaProtocol.ProtocolName(), rtlsDevice.Manufacturer,
                     string.Empty, rtlsDevice.IpAddress, rtlsDevice.SubnetMask, rtlsDevice.Gateway,
                     rtlsDevice.MacAddress, null, null,
                     rtlsDevice.IsDhcpEnabled ? DhcpSelectedOption.EnabledUntilReceivingDhcpAdress : DhcpSelectedOption.Disabled, string.Empty)
@@ -118,45 +128,45 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
             // Fallback for any other protocol or type mismatch: only the protocol and address
             // fields are kept, and manufacturer and name are empty.
-            return new DeviceScanData(discoveredDevice.IxvaliaProtocol.ToString(), string.Empty, string.Empty,
+            return new DeviceScanData(discoveredDevice.IxvaliaProtocol.ProtocolName(), string.Empty, string.Empty,
                 discoveredDevice.IpAddress, discoveredDevice.SubnetMask, discoveredDevice.Gateway,
                 discoveredDevice.MacAddress, null, null, DhcpSelectedOption.Disabled, null);
         }
 
         /// <summary>
         /// Accepts both the spaced display names and the Scalance-prefixed names. Unknown or null
-        /// input gives DeviceFamily.Default.
+        /// input gives DeviceFamily.None.
         /// </summary>
         private static DeviceFamily GetDeviceFamily(string deviceFamily)
         {
-            var returnValue = DeviceFamily.Default;
+            var returnValue = DeviceFamily.None;
             switch (deviceFamily)
             {
                 case "MSPS":
                 case "ScalanceMsps":
-                    returnValue = DeviceFamily.MSPS;
+                    returnValue = DeviceFamily.ScalanceMsps;
                     break;
                 case "MSPS W":
                 case "ScalanceMspsW":
-                    returnValue = DeviceFamily.MSPSW;
+                    returnValue = DeviceFamily.ScalanceMspsW;
                     break;
                 case "VxWorks 200":
                 case "ScalanceVxWorks200":
-                    returnValue = DeviceFamily.VxWorks200;
+                    returnValue = DeviceFamily.ScalanceVxWorks200;
                     break;
                 // The W variant has three accepted spellings, one of them without "200".
                 case "VxWorks 200W":
                 case "ScalanceVxWorksW":
                 case "ScalanceVxWorks200W":
-                    returnValue = DeviceFamily.VxWorks200W;
+                    returnValue = DeviceFamily.ScalanceVxWorks200W;
                     break;
                 case "VxWorks 300400":
                 case "ScalanceVxWorks300400":
-                    returnValue = DeviceFamily.VxWorks300400;
+                    returnValue = DeviceFamily.ScalanceVxWorks300400;
                     break;
                 case "VxWorks 500":
                 case "ScalanceVxWorks500":
-                    returnValue = DeviceFamily.VxWorks500;
+                    returnValue = DeviceFamily.ScalanceVxWorks500;
                     break;
                 case "RTLS":
                     returnValue = DeviceFamily.RTLS;
@@ -284,9 +294,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
         }
 
         /// <summary>
-        /// Dcp records go back without Pbus parameters but keep their IM data. Rtls records can
-        /// reach GetRtlsDevice only if GetProtocolType maps them, and it has no case for "Rtls", so
-        /// they end in the default branch and return null.
+        /// Dcp records go back without Pbus parameters but keep their IM data.
         /// </summary>
         public static IDiscoveryDevice GetDiscoveryDevice(this DeviceScanData deviceScanData)
         {
@@ -298,7 +306,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 case IxvaliaProtocolType.Dcp:
                     return GetDhcpDevice(deviceScanData, null, deviceScanData.ImDataParameters);
                 case IxvaliaProtocolType.Icmp:
-                case IxvaliaProtocolType.ROX2WinIcmp:
+                case IxvaliaProtocolType.Rox2WinIcmp:
                 case IxvaliaProtocolType.ROSIcmp:
                 case IxvaliaProtocolType.ScalanceIcmp:
                     return GetIODevice(deviceScanData);
@@ -310,9 +318,8 @@ namespace Ixvalia.Pni.NetworkDiscovery
         }
 
         /// <summary>
-        /// The match is exact and case-sensitive. "Rox2WinIcmp" differs in case from the enum
-        /// member ROX2WinIcmp, so this spelling must stay in step with what is stored in
-        /// ScanProtocol. Unlisted strings, including "Rtls", give Undefined.
+        /// The match is exact and case-sensitive; other member names (such as "Rtls") are parsed,
+        /// unknown ones give None.
         /// </summary>
         public static IxvaliaProtocolType GetProtocolType(string protocolType)
         {
@@ -325,14 +332,14 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 case "Icmp":
                     return IxvaliaProtocolType.Icmp;
                 case "Rox2WinIcmp":
-                    return IxvaliaProtocolType.ROX2WinIcmp;
+                    return IxvaliaProtocolType.Rox2WinIcmp;
                 case "ROSIcmp":
                     return IxvaliaProtocolType.ROSIcmp;
                 case "ScalanceIcmp":
                     return IxvaliaProtocolType.ScalanceIcmp;
             }
 
-            return IxvaliaProtocolType.Undefined;
+            return TryParse(protocolType, out IxvaliaProtocolType type) ? type : IxvaliaProtocolType.None;
         }
 
         /// <summary>
@@ -347,8 +354,8 @@ namespace Ixvalia.Pni.NetworkDiscovery
                     IsInitialized = busParam.IsInitialized,
                     Address = busParam.Address,
                     HighestAddress = busParam.HighestAddress,
-                    TransmissionRate = (Core.Interfaces.Enums.ProfibusTransmissionRate) busParam.TransmissionRate.value,
-                    BusProfile = (Core.Interfaces.Models.BusProfile) busParam.BusProfile.value,
+                    TransmissionRate = (Core.Interfaces.Enums.ProfibusTransmissionRate) busParam.TransmissionRate.transmissionRateValue,
+                    BusProfile = (Core.Interfaces.Models.BusProfile) busParam.BusProfile.busProfileValue,
                     Tsl = busParam.Tsl,
                     TsdrMax = busParam.TsdrMax,
                     TsdrMin = busParam.TsdrMin,

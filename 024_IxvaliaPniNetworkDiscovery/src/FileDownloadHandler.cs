@@ -387,7 +387,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 devices.ToList().ForEach(device =>
                 {
                     var pniDevice = CreatePniDevice(device);
-                    DeviceInformationModel deviceInformation = _InformationModelService.GetDeviceInformation(pniDevice.MacAddress);
+                    Core.Interfaces.DeviceInformationModel deviceInformation = _InformationModelService.GetDeviceInformation(pniDevice.MacAddress);
                     if (deviceInformation != null)
                     {
                         // Stored device information takes priority over the scanned family, and
@@ -415,7 +415,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
             ipsettings.SubnetMask = device.SubnetMask.ToString();
             // The family starts as Unknown and is replaced by the stored information when that
             // information differs.
-            return new PniDevice(device.MacAddress.ToString(), DeviceOperatingSystem.Unknown, ipsettings, DeviceFamily.Unknown, device.Manufacturer, device.DeviceId, device.VendorId, device.MLFB, device.SerialNumber);
+            return new PniDevice(device.MacAddress.ToString(), DeviceOperatingSystem.Unknown, ipsettings, DeviceFamily.Any, device.Manufacturer, device.DeviceId, device.VendorId, device.MLFB, device.SerialNumber);
         }
         private bool CheckRequestData(FileDownloadRequestData requestData)
         {
@@ -425,7 +425,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
             // For HTTP/HTTPS with OtherFiles selected, at least one other file name must be given
             // and none may be empty. For example, a list holding "" is rejected.
-            if (_TransferProtocol.Equals(PniFileTransferProtocol.HTTP_HTTPS) && requestData.FilesToDownload != null && requestData.FilesToDownload.Contains(FilesToTransfer.OtherFiles) && (requestData.OtherFileNames == null || (requestData.OtherFileNames?.Count == 0 || requestData.OtherFileNames.Contains(""))))
+            if (_TransferProtocol.Equals(PniFileTransferProtocol.HTTP_HTTPS) && requestData.FilesToDownload != null && requestData.FilesToDownload.Contains(FilesToTransfer.Otherfiles) && (requestData.OtherFileNames == null || (requestData.OtherFileNames?.Count == 0 || requestData.OtherFileNames.Contains(""))))
             { 
                 _Log?.WarningEvent(LogScenarioEvent.InputParameterValidation, "Other file is not provided");
                 return false; 

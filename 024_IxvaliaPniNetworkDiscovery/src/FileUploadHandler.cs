@@ -60,12 +60,12 @@ namespace Ixvalia.Pni.NetworkDiscovery
             // The ROS operating system additionally requires the ScalanceRos family, which is
             // checked in VerifyDeviceWithGivenType.
             SupportedDeviceFamilies = new List<DeviceFamily> {
-                DeviceFamily.SCALANCE_S_Device,
-                DeviceFamily.S7_1500_ODK1500SP_S_Controller,
-                DeviceFamily.S7_1200_CPU,
+                DeviceFamily.Scalance_S,
+                DeviceFamily.S7_1500,
+                DeviceFamily.S7_1200,
                 DeviceFamily.ScalanceX0200,
                 DeviceFamily.ScalanceXMSeries_OS_1_10,
-                DeviceFamily.ScalanceRos
+                DeviceFamily.NornedexROS
             };
 
             _TftpServerPort = 0;
@@ -259,7 +259,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
             }
             else if (_OperatingSystem.Equals(DeviceOperatingSystem.ScalanceRos))
             {
-                if (!deviceFamily.Equals(DeviceFamily.ScalanceRos))
+                if (!deviceFamily.Equals(DeviceFamily.NornedexROS))
                 {
                     return false;
                 }
@@ -422,18 +422,13 @@ namespace Ixvalia.Pni.NetworkDiscovery
             if (uploadData.ServerProtocol.Equals(PniFileTransferProtocol.TFTP))
             {
                 var filePath = uploadData.FileToUpload.First();
-                // The file is split at the last backslash into a server directory and a bare file
-                // name. For example, "V4.4\Firmware\img.bin" gives the directory "V4.4\Firmware"
-                // and the file "img.bin". With no backslash, the index is -1, the directory stays
-                // empty and the whole string is kept as the name.
-                var index = filePath.LastIndexOf("\\", StringComparison.InvariantCultureIgnoreCase);
-                if (index >= 0)
-                {
-                    dir = filePath.Substring(0, index);
-                }
+                // The file is split into a server directory and a bare file name. For example,
+                // "V4.4/Firmware/img.bin" gives the directory "V4.4/Firmware" and the file "img.bin";
+                // without a folder the directory stays empty.
+                dir = Path.GetDirectoryName(filePath) ?? string.Empty;
                 // Only the first file is kept, so any further entries are dropped for a TFTP
                 // upload.
-                uploadData.FileToUpload = new List<string> { filePath.Substring(index + 1) };
+                uploadData.FileToUpload = new List<string> { Path.GetFileName(filePath) };
             }
 
             return dir;

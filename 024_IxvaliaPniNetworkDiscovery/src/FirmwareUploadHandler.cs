@@ -63,8 +63,8 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 DeviceFamily.Pld,
                 DeviceFamily.Opc,
                 DeviceFamily.Xrn,
-                DeviceFamily.ScalanceRos,
-                DeviceFamily.ScalanceRox2,
+                DeviceFamily.NornedexROS,
+                DeviceFamily.NornedexROX2,
                 DeviceFamily.ScalanceRox3
             };
         }
@@ -302,18 +302,11 @@ namespace Ixvalia.Pni.NetworkDiscovery
             if (firmwareUpdateData != null)
             {
                 var firmwareFile = firmwareUpdateData.FirmwareFiles.First();
-                // Only backslash separators are searched, so a path that uses forward slashes
-                // keeps lastIndex at -1. Then the folder part stays empty and the whole string is
-                // kept as the file name, because Substring(0) returns the input unchanged.
-                var lastIndex = firmwareFile.LastIndexOf(@"\", StringComparison.InvariantCultureIgnoreCase);
-                if (lastIndex >= 0)
-                {
-                    updatedFilePath = firmwareFile.Substring(0, lastIndex);
-                }
+                updatedFilePath = Path.GetDirectoryName(firmwareFile) ?? string.Empty;
                 // The firmware file list is replaced by the bare file name. For example,
-                // "C:\fw\image.bin" returns "C:\fw" and leaves FirmwareFiles as ["image.bin"]. The
+                // "/fw/image.bin" returns "/fw" and leaves FirmwareFiles as ["image.bin"]. The
                 // returned folder is what the internal server is rooted at.
-                firmwareUpdateData.FirmwareFiles = new List<string> { firmwareFile.Substring(lastIndex + 1) };
+                firmwareUpdateData.FirmwareFiles = new List<string> { Path.GetFileName(firmwareFile) };
             }
             return updatedFilePath;
         }
@@ -443,7 +436,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                             return false;
                         }
 
-                        if (!Directory.Exists(distsFolder[0] + "\\" + targetVersion))
+                        if (!Directory.Exists(Path.Combine(distsFolder[0], targetVersion)))
                         {
                             return false;
                         }
@@ -507,7 +500,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                     {
                         parsedFiles.Add(new FirmwareFile
                         {
-                            FirmwareFileParseResult = FirmwareParseStatus.UnSupported,
+                            FirmwareFileParseResult = FirmwareParseStatus.Unsupported,
                             FirmwareFilePath = updatedFirmwareFilePath,
                             HasError = true
                         });
@@ -565,14 +558,14 @@ namespace Ixvalia.Pni.NetworkDiscovery
             }
             else if (_OperatingSystem.Equals(DeviceOperatingSystem.ScalanceRos))
             {
-                if (!deviceFamily.Equals(DeviceFamily.ScalanceRos))
+                if (!deviceFamily.Equals(DeviceFamily.NornedexROS))
                 {
                     return false;
                 }
             }
             else if (_OperatingSystem.Equals(DeviceOperatingSystem.ScalanceRox2))
             {
-                if (!deviceFamily.Equals(DeviceFamily.ScalanceRox2))
+                if (!deviceFamily.Equals(DeviceFamily.NornedexROX2))
                 {
                     return false;
                 }

@@ -1,12 +1,10 @@
 using Ixvalia.Pni.Core.Model;
 using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
-using Ixvalia.Pni.Core.Constants;
 using Ixvalia.Pni.Core.Interfaces.Services;
 using Ixvalia.Pni.NetworkDiscovery;
 using Ixvalia.Pni.IO.Common;
 using Ixvalia.Pni.Converters;
-using Ixvalia.Pni.Discovery.Constants;
 
 namespace Ixvalia.Pni.NetworkDiscovery
 {

@@ -1,22 +1,15 @@
 using System.Net.NetworkInformation;
 using Ixvalia.Pni.Core.Model;
-using Ixvalia.Pni.Core.Constants;
 using Ixvalia.Pni.Core.Interfaces.Services;
 using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
 using MediatR;
-using Ixvalia.Pni.Discovery.Interfaces.Node.IP;
-using Ixvalia.Pni.Discovery.Core.L2Discovery;
 using Ixvalia.Pni.Converters;
-using Ixvalia.Pni.Rtls.Configuration;
 using Ixvalia.Pni.Logger;
 using Ixvalia.Pni.Discovery;
 using Ixvalia.Pni.IO.Common;
 using Ixvalia.Pni.IO.FileTransferManagement;
-using Siemens.Rtls.Interfaces.FirmwareTransferU;
-using Ixvalia.Pni.Discovery.Interfaces.Node.L2;
 using Ixvalia.Pni.Core.Interfaces;
-using Ixvalia.Pni.Discovery.Constants;
 
 namespace Ixvalia.Pni.NetworkDiscovery
 {
@@ -55,7 +48,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
             _ScanData = ModelConverter.ToModel<DeviceScanData>(request.Data);
 
-            _Logger.Debug("The scan data in the flash led request handler is : {@scandata}",_ScanData);
+            _Logger.Debug("The scan data in the flash led request handler is : {@scandata}", new object[] { _ScanData });
           
             // A null result ends the request here with no reply from this handler, so any message
             // to the client has to come from the helper.
@@ -82,7 +75,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 _NetworkDiscovery.DoDcpOperationAsync(_SelectedInterface, DcpControlCommand.PnDcp_Ctrl_Blink_LED, DcpControlSubCommand.DeactivateFlashing, null, device);
             }
 
-            _Logger.Debug("Status of the flash led request is {@status}", status);
+            _Logger.Debug("Status of the flash led request is {@status}", new object[] { status });
 
 
             // The reply reports what was asked for, not a result confirmed by the device.

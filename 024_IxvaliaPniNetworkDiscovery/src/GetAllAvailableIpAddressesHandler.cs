@@ -1,5 +1,4 @@
 using Ixvalia.Pni.Core.Model;
-using Ixvalia.Pni.Core.Constants;
 using Ixvalia.Pni.Discovery.Interfaces;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;

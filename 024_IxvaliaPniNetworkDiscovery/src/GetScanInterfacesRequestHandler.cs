@@ -40,7 +40,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
             if (scanInterfaces != null) 
             {
-                _Logger.Debug("Scan interfaces are {@scanInterface}",scanInterfaces);
+                _Logger.Debug("Scan interfaces are {@scanInterface}", new object[] { scanInterfaces });
                 request.ClientContext.NotifyData(ModelConverter.ToTransferObjectData(scanInterfaces), 100);
             }
                 

@@ -2,7 +2,6 @@ using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Core.Interfaces.Models;
 using Ixvalia.Pni.Core.Model;
 using Ixvalia.Pni.IO.Common;
-using Ixvalia.Pni.Rtls.Configuration;
 using Ixvalia.Pni.Core.Interfaces.Enums;
 
 namespace Ixvalia.Pni.NetworkDiscovery

@@ -4,11 +4,9 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Ixvalia.Pni.Core.Model;
-using Ixvalia.Pni.Core.Stores;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
 using Ixvalia.Pni.IO;
 using Ixvalia.Pni.Logger;
-using Ixvalia.Pni.NetworkDiscovery.Configuration.Abstract;
 using Ixvalia.Pni.NetworkDiscovery.Utils;
 using Ixvalia.Pni.Utilities;
 using Ixvalia.Pni.Core.Interfaces;
@@ -122,7 +120,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
             // For LLDP devices every requested operation is taken except port status and port
             // mirroring. operationList itself is left unchanged here, so the later checks still
             // see all of it.
-            if (deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.LLrpIxvalia.ToString(),
+            if (deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.LLrpIxvalia.ProtocolName(),
                 StringComparison.InvariantCultureIgnoreCase))
             {
                 isHandled = true;
@@ -132,11 +130,11 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 IOActionsUtility.RemoveOperation(ref toConsider, operationToRemove);
             }
 
-            if (deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.RpcIxvalia.ToString(),
+            if (deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.RpcIxvalia.ProtocolName(),
                 StringComparison.InvariantCultureIgnoreCase)
-                || deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WsIxvalia.ToString(),
+                || deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WsIxvalia.ProtocolName(),
                 StringComparison.InvariantCultureIgnoreCase)
-                || deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WssIxvalia.ToString(),
+                || deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WssIxvalia.ProtocolName(),
                 StringComparison.InvariantCultureIgnoreCase))
             {
                 var operationsToConsider = new List<Operations>()
@@ -152,7 +150,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 ConsiderOperationsForIoLayer(operationsToConsider, ref operationList, ref toConsider);
             }
 
-            if (deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.OpcUa.ToString(),
+            if (deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.OpcUa.ProtocolName(),
                 StringComparison.InvariantCultureIgnoreCase))
             {
                 var operationsToConsider = new List<Operations>()
@@ -376,14 +374,14 @@ namespace Ixvalia.Pni.NetworkDiscovery
             // Xnet500 is the fallback. Only LLDP maps to SCALANCE, and only Rpc and Ws map to S7,
             // so Wss and OPC UA keep the fallback.
             OSType osType = OSType.Xnet500;
-            if (ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.LLrpIxvalia.ToString(),
+            if (ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.LLrpIxvalia.ProtocolName(),
                 StringComparison.InvariantCultureIgnoreCase))
             {
                 osType = OSType.SCALANCE;
             }
-            else if (ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.RpcIxvalia.ToString(),
+            else if (ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.RpcIxvalia.ProtocolName(),
                          StringComparison.InvariantCultureIgnoreCase)
-                     || ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WsIxvalia.ToString(),StringComparison.InvariantCultureIgnoreCase))
+                     || ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WsIxvalia.ProtocolName(),StringComparison.InvariantCultureIgnoreCase))
             {
                 osType = OSType.S7;
             }

@@ -255,7 +255,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
         public void RtlsConfigurationResultHandler(IRtlsDevice updatedDevice, ConfigurationType typeOfConfiguration,
             ConfigurationResult configurationResult)
         {
-            var rtlsDevice = new RtlsDevice(IxvaliaProtocolType.RTLS, updatedDevice.MacAddress,
+            var rtlsDevice = new RtlsDevice(IxvaliaProtocolType.Rtls, updatedDevice.MacAddress,
                 updatedDevice.DeviceIpAddress, updatedDevice.SubnetMask, updatedDevice.GatewayIpAddress,
                 updatedDevice.LocatingManagerIpAddress, updatedDevice.FirmwareVersion,
                 updatedDevice.SerialNumber, updatedDevice.Mlfb,
@@ -344,9 +344,9 @@ namespace Ixvalia.Pni.NetworkDiscovery
         }
 
         /// <summary>
-        /// One SetIp entry covers up to three separate requests. On success the entry is removed at
-        /// the first reply, so later replies for the same device may find no entry. On failure,
-        /// only the last failing sub-operation removes it and reports IpFail.
+        /// One SetIp entry covers up to three separate requests; each reply clears its
+        /// sub-operation and the last one removes the entry. A failure is reported as IpFail when
+        /// no sub-operation is left.
         /// </summary>
         private RtlsDevice SetIpResponseHandler(ConfigurationType typeOfConfiguration, ConfigurationResult configurationResult, RtlsDevice rtlsDevice)
         {
@@ -355,7 +355,9 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 case ConfigurationResult.Success:
                     // Update the ParamSet status record in the UI
                     NotifyTheOpeationResult(rtlsDevice.GetModel(), OverallStatus.IpSuccess);
-                    _DeviceAndOperations[rtlsDevice.MacAddress].Operations.Remove(ControlOperations.SetIp);
+                    _DeviceAndOperations[rtlsDevice.MacAddress].IpSubOperations &= ~typeOfConfiguration;
+                    if (_DeviceAndOperations[rtlsDevice.MacAddress].IpSubOperations == 0)
+                        _DeviceAndOperations[rtlsDevice.MacAddress].Operations.Remove(ControlOperations.SetIp);
                     break;
 
                 case ConfigurationResult.Failed:
@@ -451,8 +453,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
         /// <summary>
         /// Requests are always addressed using the scanned, original settings, because the device
-        /// is still reachable at those addresses while changes are applied. The subnet mask is not
-        /// copied here.
+        /// is still reachable at those addresses while changes are applied.
         /// </summary>
         private IRtlsDevice LoadDeviceDataForConfiguration(Tuple<DeviceScanData, DeviceScanData, ControlOperations> deviceInfo)
         {
@@ -461,6 +462,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
             {
                 DeviceIpAddress = originalDevice.IpAddress,
                 MacAddress = originalDevice.MacAddress,
+                SubnetMaskDepth = ConvertSubnetMaskToSubnetMaskDepth(originalDevice.SubnetMask),
                 GatewayIpAddress = originalDevice.Gateway,
                 LocatingManagerIpAddress = originalDevice.LocatingManagerIpAddress,
                 EnableDhcp = originalDevice.IsDhcpEnabled,

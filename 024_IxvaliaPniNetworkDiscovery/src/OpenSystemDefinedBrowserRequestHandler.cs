@@ -5,8 +5,6 @@ using Ixvalia.Pni.Core.Model;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
 using Ixvalia.Pni.Logger;
 using Ixvalia.Pni.Converters;
-using System.Diagnostics;
-using System.Runtime.InteropServices;
 using MediatR;
 
 namespace Ixvalia.Pni.NetworkDiscovery
@@ -45,23 +43,8 @@ namespace Ixvalia.Pni.NetworkDiscovery
             foreach (DeviceScanData deviceInfo in deviceConfigurationData.ChangedDeviceList)
             {
                 var url = $"{selectedProtocol}://{deviceInfo.IpAddress}:{selectedPort}";
-                _Logger.Debug("The URL is {@url}", url);
-
-                // Windows needs UseShellExecute so the URL goes to the registered browser; Linux
-                // and macOS hand it to xdg-open or open instead. On any other platform nothing is
-                // opened.
-                if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
-                {
-                    Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
-                }
-                else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
-                {
-                    Process.Start("xdg-open", url);
-                }
-                else if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
-                {
-                    Process.Start("open", url);
-                }
+                _Logger.Debug("The URL is {@url}", new object[] { url });
+                SystemUtility.OpenDocumentWithSystemDefault(url);
             }
 
 

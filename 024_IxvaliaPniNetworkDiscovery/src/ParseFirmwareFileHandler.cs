@@ -64,7 +64,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                     {
                         FirmwareFilePath = requestData.FirmwareFilePath,
                         HasError = true,
-                        FirmwareFileParseResult = FirmwareParseStatus.NotSupported
+                        FirmwareFileParseResult = FirmwareParseStatus.Unsupported
                     };
                     this.SendResponseWhenParsingFails(request.ClientContext, requestData, parsedFile);
                     return;

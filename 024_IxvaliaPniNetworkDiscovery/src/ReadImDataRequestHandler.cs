@@ -222,8 +222,8 @@ namespace Ixvalia.Pni.NetworkDiscovery
                                                                             _DeviceConfigurationsDataCache,
                                                                             _Log,
                                                                             operationsIdentifier,
-                                                                            skipReset: false,
-                                                                            updateStatus: true
+                                                                            isScanOperation: false,
+                                                                            isBackgroundOperation: true
                                                                         );
 
             foreach (var device in discoveryDevices)

@@ -31,7 +31,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 		{
 			_Logger.Info("Inside the reset to factory handler");
 			var requestData = request.Data.ToModel<Core.Model.DeviceScanData>();
-			_Logger.Debug("Request device data : {@dcpData}", requestData);
+			_Logger.Debug("Request device data : {@dcpData}", new object[] { requestData });
 			_SelectedInterface = CommonUtility.GetSelectedScanInterfaceAndCheckL2Protocols(request, _AppSetting, _NetworkDiscovery, true);
 			// Without a usable scan interface the request ends silently.
 			if (_SelectedInterface == null)

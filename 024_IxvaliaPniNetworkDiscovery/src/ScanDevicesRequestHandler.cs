@@ -2,12 +2,10 @@ using MediatR;
 using Siemens.Rtls.Interfaces;
 using Ixvalia.Pni.Converters;
 using Ixvalia.Pni.Core.Interfaces;
-using Ixvalia.Pni.Core.Interfaces.ComplexTypes;
+using Ixvalia.Pni.Discovery.Interfaces.Enums;
 using Ixvalia.Pni.Core.Interfaces.Enums;
 using Ixvalia.Pni.Core.Interfaces.Models;
-using Ixvalia.Pni.Core.Interfaces.Operations;
 using Ixvalia.Pni.Core.Interfaces.Services;
-using Ixvalia.Pni.Core.Interfaces.Utilities;
 using Ixvalia.Pni.Core.Model;
 using Ixvalia.Pni.Discovery;
 using Ixvalia.Pni.Discovery.Interfaces;
@@ -15,9 +13,6 @@ using Ixvalia.Pni.Discovery.Interfaces.Common;
 using Ixvalia.Pni.IO;
 using Ixvalia.Pni.Logger;
 using Ixvalia.Pni.NetworkDiscovery.Utils;
-using Ixvalia.Pni.RtlsAppHandlers.InputInfo;
-using Ixvalia.Pni.RtlsAppHandlers.Manager;
-using Ixvalia.Pni.RtlsAppHandlers.Utility;
 using Ixvalia.Pni.Utilities;
 using Ixvalia.Pni.Utilities.Converters;
 using System;
@@ -85,7 +80,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
             _PendingOperations = new List<IDiscoveryDevice>();
             _Request = request;
             _Log = _Log?.ForSession(_Request?.ClientContext?.OperationsIdentifier);
-            _SelectedInterface = CommonUtility.GetSelectedScanInterfaceAndCheckL2Protocols(_Request, _SettingManagement, _NetworkDiscovery, bypassInterfaceFilterType: true);
+            _SelectedInterface = CommonUtility.GetSelectedScanInterfaceAndCheckL2Protocols(_Request, _SettingManagement, _NetworkDiscovery, checkForSelectedProtocol: true);
 
             _AppSettings = new PniAppSetting();
             // The settings read here are those stored for "admin". They decide whether the scan is
@@ -172,7 +167,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
             }
             _IsScanInProgress = false;
             _Log?.InfoEvent(LogScenarioEvent.ScanStatusReceivedScanDisabled, "");
-            SendScanStatus(ScanStatus.ScanCompleted.ToString());
+            SendScanStatus(nameof(ScanStatus.ScanCompleted));
         }
 
         #region Scan Status Handler
@@ -245,7 +240,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
             _IsGetSystemDataInprogress = false;
             _IOBulkConfigurationHandler = new IOBulkConfigurationHandler(_IoService,
-                                                                         StatusHandler, channelValidationHandler: null, IOActionType.LaunchDeviceDiscovery, (RequestPriorityType.Normal, RequestPriorityValue.Medium), _DeviceConfigurationsDataCache, _Log, operationsIdentifier, false, true);
+                                                                         StatusHandler, statusHandler: null, IOActionType.LaunchDeviceDiscovery, (RequestPriorityType.Normal, RequestPriorityValue.Medium), _DeviceConfigurationsDataCache, _Log, operationsIdentifier, false, true);
 
             foreach (var discoveredDevice in discoveryDevices)
             {
@@ -453,35 +448,35 @@ namespace Ixvalia.Pni.NetworkDiscovery
         {
             var iDevice = device.ToIDevice();
 
-            var deviceInformation = new DeviceInformationModel(iDevice.MacAddress, iDevice.IpConfiguration.IpAddress, iDevice.DeviceType, iDevice.DeviceId, iDevice.Family)
+            var deviceInformation = new Core.Interfaces.DeviceInformationModel(iDevice.MacAddress, iDevice.IpConfiguration.IpAddress, iDevice.DeviceType, iDevice.DeviceId, iDevice.Family)
             {
                 State = DeviceInformationFetchState.Default
             };
 
             // The information is added without overwriting an existing entry. The returned record
             // reflects state that may already exist for this MAC address.
-            var result = _DeviceInformationModelService.AddDeviceInformation(deviceInformation, isUpdateExisting: false);
+            var result = _DeviceInformationModelService.AddDeviceInformation(deviceInformation, overRideExisting: false);
 
             // No need to check if no other task has already initiated fetching of device family, because previous 
             // attempt should have failed and state in device information model service should not have this info
             if (result.State.HasFlag(DeviceInformationFetchState.DeviceFamilyFetchStarted))
                 return;
 
-            if (device.DeviceFamily != DeviceFamily.Default)
+            if (device.DeviceFamily != DeviceFamily.None)
             {
                 _DeviceInformationModelService.UpdateDeviceFamily(iDevice.MacAddress, device.DeviceFamily);
             }
 
-            if (device.ScanProtocol.Equals(IxvaliaProtocolType.ICMP.ToString()))
+            if (device.ScanProtocol.Equals(IxvaliaProtocolType.Icmp.ProtocolName()))
             {
                 // ICMP gives no family information, so the family is looked up in the background.
                 _DeviceInformationModelService.FetchScalenceDeviceFamilyInBackGround(iDevice);
             }
-            else if (device.ScanProtocol.Equals(IxvaliaProtocolType.LLDP.ToString()) || device.ScanProtocol.Equals(IxvaliaProtocolType.IXVALIA_L2.ToString()))
+            else if (device.ScanProtocol.Equals(IxvaliaProtocolType.LLDP.ProtocolName()) || device.ScanProtocol.Equals(IxvaliaProtocolType.IXVALIA_L2.ProtocolName()))
             {
                 _DeviceInformationModelService.UpdateDeviceFamily(iDevice.MacAddress, DeviceFamily.NonSiemensDevice);
             }
-            else if (device.ScanProtocol.Equals(IxvaliaProtocolType.PNIO_DCP.ToString()))
+            else if (device.ScanProtocol.Equals(IxvaliaProtocolType.PNIO_DCP.ProtocolName()))
             {
                 _DeviceInformationModelService.UpdateDeviceFamily(iDevice.MacAddress, DeviceFamily.PnioDevice);
             }

@@ -4,6 +4,9 @@ using Ixvalia.Pni.Core.Interfaces.Services;
 using Ixvalia.Pni.Core.Model;
 using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
+using Ixvalia.Pni.Core.Interfaces;
+using Ixvalia.Pni.Logger;
+using Ixvalia.Pni.Rtls.Interfaces;
 using System;
 using System.Threading.Tasks;
 
@@ -20,11 +23,18 @@ namespace Ixvalia.Pni.NetworkDiscovery
         private INetworkDiscovery _NetworkDiscovery;
         private IAppSettingManagement? _AppSetting;
         private IScanInterface _SelectedInterface = null;
+        private readonly IRtlsConfigService _RtlsConfigService;
+        private readonly IDeviceInformationModelService _InformationModelService;
+        private readonly ILoggerService _Logger;
 
-        public SetDhcpClientRequestHandler(INetworkDiscovery networkDiscovery, IAppSettingManagement? appSetting)
+        public SetDhcpClientRequestHandler(INetworkDiscovery networkDiscovery, IAppSettingManagement? appSetting, IRtlsConfigService rtlsConfigService,
+            IDeviceInformationModelService informationModelService, ILoggerService logger)
         {
             _NetworkDiscovery = networkDiscovery;
             _AppSetting = appSetting;
+            _RtlsConfigService = rtlsConfigService;
+            _InformationModelService = informationModelService;
+            _Logger = logger;
         }
 
         /// <summary>
@@ -34,6 +44,10 @@ namespace Ixvalia.Pni.NetworkDiscovery
         protected override async void Handle(SetDhcpClientRequest request)
         {
             var _Device = request.Data.ToModel<DeviceScanData>();
+            if (CommonUtility.ConfigureRtlsDevice(_Device, ControlOperations.SetDhcp, _RtlsConfigService, _InformationModelService, _Logger, request.ClientContext))
+            {
+                return;
+            }
             // Returns null after already notifying the client of the reason, so this handler only
             // has to stop.
             _SelectedInterface = CommonUtility.GetSelectedScanInterfaceAndCheckL2Protocols(request, _AppSetting, _NetworkDiscovery);
@@ -57,7 +71,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
             // The returned task is not awaited; the one second delay below only spaces the reply,
             // and success is reported whatever the operation's outcome.
-            _NetworkDiscovery.DoDcpOperationAsync(_SelectedInterface, DcpControlCommand.ResetFactorySettings, DcpControlSubCommand.ControlDcp, device: device);
+            _NetworkDiscovery.DoDcpOperationAsync(_SelectedInterface, DcpControlCommand.ResetFactorySettings, DcpControlSubCommand.ControlDcp, null, device);
             await Task.Delay(1000).ConfigureAwait(false);
 
             var respositiveDeviceAReset = CommonUtility.CreateMessage("DhcpParametersSet", "The Dhcp parameters are set successfully", Status.Success);

@@ -4,6 +4,9 @@ using Ixvalia.Pni.Core.Interfaces.Services;
 using Ixvalia.Pni.Core.Model;
 using Ixvalia.Pni.Discovery.Interfaces;
 using Ixvalia.Pni.Discovery.Interfaces.Enums;
+using Ixvalia.Pni.Core.Interfaces;
+using Ixvalia.Pni.Logger;
+using Ixvalia.Pni.Rtls.Interfaces;
 using System;
 using System.Threading.Tasks;
 
@@ -20,11 +23,18 @@ namespace Ixvalia.Pni.NetworkDiscovery
         private INetworkDiscovery _NetworkDiscovery;
         private IAppSettingManagement? _AppSetting;
         private IScanInterface _SelectedInterface = null;
+        private readonly IRtlsConfigService _RtlsConfigService;
+        private readonly IDeviceInformationModelService _InformationModelService;
+        private readonly ILoggerService _Logger;
 
-        public SetIpAddressRequestHandler(INetworkDiscovery networkDiscovery, IAppSettingManagement? appSetting)
+        public SetIpAddressRequestHandler(INetworkDiscovery networkDiscovery, IAppSettingManagement? appSetting, IRtlsConfigService rtlsConfigService,
+            IDeviceInformationModelService informationModelService, ILoggerService logger)
         {
             _NetworkDiscovery = networkDiscovery;
             _AppSetting = appSetting;
+            _RtlsConfigService = rtlsConfigService;
+            _InformationModelService = informationModelService;
+            _Logger = logger;
         }
 
         /// <summary>
@@ -34,6 +44,10 @@ namespace Ixvalia.Pni.NetworkDiscovery
         protected override async void Handle(SetIpAddressRequest request)
         {
             var _Device = request.Data.ToModel<DeviceScanData>();
+            if (CommonUtility.ConfigureRtlsDevice(_Device, ControlOperations.SetIp, _RtlsConfigService, _InformationModelService, _Logger, request.ClientContext))
+            {
+                return;
+            }
             // Null means the interface, protocol or driver check failed and the client has already
             // been told why.
             _SelectedInterface = CommonUtility.GetSelectedScanInterfaceAndCheckL2Protocols(request, _AppSetting, _NetworkDiscovery);
@@ -55,7 +69,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
             // Not awaited; the success message after the one second delay does not reflect the
             // result of the operation.
-            _NetworkDiscovery.DoDcpOperationAsync(_SelectedInterface, DcpControlCommand.ResetFactorySettings, DcpControlSubCommand.ControlIp, device: device);
+            _NetworkDiscovery.DoDcpOperationAsync(_SelectedInterface, DcpControlCommand.ResetFactorySettings, DcpControlSubCommand.ControlIp, null, device);
             await Task.Delay(1000).ConfigureAwait(false);
 
             var respositiveDeviceAReset = CommonUtility.CreateMessage("IpParametersSet", "The ip parameters are set successfully", Status.Success);

@@ -54,7 +54,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
             }
 
             // Not awaited, so the success reply below does not depend on the operation's outcome.
-            _NetworkDiscovery.DoDcpOperationAsync(_SelectedInterface, DcpControlCommand.ResetFactorySettings, DcpControlSubCommand.ControlName, device: device);
+            _NetworkDiscovery.DoDcpOperationAsync(_SelectedInterface, DcpControlCommand.ResetFactorySettings, DcpControlSubCommand.ControlName, null, device);
 
             var respositiveDeviceAReset = CommonUtility.CreateMessage("StationNameParametersSet", "The station name is set successfully", Status.Success);
 

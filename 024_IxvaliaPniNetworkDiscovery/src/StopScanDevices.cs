@@ -1,5 +1,6 @@
 using MediatR;
 using Ixvalia.Pni.Discovery.Interfaces;
+using Ixvalia.Pni.Core.Model;
 
 namespace Ixvalia.Pni.NetworkDiscovery
 {

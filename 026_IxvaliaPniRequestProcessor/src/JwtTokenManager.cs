@@ -61,7 +61,7 @@ namespace Ixvalia.Pni.RequestProcessor
             {
                 principal = _securityTokenHandler.ValidateToken(token, tokenValidationParameters, out _);
             }
-            catch (SecurityTokenException e)
+            catch (Exception e) when (e is SecurityTokenException || e is SecurityTokenArgumentException)
             {
                 _Log?.ErrorEvent(LogScenarioEvent.LoginTokenCreation, "Error while Creating token with exception: {Exception}", new object[] {e});
             }

@@ -18,7 +18,7 @@ namespace Ixvalia.Pni.RequestProcessor
         public PniGateKeeper(ITokenManager tokenManager, IUserManagement userManagement, IClientAuthorizer clientAuthorizer, ILoggerService loggerService)
         {
             _tokenManager = tokenManager;
-            _tokenManager.Initalize(Guid.NewGuid().ToString(), 12 * 60 * 60, "Siemens-IxvaliaInit", "IxvaliaInit");
+            _tokenManager.Initalize(Guid.NewGuid().ToString(), 12 * 60, "Siemens-IxvaliaInit", "IxvaliaInit");
             _clientAuthorizer = clientAuthorizer;
             _userManagement = userManagement;
             _Log = loggerService?.EventLogger.ForClass<PniGateKeeper>().ForScenario(LogScenario.Preparing).ForSession(String.Empty);

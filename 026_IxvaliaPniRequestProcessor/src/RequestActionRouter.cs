@@ -28,7 +28,7 @@ namespace Ixvalia.Pni.RequestProcessor
                 try
                 {
                     var requestObject = (IRequestBase)Activator.CreateInstance(AssemblyLoadContext.Default
-                        .LoadFromAssemblyPath(path + "\\" + requestFormat.RequestTypeDll)
+                        .LoadFromAssemblyPath(Path.Combine(path, requestFormat.RequestTypeDll))
                         .GetType(requestFormat.RequestType));
                     ActionRoutes.Add(requestFormat.RequestKey, requestObject);
                     _Log?.VerboseEvent(LogScenarioEvent.LoadingRequestProcessing, "{Assembly}", new object[] { requestFormat.RequestTypeDll });

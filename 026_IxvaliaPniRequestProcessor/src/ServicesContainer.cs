@@ -35,7 +35,7 @@ namespace Ixvalia.Pni.RequestProcessor
                 (typeof(IDeviceCredentialService), typeof(DeviceCredentialService)),
                 (typeof(IIOService), typeof(IOService)),
                 (typeof(IGateKeeper), typeof(PniGateKeeper)),
-                (typeof(INetworkDiscovery), typeof(NetworkDiscovery)),
+                (typeof(INetworkDiscovery), typeof(Discovery.NetworkDiscovery)),
                 (typeof(IAppPersistence), typeof(ApplicationPersistence)),
                 (typeof(IProjectPersistence), typeof(ProjectPersistence)),
                 (typeof(IUserManagement), typeof(UserManagementService)),

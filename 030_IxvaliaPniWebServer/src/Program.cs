@@ -50,13 +50,16 @@ namespace Ixvalia.Pni.WebServer
                          var certificate = LoadCertificate();
                          listenOptions.UseHttps(certificate);
                      });
-                     // Idle connections are never closed by Kestrel.
-                     options.Limits.KeepAliveTimeout = TimeSpan.MaxValue;
+                     // Idle connections stay open for a year: TimeSpan.MaxValue overflows Kestrel's
+                     // HTTP/2 timeout, which then drops new connections at the next heartbeat.
+                     options.Limits.KeepAliveTimeout = TimeSpan.FromDays(365);
                  })
                  .UseContentRoot(Directory.GetCurrentDirectory())
                  .UseStartup<Startup>()
                  .Build();
 
+            // The handlers above log through the facade, so it is filled before the host runs.
+            ServicesFacade.LoggerService = webHost.Services.GetService(typeof(ILoggerService)) as ILoggerService;
             webHost.Run();
         }
 
@@ -66,7 +69,7 @@ namespace Ixvalia.Pni.WebServer
             // Embedded resource names are prefixed with this base namespace; the folder path below
             // is resolved under it.
             var embeddedProvider = new Microsoft.Extensions.FileProviders.EmbeddedFileProvider(assembly, "Ixvalia.Pni.WebServer");
-            var fileInfo = embeddedProvider.GetFileInfo(@"ssl\server.pfx");
+            var fileInfo = embeddedProvider.GetFileInfo("ssl/server.pfx");
 
             using (var stream = fileInfo.CreateReadStream())
             {
@@ -93,9 +96,8 @@ namespace Ixvalia.Pni.WebServer
         private static void ParseArgs(string[] args)
         {
             if (args == null || args.Length == 0) return;
-            // On a non-numeric first argument TryParse writes 0 into the port, replacing the
-            // default; for example "abc" leaves the port at 0, not 54321.
-            int.TryParse(args[0], out _ApplicationPort);
+            // A non-numeric first argument keeps the default port.
+            if (int.TryParse(args[0], out var port)) _ApplicationPort = port;
         }
         #endregion
 

@@ -44,7 +44,7 @@ namespace Ixvalia.Pni.Tests.BL
                 (typeof(IPunycodeConvertService), typeof(PunycodeConversionService)),
                 (typeof(IDeviceCredentialService), typeof(DeviceCredentialService)),
                 (typeof(IIOService), typeof(IOService)),
-                (typeof(INetworkDiscovery), typeof(NetworkDiscovery)),
+                (typeof(INetworkDiscovery), typeof(Ixvalia.Pni.Discovery.NetworkDiscovery)),
                 (typeof(IRtlsConfigService), typeof(RtlsConfigService)),
             };
             foreach (var (service, implementation) in serviceTypes)
