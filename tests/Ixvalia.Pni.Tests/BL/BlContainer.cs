@@ -1,61 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ixvalia.Pni.BL.RequestHandlers;
-using Ixvalia.Pni.BL.Services;
-using Ixvalia.Pni.BL.Services.PunycodeConversionServices;
-using Ixvalia.Pni.Core.Interfaces;
-using Ixvalia.Pni.Core.Interfaces.Services;
-using Ixvalia.Pni.Core.Model;
-using Ixvalia.Pni.Discovery;
-using Ixvalia.Pni.Discovery.Interfaces;
-using Ixvalia.Pni.IO;
-using Ixvalia.Pni.Logger;
-using Ixvalia.Pni.Persistence;
-using Ixvalia.Pni.Rtls.Interfaces;
-using Ixvalia.Pni.Rtls.Service;
 using MediatR;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
+using Ixvalia.Pni.Core.Interfaces;
+using Ixvalia.Pni.Core.Model;
 using Newtonsoft.Json.Linq;
 
 namespace Ixvalia.Pni.Tests.BL
 {
-    /// <summary>
-    /// The program's registration (030 ServiceCollectionExtension over 026 ServicesContainer: every service a
-    /// singleton, IClientContext scoped, AddMediatR over the handler assembly) for the services the BL
-    /// handlers use, until 026 joins the test build; then ServicesContainer.GetApplicationServices() replaces
-    /// the list below.
-    /// </summary>
     public static class BlContainer
     {
-        public static ServiceProvider Build()
-        {
-            var services = new ServiceCollection();
-            var serviceTypes = new List<(Type, Type)>
-            {
-                (typeof(IAppPersistence), typeof(ApplicationPersistence)),
-                (typeof(IProjectPersistence), typeof(ProjectPersistence)),
-                (typeof(IUserManagement), typeof(UserManagementService)),
-                (typeof(IAppSettingManagement), typeof(AppSettingManagementService)),
-                (typeof(ILoggerService), typeof(LoggerService)),
-                (typeof(IApplicationPreRequisitesService), typeof(ApplicationPreRequisitesService)),
-                (typeof(IPunycodeConvertService), typeof(PunycodeConversionService)),
-                (typeof(IDeviceCredentialService), typeof(DeviceCredentialService)),
-                (typeof(IIOService), typeof(IOService)),
-                (typeof(INetworkDiscovery), typeof(Ixvalia.Pni.Discovery.NetworkDiscovery)),
-                (typeof(IRtlsConfigService), typeof(RtlsConfigService)),
-            };
-            foreach (var (service, implementation) in serviceTypes)
-                services.AddSingleton(service, implementation);
-            services.AddSingleton<IConfiguration>(new ConfigurationBuilder().Build());
-            services.AddScoped<IClientContext, RecordingClientContext>();
-            services.AddMediatR(typeof(GetSystemLanguageRequest).Assembly);
-            return services.BuildServiceProvider();
-        }
+        /// <summary>Sends the job's key through the program (ProgramHost) and returns what the client got.</summary>
+        public static List<(JToken Data, bool HasStatus)> Answers(this ProgramHost host, string key, object data = null,
+            string userName = "admin") => host.Send(key, data, userName).Quiet(300);
 
-        /// <summary>Sends the job's request as RequestProcessor does and returns what the client got.</summary>
+        /// <summary>Sends the request type through the given provider's IMediator, as RequestProcessor does.</summary>
         public static List<(JToken Data, bool HasStatus)> Send<T>(this IServiceProvider provider, object data = null,
             string userName = "admin") where T : ApiBaseRequest, new()
         {

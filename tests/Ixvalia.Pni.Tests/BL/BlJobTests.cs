@@ -6,13 +6,12 @@ using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Core.Interfaces.Services;
 using Ixvalia.Pni.Core.Model;
 using Ixvalia.Pni.IO;
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Ixvalia.Pni.Tests.BL
 {
     /// <summary>
-    /// The pnikey-* jobs of 009, each sent through IMediator as RequestProcessor routes it, on the App and
+    /// The pnikey-* jobs of 009, each sent by its key through the program's container and IMediator (ProgramHost), on the App and
     /// Project DB files 025 creates beside the test assembly (the App DB is made fresh once per run).
     /// </summary>
     public class BlJobTests : IDisposable
@@ -25,7 +24,7 @@ namespace Ixvalia.Pni.Tests.BL
                 File.Delete(appDb);
         }
 
-        private readonly ServiceProvider _provider = BlContainer.Build();
+        private readonly ProgramHost _provider = new ProgramHost();
 
         public void Dispose() => _provider.Dispose();
 
@@ -33,7 +32,7 @@ namespace Ixvalia.Pni.Tests.BL
         public void Login_FindsTheShippedAdmin()
         {
             var user = new PniUser();
-            var status = _provider.GetRequiredService<IUserManagement>()
+            var status = _provider.Get<IUserManagement>()
                 .Login(new LoginActionData { UserName = "admin", Password = "admin" }, ref user);
             Assert.Equal(Status.Successfull, status.Status);
             Assert.Equal("admin", user.UserName);
@@ -42,7 +41,7 @@ namespace Ixvalia.Pni.Tests.BL
         [Fact]
         public void ChangePassword_ChecksOldAndStoresNew()
         {
-            string Change(string old, string @new) => _provider.Send<ChangePasswordRequest>(
+            string Change(string old, string @new) => _provider.Answers("pnikey-change-password", 
                 new { UserName = "admin", Password = old, NewPassword = @new })[0].Data.Code();
             Assert.Equal("Change-Password-OldPassword-Invalid", Change("wrong", "x1"));
             Assert.Equal("Change-Password-SameAsOld-Error", Change("admin", "admin"));
@@ -54,51 +53,51 @@ namespace Ixvalia.Pni.Tests.BL
         [Fact]
         public void Languages_SystemAndUser()
         {
-            var system = Assert.Single(_provider.Send<GetSystemLanguageRequest>());
+            var system = Assert.Single(_provider.Answers("pnikey-get-system-language"));
             Assert.Equal(CultureInfo.CurrentUICulture.LCID, (int)system.Data["UserLanguage"]);
 
-            var changed = Assert.Single(_provider.Send<ChangeUserLanguageRequest>(new { UserLanguage = 1031 }));
+            var changed = Assert.Single(_provider.Answers("pnikey-change-user-language", new { UserLanguage = 1031 }));
             Assert.Equal(("Change-Language-Success", true), (changed.Data.Code(), changed.HasStatus));
-            Assert.False(_provider.Send<ChangeUserLanguageRequest>(new { UserLanguage = 1031, IsOnAppStartup = true })[0].HasStatus);
-            Assert.Equal(1031, (int)_provider.Send<GetUserLanguageRequest>()[0].Data["UserLanguage"]);
+            Assert.False(_provider.Answers("pnikey-change-user-language", new { UserLanguage = 1031, IsOnAppStartup = true })[0].HasStatus);
+            Assert.Equal(1031, (int)_provider.Answers("pnikey-get-user-language")[0].Data["UserLanguage"]);
         }
 
         [Fact]
         public void AppSettings_SaveGetAndErrors()
         {
-            var missing = Assert.Single(_provider.Send<GetAppSettingsRequest>(userName: "nobody-" + Guid.NewGuid()));
+            var missing = Assert.Single(_provider.Answers("pnikey-get-app-settings", userName: "nobody-" + Guid.NewGuid()));
             Assert.Equal(("Appsetting-NotExist-Error", true), (missing.Data.Code(), missing.HasStatus));
 
             var settings = new { SelectedScanInterface = new { PhysicalAddress = "eth9" }, IpRange = "10.0.0.1-10.0.0.9", IsDcp = true, WbmPort = 8443 };
-            var saved = Assert.Single(_provider.Send<SaveAppSettingsRequest>(settings));
+            var saved = Assert.Single(_provider.Answers("pnikey-save-app-settings", settings));
             Assert.Equal(("Appsetting-Change-Success", true), (saved.Data.Code(), saved.HasStatus));
-            var got = Assert.Single(_provider.Send<GetAppSettingsRequest>()).Data;
+            var got = Assert.Single(_provider.Answers("pnikey-get-app-settings")).Data;
             Assert.Equal(("eth9", "10.0.0.1-10.0.0.9", true, 8443), ((string)got["SelectedScanInterface"]["PhysicalAddress"],
                 (string)got["IpRange"], (bool)got["IsDcp"], (int)got["WbmPort"]));
-            Assert.True(_provider.GetRequiredService<IUserManagement>().GetUserData("admin").IsAppSettingsAvailable);
+            Assert.True(_provider.Get<IUserManagement>().GetUserData("admin").IsAppSettingsAvailable);
 
             // NetworkAdapter is NOT NULL: SaveChanges throws DbUpdateException, which the service turns into a status.
-            using var other = BlContainer.Build();
-            var failed = Assert.Single(other.Send<SaveAppSettingsRequest>(new { SelectedScanInterface = new { }, IsDcp = true }, "nobody"));
+            using var other = new ProgramHost();
+            var failed = Assert.Single(other.Answers("pnikey-save-app-settings", new { SelectedScanInterface = new { }, IsDcp = true }, "nobody"));
             Assert.Equal("AppSetting-Save-Error", failed.Data.Code());
         }
 
         [Fact]
         public void UserDataJobs_StoreIntoTheUser()
         {
-            Assert.Empty(_provider.Send<UpdateUserDataRequest>(new { UserName = "admin", AgreedOssLicence = true, LanguageLcid = 1033, IsFirstLogin = true }));
-            Assert.Empty(_provider.Send<ConfigureDeviceListColumnRequest>(new { UserDeviceListColumn = 8 | 256 }));
-            Assert.Empty(_provider.Send<SaveFavouriteMenusRequest>(new { UserFavouriteMenus = 5 }));
-            var user = _provider.GetRequiredService<IUserManagement>().GetUserData("admin");
+            Assert.Empty(_provider.Answers("pnikey-update-user-data", new { UserName = "admin", AgreedOssLicence = true, LanguageLcid = 1033, IsFirstLogin = true }));
+            Assert.Empty(_provider.Answers("pnikey-configure-device-list-column", new { UserDeviceListColumn = 8 | 256 }));
+            Assert.Empty(_provider.Answers("pnikey-save-favourite-menus", new { UserFavouriteMenus = 5 }));
+            var user = _provider.Get<IUserManagement>().GetUserData("admin");
             Assert.Equal((true, 1033, 264, 5), (user.AgreedOssLicence, user.LanguageLcid, (int)user.UserDeviceListColumn, user.UserFavouriteMenus));
         }
 
         [Fact]
         public void StationNameEncode_ReturnsTheProfinetName()
         {
-            var plain = Assert.Single(_provider.Send<StationNameEncodeRequest>(new { StationName = "plc-1" }));
+            var plain = Assert.Single(_provider.Answers("pnikey-station-name-encode", new { StationName = "plc-1" }));
             Assert.Equal(("plc-1", false), ((string)plain.Data["StationName"], plain.HasStatus));
-            var encoded = (string)_provider.Send<StationNameEncodeRequest>(new { StationName = "plc-ä" })[0].Data["StationName"];
+            var encoded = (string)_provider.Answers("pnikey-station-name-encode", new { StationName = "plc-ä" })[0].Data["StationName"];
             Assert.StartsWith("xn-", encoded);
         }
 
@@ -107,19 +106,19 @@ namespace Ixvalia.Pni.Tests.BL
         {
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
             File.WriteAllLines(file, new[] { "192.168.0.1-192.168.0.9;bad", "", "10.1.1.1/24" });
-            var fromFile = _provider.Send<ValidateIpRangeImportFileRequest>(new { FilePath = file })[0].Data;
+            var fromFile = _provider.Answers("pnikey-validate-ip-range-import-file", new { FilePath = file })[0].Data;
             File.Delete(file);
             Assert.Equal(("192.168.0.1-192.168.0.9,10.1.1.1/24", true, true), ((string)fromFile["IpRange"], (bool)fromFile["IsValid"], (bool)fromFile["FileHasData"]));
-            Assert.Equal("10.0.0.1,10.0.0.2", (string)_provider.Send<ValidateIpRangeImportFileRequest>(new { FilePath = "10.0.0.1;10.0.0.2" })[0].Data["IpRange"]);
-            Assert.Equal(Newtonsoft.Json.Linq.JTokenType.Null, _provider.Send<ValidateIpRangeImportFileRequest>(new { FilePath = "" })[0].Data.Type);
+            Assert.Equal("10.0.0.1,10.0.0.2", (string)_provider.Answers("pnikey-validate-ip-range-import-file", new { FilePath = "10.0.0.1;10.0.0.2" })[0].Data["IpRange"]);
+            Assert.Equal(Newtonsoft.Json.Linq.JTokenType.Null, _provider.Answers("pnikey-validate-ip-range-import-file", new { FilePath = "" })[0].Data.Type);
         }
 
         [Fact]
         public void SaveNonDefaultSettings_KeepsTheCredentials()
         {
-            Assert.Empty(_provider.Send<SaveNonDefaultSettingsRequest>(new { UserName = "ops", Password = "pw", SNMPVersion = 3,
+            Assert.Empty(_provider.Answers("pnikey-save-non-default-settings", new { UserName = "ops", Password = "pw", SNMPVersion = 3,
                 ReadCommunityString = "r", ReadwriteCommunityString = "w", SNMPV3UserName = "u", SNMPV3AuthenticationPasswordType = 2 }));
-            var credentials = _provider.GetRequiredService<IDeviceCredentialService>();
+            var credentials = _provider.Get<IDeviceCredentialService>();
             var snmp = credentials.GetNonDefaultSnmpCredentials();
             Assert.Equal((3, "r", "w", "u", 2), (snmp.Version, snmp.ReadCommunityString, snmp.WriteCommunityString, snmp.UserName, snmp.AuthenticationAlgorithm));
             Assert.Equal(("ops", "pw"), (credentials.GetNonDefaultSshCredentials().UserIdentifier, credentials.GetNonDefaultSshCredentials().Password));
@@ -129,11 +128,11 @@ namespace Ixvalia.Pni.Tests.BL
         public void PreRequisites_CheckAndInstall()
         {
             // On Linux there is no VC++ runtime to install; libpcap is installed (.ci/run).
-            var check = _provider.Send<CheckPreRequisitesRequest>();
+            var check = _provider.Answers("pnikey-check-prereq");
             Assert.Equal(2, check.Count);
             Assert.Equal(1, (int)check[0].Data["IsVisualCppInstalled"]);
             Assert.Equal((1, true), ((int)check[1].Data["IsPCapInstalled"], (bool)check[1].Data["ActionCompleted"]));
-            var install = Assert.Single(_provider.Send<InstallPreRequisitesRequest>(new { IsPCapInstalled = -1, IsVisualCppInstalled = -1 })).Data;
+            var install = Assert.Single(_provider.Answers("pnikey-install-prereq", new { IsPCapInstalled = -1, IsVisualCppInstalled = -1 })).Data;
             Assert.Equal((1, 1, true), ((int)install["IsPCapInstalled"], (int)install["IsVisualCppInstalled"], (bool)install["ActionCompleted"]));
         }
 
@@ -149,9 +148,9 @@ namespace Ixvalia.Pni.Tests.BL
             Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
             try
             {
-                Assert.Empty(_provider.Send<OpenOnlineHelpRequest>(new { UserLanguage = 1033 }));
-                Assert.Empty(_provider.Send<OpenLicenseAgreementRequest>(new { UserLanguage = 1031, DocumentType = 2 }));
-                Assert.Empty(_provider.Send<CheckApplicationSecurityRequest>());
+                Assert.Empty(_provider.Answers("pnikey-open-online-help", new { UserLanguage = 1033 }));
+                Assert.Empty(_provider.Answers("pnikey-open-license-agreement", new { UserLanguage = 1031, DocumentType = 2 }));
+                Assert.Empty(_provider.Answers("pnikey-check-app-security"));
                 for (var i = 0; i < 50 && (!File.Exists(log) || File.ReadAllLines(log).Length < 2); i++)
                     System.Threading.Thread.Sleep(100);
             }
