@@ -104,6 +104,8 @@ namespace Ixvalia.Pni.DeviceInformationModel
             }
 
             DeviceOperationName operationName = DeviceOperationName.Layer3Request;
+            // The read is registered for the SCALANCE operating system (DeviceOperationsMeta); a device found by ICMP has none yet.
+            if (device is PniDevice pniDevice) pniDevice.OperatingSystem = DeviceOperatingSystem.SCALANCE_OS_EOS;
             FetchDeviceFamilyInBackGround(device, operationName);
         }
 

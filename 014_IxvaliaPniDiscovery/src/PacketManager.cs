@@ -202,10 +202,6 @@ namespace Ixvalia.Pni.Discovery
             IDcpDevice dcpDevice = null)
         {
             _IsBulkOperation = false;
-            // A communication factory reset is repeated every 3 s until it is stopped; every other
-            // DCP command is sent once.
-            _IsContinuousOperation = command == DcpControlCommand.DCPSet &&
-                                     subCommand == DcpControlSubCommand.FactoryResetCommunication;
             // A FactoryResetReset command sends nothing. It only stops a running continuous
             // operation by cancelling the token source created for that operation.
             var requiredStop = command == DcpControlCommand.DCPSet &&
@@ -228,6 +224,10 @@ namespace Ixvalia.Pni.Discovery
             {
                 Thread.Sleep(200);
             }
+            // A communication factory reset is repeated every 3 s until it is stopped; every other
+            // DCP command is sent once. Set after the wait: while set, the timer never closes the capture.
+            _IsContinuousOperation = command == DcpControlCommand.DCPSet &&
+                                     subCommand == DcpControlSubCommand.FactoryResetCommunication;
 
             // The XID window is cleared before sending, so replies to earlier requests fall
             // outside the new range.

@@ -18,7 +18,8 @@ namespace Ixvalia.Pni.NetworkDiscovery
     {
         /// <summary>
         /// An RTLS device is configured through RtlsConfigurationHandler instead of DCP, addressed at
-        /// the IP the scan stored for it; its changed record is sent once its operations are done.
+        /// the IP the scan stored for it; each status of the configuration is sent, and its changed record
+        /// once its operations are done.
         /// Returns false for any other protocol.
         /// </summary>
         public static bool ConfigureRtlsDevice(DeviceScanData device, ControlOperations operation, IRtlsConfigService rtlsConfigService,
@@ -30,15 +31,20 @@ namespace Ixvalia.Pni.NetworkDiscovery
             }
 
             var scannedDevice = device.Clone();
-            if (IPAddress.TryParse(informationModelService.GetDeviceInformation(device.MacAddress.ToString())?.IpAddress, out var scannedIp))
+            var known = informationModelService.GetDeviceInformation(device.MacAddress.ToString());
+            if (IPAddress.TryParse(known?.IpAddress, out var scannedIp))
             {
                 scannedDevice.IpAddress = scannedIp;
             }
 
             new RtlsConfigurationHandler((status, updatedDevice, channel, description) =>
                 {
+                    // The summary holds the address the device has from now on; a later job is addressed there.
                     if (status == OverallStatus.DeviceSummary)
-                        clientContext.NotifyData(updatedDevice.GetModel().ToTransferObjectData(), 1);
+                        informationModelService.AddDeviceInformation(new Core.Interfaces.DeviceInformationModel(device.MacAddress.ToString(),
+                            updatedDevice.IpAddress.ToString(), known?.DeviceType, known?.DeviceId, device.DeviceFamily), true);
+                    clientContext.NotifyData(status == OverallStatus.DeviceSummary ? updatedDevice.GetModel().ToTransferObjectData()
+                        : new ScanActionStatusData { Status = status.FirstName(), DeviceIdentifier = updatedDevice.MacAddress.ToString(), Description = description }.ToTransferObjectData(), 1);
                 }, rtlsConfigService, logger?.EventLogger, clientContext.OperationsIdentifier)
                 .Execute(new List<Tuple<DeviceScanData, DeviceScanData, ControlOperations>> { Tuple.Create(scannedDevice, device, operation) });
             return true;

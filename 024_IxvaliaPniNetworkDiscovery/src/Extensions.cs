@@ -18,12 +18,12 @@ namespace Ixvalia.Pni.NetworkDiscovery
     public static class Extensions
     {
         /// <summary>
-        /// The protocol's first declared name ("Dcp", "Icmp", ...), the one stored in ScanProtocol;
-        /// ToString may give any other name of the same value.
+        /// The value's first declared name ("Dcp", "Icmp", ...), the one stored in ScanProtocol and sent
+        /// to the client; ToString may give any other name of the same value.
         /// </summary>
-        public static string ProtocolName(this IxvaliaProtocolType protocol) =>
-            typeof(IxvaliaProtocolType).GetFields(BindingFlags.Public | BindingFlags.Static)
-                .FirstOrDefault(f => protocol.Equals(f.GetValue(null)))?.Name ?? protocol.ToString();
+        public static string FirstName<T>(this T value) where T : struct, Enum =>
+            typeof(T).GetFields(BindingFlags.Public | BindingFlags.Static)
+                .FirstOrDefault(f => value.Equals(f.GetValue(null)))?.Name ?? value.ToString();
 
         public static PniScanInterface GetModel(this IScanInterface scanInterface)
         {
@@ -52,7 +52,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
             {
                 var pbusParameters = GetBusParameters(dcpDevice.PbusParameters);
                 var imDataParameters = GetImDataParameters(dcpDevice.ImDataInfo);
-                return new DeviceScanData(dcpDevice.IxvaliaProtocol.ProtocolName(), dcpDevice.Manufacturer,
+                return new DeviceScanData(dcpDevice.IxvaliaProtocol.FirstName(), dcpDevice.Manufacturer,
                     dcpDevice.NameOfStation, dcpDevice.IpAddress, dcpDevice.SubnetMask, dcpDevice.Gateway,
                     dcpDevice.MacAddress, pbusParameters, imDataParameters, dcpDevice.DhcpSelectedOption, dcpDevice.ClientId)
                 {
@@ -68,7 +68,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 // Anything that splits this field must use the same separator and order.
                 var nameOfStation = rcdpDevice.SystemDescription + "$%" + rcdpDevice.DeviceMainSwVersion + "$%" +
                                     rcdpDevice.DeviceSerialNumber;
-                return new DeviceScanData(rcdpDevice.IxvaliaProtocol.ProtocolName(), nameOfStation, string.Empty,
+                return new DeviceScanData(rcdpDevice.IxvaliaProtocol.FirstName(), nameOfStation, string.Empty,
                     rcdpDevice.IpAddress, rcdpDevice.SubnetMask, rcdpDevice.Gateway, rcdpDevice.MacAddress, null,
                     null, DhcpSelectedOption.Disabled, null)
                 {
@@ -86,7 +86,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
             {
                 var deviceFamily = GetDeviceFamily(ioDevice.DeviceFamily);
 
-                var icmpDevice = new DeviceScanData(ioDevice.IxvaliaProtocol.ProtocolName(), ioDevice.DeviceType,
+                var icmpDevice = new DeviceScanData(ioDevice.IxvaliaProtocol.FirstName(), ioDevice.DeviceType,
                     string.Empty,
                     ioDevice.IpAddress, ioDevice.SubnetMask, ioDevice.Gateway, ioDevice.MacAddress, null, null,
                     ioDevice.DhcpSelectedOption, ioDevice.ClientId)
@@ -110,7 +110,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
             if (discoveredDevice is RtlsDevice rtlsDevice && discoveredDevice.IxvaliaProtocol.Equals(IxvaliaProtocolType.Rtls))
             {
-                return new DeviceScanData(rtlsDevice.IxvaliaProtocol.ProtocolName(), rtlsDevice.Manufacturer,
+                return new DeviceScanData(rtlsDevice.IxvaliaProtocol.FirstName(), rtlsDevice.Manufacturer,
                     string.Empty, rtlsDevice.IpAddress, rtlsDevice.SubnetMask, rtlsDevice.Gateway,
                     rtlsDevice.MacAddress, null, null,
                     rtlsDevice.IsDhcpEnabled ? DhcpSelectedOption.EnabledUntilReceivingDhcpAdress : DhcpSelectedOption.Disabled, string.Empty)
@@ -128,7 +128,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
             // Fallback for any other protocol or type mismatch: only the protocol and address
             // fields are kept, and manufacturer and name are empty.
-            return new DeviceScanData(discoveredDevice.IxvaliaProtocol.ProtocolName(), string.Empty, string.Empty,
+            return new DeviceScanData(discoveredDevice.IxvaliaProtocol.FirstName(), string.Empty, string.Empty,
                 discoveredDevice.IpAddress, discoveredDevice.SubnetMask, discoveredDevice.Gateway,
                 discoveredDevice.MacAddress, null, null, DhcpSelectedOption.Disabled, null);
         }

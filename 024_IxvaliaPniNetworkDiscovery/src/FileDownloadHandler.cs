@@ -54,7 +54,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
             _SettingManagement = settingManagement;
             // Only devices whose family is in this list get a download operation; every other
             // device is reported to the client as not supported.
-            SupportedDeviceFamilies = new List<DeviceFamily> { DeviceFamily.CommunicationProductRouter, DeviceFamily.ComputingDeviceSw, DeviceFamily.ScalanceMsps, DeviceFamily.ScalanceVxWorks, DeviceFamily.CloudConnectVxWorks, DeviceFamily.SinemaRc };
+            SupportedDeviceFamilies = new List<DeviceFamily> { DeviceFamily.ScalanceMsps, DeviceFamily.ScalanceMspsW, DeviceFamily.ScalanceVxWorks200, DeviceFamily.ScalanceVxWorks200W, DeviceFamily.ScalanceVxWorks300400, DeviceFamily.NornedexROS };
             _Log = logger?.EventLogger?.ForClass<FileDownloadHandler>().ForScenario(LogScenario.FileDownload);
         }
 

@@ -60,11 +60,11 @@ namespace Ixvalia.Pni.NetworkDiscovery
             // The ROS operating system additionally requires the ScalanceRos family, which is
             // checked in VerifyDeviceWithGivenType.
             SupportedDeviceFamilies = new List<DeviceFamily> {
-                DeviceFamily.Scalance_S,
-                DeviceFamily.S7_1500,
-                DeviceFamily.S7_1200,
-                DeviceFamily.ScalanceX0200,
-                DeviceFamily.ScalanceXMSeries_OS_1_10,
+                DeviceFamily.ScalanceMsps,
+                DeviceFamily.ScalanceMspsW,
+                DeviceFamily.ScalanceVxWorks200,
+                DeviceFamily.ScalanceVxWorks200W,
+                DeviceFamily.ScalanceVxWorks300400,
                 DeviceFamily.NornedexROS
             };
 
@@ -266,8 +266,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
             }
             else if (_OperatingSystem.Equals(DeviceOperatingSystem.S7_1200))
             {
-                // S7_1200 and Undefined are always rejected, even though S7_1200_CPU is in the
-                // supported families.
+                // S7_1200 and Undefined are always rejected.
                 return false;
             }
             else if (_OperatingSystem.Equals(DeviceOperatingSystem.Undefined))

@@ -59,13 +59,13 @@ namespace Ixvalia.Pni.NetworkDiscovery
             SupportedDeviceFamilies = new List<DeviceFamily>
             {
                 DeviceFamily.ScalanceMsps,
-                DeviceFamily.ScalanceVxWorks,
-                DeviceFamily.Pld,
-                DeviceFamily.Opc,
-                DeviceFamily.Xrn,
+                DeviceFamily.ScalanceMspsW,
+                DeviceFamily.ScalanceVxWorks200,
+                DeviceFamily.ScalanceVxWorks200W,
+                DeviceFamily.ScalanceVxWorks300400,
                 DeviceFamily.NornedexROS,
                 DeviceFamily.NornedexROX2,
-                DeviceFamily.ScalanceRox3
+                DeviceFamily.Ident
             };
         }
         protected IList<DeviceFamily> SupportedDeviceFamilies { get; set; }

@@ -202,8 +202,8 @@ namespace Ixvalia.Pni.NetworkDiscovery
             // Matches the scan protocol by enum name, ignoring case. ROS and RosCli devices get
             // address, mask and gateway only, with no DHCP fields. Every other protocol, including
             // Rox2, gets the full DHCP fields. This call throws if scanProtocol is null.
-            if (scanProtocol.Equals(IxvaliaProtocolType.ROSIcmp.ProtocolName(), StringComparison.InvariantCultureIgnoreCase)
-                || scanProtocol.Equals(IxvaliaProtocolType.RosCli.ProtocolName(), StringComparison.InvariantCultureIgnoreCase))
+            if (scanProtocol.Equals(IxvaliaProtocolType.ROSIcmp.FirstName(), StringComparison.InvariantCultureIgnoreCase)
+                || scanProtocol.Equals(IxvaliaProtocolType.RosCli.FirstName(), StringComparison.InvariantCultureIgnoreCase))
             {
                 actionData = AssignIpConfigurationDataROS(configurationData);
             }
@@ -405,9 +405,9 @@ namespace Ixvalia.Pni.NetworkDiscovery
             // Unlike SetIpConfiguration, Rox2 is grouped here with ROS and RosCli. Those protocols
             // read DHCP through GetDhcpParametersData, and all others through an empty
             // IpConfigurationData.
-            if (scanProtocol.Equals(IxvaliaProtocolType.ROSIcmp.ProtocolName(), StringComparison.InvariantCultureIgnoreCase)
-                || scanProtocol.Equals(IxvaliaProtocolType.RosCli.ProtocolName(), StringComparison.InvariantCultureIgnoreCase)
-                || scanProtocol.Equals(IxvaliaProtocolType.Rox2WinIcmp.ProtocolName(), StringComparison.InvariantCultureIgnoreCase))
+            if (scanProtocol.Equals(IxvaliaProtocolType.ROSIcmp.FirstName(), StringComparison.InvariantCultureIgnoreCase)
+                || scanProtocol.Equals(IxvaliaProtocolType.RosCli.FirstName(), StringComparison.InvariantCultureIgnoreCase)
+                || scanProtocol.Equals(IxvaliaProtocolType.Rox2WinIcmp.FirstName(), StringComparison.InvariantCultureIgnoreCase))
             {
                 actions.Add((IOActionName.GetDhcpParameters, new GetDhcpParametersData()));
                 return;
@@ -422,9 +422,9 @@ namespace Ixvalia.Pni.NetworkDiscovery
             bool added;
             // Uses the same protocol grouping as the DHCP read, so ROS, RosCli and Rox2 go through
             // the MAC-only path.
-            if (scanProtocol.Equals(IxvaliaProtocolType.ROSIcmp.ProtocolName(), StringComparison.InvariantCultureIgnoreCase)
-                || scanProtocol.Equals(IxvaliaProtocolType.RosCli.ProtocolName(), StringComparison.InvariantCultureIgnoreCase)
-                || scanProtocol.Equals(IxvaliaProtocolType.Rox2WinIcmp.ProtocolName(), StringComparison.InvariantCultureIgnoreCase))
+            if (scanProtocol.Equals(IxvaliaProtocolType.ROSIcmp.FirstName(), StringComparison.InvariantCultureIgnoreCase)
+                || scanProtocol.Equals(IxvaliaProtocolType.RosCli.FirstName(), StringComparison.InvariantCultureIgnoreCase)
+                || scanProtocol.Equals(IxvaliaProtocolType.Rox2WinIcmp.FirstName(), StringComparison.InvariantCultureIgnoreCase))
             {
                 added = AddSetDhcpParametersDataForRosOrRox2Devices(actions, configurationData.DhcpSelectedOption);
             }

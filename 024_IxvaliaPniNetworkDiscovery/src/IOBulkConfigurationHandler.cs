@@ -120,7 +120,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
             // For LLDP devices every requested operation is taken except port status and port
             // mirroring. operationList itself is left unchanged here, so the later checks still
             // see all of it.
-            if (deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.LLrpIxvalia.ProtocolName(),
+            if (deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.LLrpIxvalia.FirstName(),
                 StringComparison.InvariantCultureIgnoreCase))
             {
                 isHandled = true;
@@ -130,11 +130,11 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 IOActionsUtility.RemoveOperation(ref toConsider, operationToRemove);
             }
 
-            if (deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.RpcIxvalia.ProtocolName(),
+            if (deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.RpcIxvalia.FirstName(),
                 StringComparison.InvariantCultureIgnoreCase)
-                || deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WsIxvalia.ProtocolName(),
+                || deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WsIxvalia.FirstName(),
                 StringComparison.InvariantCultureIgnoreCase)
-                || deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WssIxvalia.ProtocolName(),
+                || deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WssIxvalia.FirstName(),
                 StringComparison.InvariantCultureIgnoreCase))
             {
                 var operationsToConsider = new List<Operations>()
@@ -150,7 +150,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 ConsiderOperationsForIoLayer(operationsToConsider, ref operationList, ref toConsider);
             }
 
-            if (deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.OpcUa.ProtocolName(),
+            if (deviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.OpcUa.FirstName(),
                 StringComparison.InvariantCultureIgnoreCase))
             {
                 var operationsToConsider = new List<Operations>()
@@ -374,14 +374,14 @@ namespace Ixvalia.Pni.NetworkDiscovery
             // Xnet500 is the fallback. Only LLDP maps to SCALANCE, and only Rpc and Ws map to S7,
             // so Wss and OPC UA keep the fallback.
             OSType osType = OSType.Xnet500;
-            if (ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.LLrpIxvalia.ProtocolName(),
+            if (ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.LLrpIxvalia.FirstName(),
                 StringComparison.InvariantCultureIgnoreCase))
             {
                 osType = OSType.SCALANCE;
             }
-            else if (ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.RpcIxvalia.ProtocolName(),
+            else if (ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.RpcIxvalia.FirstName(),
                          StringComparison.InvariantCultureIgnoreCase)
-                     || ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WsIxvalia.ProtocolName(),StringComparison.InvariantCultureIgnoreCase))
+                     || ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WsIxvalia.FirstName(),StringComparison.InvariantCultureIgnoreCase))
             {
                 osType = OSType.S7;
             }

@@ -111,13 +111,11 @@ namespace Ixvalia.Pni.NetworkDiscovery
             _CurrentOperationsIdentifier = request.ClientContext.OperationsIdentifier;
             // Registration happens before the device list is checked. With an empty list the
             // handler stays registered and no status is sent.
-            if (data.ProcessingType.Equals(RequestProcessingType.Background))
+            if (data?.ProcessingType == RequestProcessingType.Background)
             {
                 _RequestHandlersManager.AddBackGroundHandler(_OriginalOperationsIdentifier, this);
             }
 
-            // The null check comes after data has already been dereferenced above, so a null data
-            // throws before reaching it.
             if (data != null && data.ScannedDeviceList.Length > 0)
             {
                 if (_AppSettings.IsAdditionalInfoRequired)

@@ -43,9 +43,9 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
             SupportedDeviceFamilies = new List<DeviceFamily>
             {
-                DeviceFamily.DeviceClass_V1, DeviceFamily.DeviceClass_V2, DeviceFamily.DeviceClass_V3,
-                DeviceFamily.DeviceClass_V4, DeviceFamily.DeviceClass_V5, DeviceFamily.DeviceClass_V2_5,
-                DeviceFamily.DeviceClass_V3_3, DeviceFamily.DeviceClass_V4_P300X
+                DeviceFamily.ScalanceMsps, DeviceFamily.ScalanceMspsW, DeviceFamily.ScalanceVxWorks200,
+                DeviceFamily.ScalanceVxWorks200W, DeviceFamily.ScalanceVxWorks300400, DeviceFamily.NornedexROS,
+                DeviceFamily.NornedexROX2, DeviceFamily.Ident
             };
         }
 

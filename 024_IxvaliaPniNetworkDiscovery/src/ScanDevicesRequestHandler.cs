@@ -467,16 +467,16 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 _DeviceInformationModelService.UpdateDeviceFamily(iDevice.MacAddress, device.DeviceFamily);
             }
 
-            if (device.ScanProtocol.Equals(IxvaliaProtocolType.Icmp.ProtocolName()))
+            if (device.ScanProtocol.Equals(IxvaliaProtocolType.Icmp.FirstName()))
             {
                 // ICMP gives no family information, so the family is looked up in the background.
                 _DeviceInformationModelService.FetchScalenceDeviceFamilyInBackGround(iDevice);
             }
-            else if (device.ScanProtocol.Equals(IxvaliaProtocolType.LLDP.ProtocolName()) || device.ScanProtocol.Equals(IxvaliaProtocolType.IXVALIA_L2.ProtocolName()))
+            else if (device.ScanProtocol.Equals(IxvaliaProtocolType.LLDP.FirstName()) || device.ScanProtocol.Equals(IxvaliaProtocolType.IXVALIA_L2.FirstName()))
             {
                 _DeviceInformationModelService.UpdateDeviceFamily(iDevice.MacAddress, DeviceFamily.NonSiemensDevice);
             }
-            else if (device.ScanProtocol.Equals(IxvaliaProtocolType.PNIO_DCP.ProtocolName()))
+            else if (device.ScanProtocol.Equals(IxvaliaProtocolType.PNIO_DCP.FirstName()))
             {
                 _DeviceInformationModelService.UpdateDeviceFamily(iDevice.MacAddress, DeviceFamily.PnioDevice);
             }

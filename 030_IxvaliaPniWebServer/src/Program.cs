@@ -60,6 +60,7 @@ namespace Ixvalia.Pni.WebServer
 
             // The handlers above log through the facade, so it is filled before the host runs.
             ServicesFacade.LoggerService = webHost.Services.GetService(typeof(ILoggerService)) as ILoggerService;
+            ServiceUtilities.ConfigurationsStatusService = webHost.Services.GetService(typeof(IDeviceConfigruationsStatusService)) as IDeviceConfigruationsStatusService;
             webHost.Run();
         }
 

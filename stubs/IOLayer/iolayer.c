@@ -289,7 +289,7 @@ static void answer(const char *session, const char *ip, const char *op, int is_g
         FILE *fp;
         if (bar) *bar = 0; /* "<file> | <target version>" */
         if (strstr(action, "Load")) {
-            if ((fp = fopen(f, "rb"))) { fseek(fp, 0, SEEK_END); bytes = ftell(fp); fclose(fp); }
+            if ((fp = fopen(f, "rb")) || (colon && (fp = fopen(colon + 1, "rb")))) { fseek(fp, 0, SEEK_END); bytes = ftell(fp); fclose(fp); }
             else if (srv && *srv && port && strstr(action, "_5")) ok = !http_get(srv, port, f, &bytes, err);
             else if (srv && *srv && port) ok = !tftp(srv, port, f, 0, NULL, 0, &bytes, err);
             else ok = 0, snprintf(err, sizeof err, "Error : File %s does not exist", f);

@@ -38,10 +38,7 @@ namespace Ixvalia.Pni.Core.Interfaces
         Scalance_S = 16777216,
         Scalance_X = 33554432,
         Scalance = ScalanceMsps | ScalanceVxWorks200 | ScalanceVxWorks300400 | ScalanceVxWorks200W | ScalanceVxWorks500 | ScalanceMspsW,
-        ScalanceVxWorks = ScalanceVxWorks200 | ScalanceVxWorks300400 | ScalanceVxWorks200W | ScalanceVxWorks500,
-        // Families the 024 handlers name that no part produces: distinct values above the flag bits.
-        CommunicationProductRouter = 1 << 26, ComputingDeviceSw, CloudConnectVxWorks, SinemaRc, ScalanceX0200,
-        ScalanceXMSeries_OS_1_10, Pld, Opc, Xrn, ScalanceRox3, NonSiemensDevice, PnioDevice, DeviceClass_V1, DeviceClass_V2,
-        DeviceClass_V3, DeviceClass_V4, DeviceClass_V5, DeviceClass_V2_5, DeviceClass_V3_3, DeviceClass_V4_P300X
+        // Families the 024 handlers name that no part produces.
+        SinemaRc = 1 << 26, ScalanceRox3 = 1 << 27, NonSiemensDevice = 1 << 28, PnioDevice = 1 << 29
     }
 }

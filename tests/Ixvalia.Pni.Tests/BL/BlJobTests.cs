@@ -20,6 +20,7 @@ namespace Ixvalia.Pni.Tests.BL
         {
             var appDb = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(typeof(BlJobTests).Assembly.Location)),
                 "Project", "PniAppDatabase.db");
+            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
             if (File.Exists(appDb))
                 File.Delete(appDb);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -17,35 +18,25 @@ using Ixvalia.Pni.Discovery.Interfaces.Enums;
 using Ixvalia.Pni.HttpServer;
 using Ixvalia.Pni.NetworkDiscovery;
 using Ixvalia.Pni.Core.Entities;
-using Ixvalia.Pni.RequestProcessor;
-using Ixvalia.Pni.Tests.BL;
 using Ixvalia.Pni.TftpServer;
 using MediatR;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Ixvalia.Pni.Tests.NetworkDiscovery
 {
     /// <summary>
-    /// The req-* jobs of 024 that end on this machine, each sent through IMediator over the program's own
-    /// registration (030 ServiceCollectionExtension over 026 ServicesContainer) with a recording client context.
+    /// The req-* jobs of 024 that end on this machine, each sent by its key through the program's container and
+    /// IMediator (ProgramHost) with a recording client context.
     /// </summary>
     public class NetworkDiscoveryJobTests : IDisposable
     {
-        private readonly ServiceProvider _provider;
+        private readonly ProgramHost _provider = new ProgramHost();
         private readonly string _dir = Directory.CreateTempSubdirectory("nd").FullName;
 
-        public NetworkDiscoveryJobTests()
-        {
-            var services = new ServiceCollection();
-            foreach (var (service, implementation) in ServicesContainer.GetApplicationServices())
-                services.AddSingleton(service, implementation);
-            services.AddScoped<IClientContext, RecordingClientContext>();
-            services.AddSingleton<IConfiguration>(new ConfigurationBuilder().Build());
-            services.AddMediatR(typeof(PingRequest).Assembly);
-            _provider = services.BuildServiceProvider();
-        }
+        private List<(JToken Data, bool HasStatus)> Send(string key, object data = null) => _provider.Send(key, data).Quiet(300);
+
+        private static string Code(JToken status) => (string)status["Messages"][0]["Code"];
 
         public void Dispose()
         {
@@ -60,30 +51,28 @@ namespace Ixvalia.Pni.Tests.NetworkDiscovery
             .SelectMany(n => n.GetIPProperties().UnicastAddresses).Where(a => a.Address.AddressFamily == AddressFamily.InterNetwork)
             .Select(a => $"{a.Address}/{a.PrefixLength}").ToArray();
 
-        private void SelectScanInterface(string mac) => _provider.GetRequiredService<IAppSettingManagement>()
-            .SaveAppSettings(new PniAppSetting { SelectedScanInterface = new PniScanInterface { PhysicalAddress = mac }, IsDcp = true }, "admin");
-
         [Fact]
         public void HostAddressesAndScanInterfacesAreThoseOfThisMachine()
         {
-            var addresses = Assert.Single(_provider.Send<GetAllAvailableIpAddressesRequest>()).Data;
+            var addresses = Assert.Single(Send("req-get-all-available-ip-addresses")).Data;
             Assert.Equal(HostIpv4().OrderBy(a => a), addresses["IpAddresses"].Select(a => (string)a).OrderBy(a => a));
 
-            var interfaces = Assert.Single(_provider.Send<GetScanInterfacesRequest>()).Data["Value"];
+            var interfaces = Assert.Single(Send("req-get-scan_interfaces")).Data["Value"];
             var nic = NetworkInterface.GetAllNetworkInterfaces().First(n => n.Name == (string)interfaces[0]["ShortName"]);
             Assert.Equal(nic.GetPhysicalAddress().ToString(), (string)interfaces[0]["PhysicalAddress"]);
-            Assert.Contains(HostIpv4().First().Split('/')[0], (string)interfaces[0]["Name"]);
+            Assert.Contains(nic.GetIPProperties().UnicastAddresses.First(a => a.Address.AddressFamily == AddressFamily.InterNetwork).Address.ToString(),
+                (string)interfaces[0]["Name"]);
         }
 
         [Fact]
         public void PingAndCheckConnectionReachLoopback()
         {
-            var ping = _provider.Send<PingRequest>(new { ChangedDeviceList = new[] {
+            var ping = Send("req-ping", new { ChangedDeviceList = new[] {
                 new { IpAddress = "127.0.0.1", Gateway = "0.0.0.0", MacAddress = "02504E490001" }, new { IpAddress = "0.0.0.0", Gateway = "0.0.0.0", MacAddress = "02504E490002" } } });
-            Assert.Equal(new[] { "Ping-Device-Success", "Ping-Device-Invalid" }, ping.Take(2).Select(p => p.Data.Code()));
+            Assert.Equal(new[] { "Ping-Device-Success", "Ping-Device-Invalid" }, ping.Take(2).Select(p => Code(p.Data)));
             Assert.Equal("End", (string)ping[2].Data["Status"]);
 
-            var status = Assert.Single(_provider.Send<CheckConnectionRequest>(new { Devices = new[] {
+            var status = Assert.Single(Send("req-check-connection", new { Devices = new[] {
                 new { MacAddress = "02504E490001", IpConfiguration = new { IpAddress = "127.0.0.1" } } } })).Data;
             Assert.Equal(("02504E490001", (int)DeviceStatusType.Device, "Connected"),
                 ((string)status["DeviceIdentifier"], (int)status["Status"], (string)status["Description"]));
@@ -93,7 +82,7 @@ namespace Ixvalia.Pni.Tests.NetworkDiscovery
         public void ExportViewWritesTheActiveColumnsOfEachDevice()
         {
             var file = Path.Combine(_dir, "view.csv");
-            _provider.Send<ExportViewRequest>(new
+            Send("req-export-view", new
             {
                 FilePath = file,
                 ActiveColumns = new System.Collections.Generic.Dictionary<string, string>
@@ -112,7 +101,7 @@ namespace Ixvalia.Pni.Tests.NetworkDiscovery
                 .Concat(new byte[] { 1, 9, 0, 0, 0, 0, 0, 18 }).Concat(System.Text.Encoding.ASCII.GetBytes("6GK5204-2BB10-2AA3")).ToArray());
             var bad = Path.Combine(_dir, "bad.fwl");
             File.WriteAllBytes(bad, new byte[] { 1, 0, 0x2C, 0x01, 3, 65, 66, 67 });
-            string Parse(string path) => (string)Assert.Single(_provider.Send<ParseFirmwareFileRequest>(new
+            string Parse(string path) => (string)Assert.Single(Send("req-parse-firmware-file", new
                 { FirmwareFilePath = path, DeviceOperatingSystem = DeviceOperatingSystem.SCALANCE, RowId = 7 })).Data["Description"];
             Assert.Equal("ParseSuccess", Parse(fwl));
             Assert.Equal("ParseFail", Parse(bad));
@@ -121,21 +110,20 @@ namespace Ixvalia.Pni.Tests.NetworkDiscovery
         [Fact]
         public void CancelBackgroundOperationsCancelsTheRunningImRead()
         {
-            using var scope = _provider.CreateScope();
-            var context = (RecordingClientContext)scope.ServiceProvider.GetRequiredService<IClientContext>();
-            var imRead = (ReadImDataRequestHandler)scope.ServiceProvider.GetRequiredService<IRequestHandler<ReadImDataRequest, Unit>>();
-            ((IRequestHandler<ReadImDataRequest, Unit>)imRead).Handle(new ReadImDataRequest { ClientContext = context,
+            // A background IM read registered with the request handlers manager, as req-read-im-data registers it.
+            var imRead = (ReadImDataRequestHandler)_provider.Get<IRequestHandler<ReadImDataRequest, Unit>>();
+            ((IRequestHandler<ReadImDataRequest, Unit>)imRead).Handle(new ReadImDataRequest { ClientContext = new ProgramHost.Client(),
                 Data = new TransferData { Value = "{\"ProcessingType\":2,\"ScannedDeviceList\":[]}" } }, default);
             Assert.False(imRead.IsCancelled);
-            _provider.Send<CancelBackgroundOperationsRequest>();
+            Send("req-cancel-background-operations");
             Assert.True(imRead.IsCancelled);
         }
 
         [Fact]
         public void CloseInternalServerStopsTheFileServersAndCancelsTheJob()
         {
-            var tftp = _provider.GetRequiredService<IListenServer>();
-            var http = _provider.GetRequiredService<IRunServer>();
+            var tftp = _provider.Get<IListenServer>();
+            var http = _provider.Get<IRunServer>();
             int port;
             using (var probe = new UdpClient(0)) port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
             Assert.True(TftpServerUtility.ConfigureInternalServer(tftp, "127.0.0.1", _dir, port));
@@ -144,7 +132,7 @@ namespace Ixvalia.Pni.Tests.NetworkDiscovery
             TftpServerUtility.JobIdentifier = "file-job";
             Assert.True(tftp.ServerStatus && http.ServerStatus);
 
-            _provider.Send<CloseInternalServerRequest>();
+            Send("req-close-internal-server");
             Assert.False(tftp.ServerStatus || http.ServerStatus);
             Assert.Equal(string.Empty, TftpServerUtility.JobIdentifier);
         }
@@ -156,14 +144,14 @@ namespace Ixvalia.Pni.Tests.NetworkDiscovery
             var started = new TaskCompletionSource();
             var result = ScanResultDelegate.GetInstance((s, d, c, t) => { if (d != null) found.Add(d); },
                 (s, d, t) => { if (s == ScanStatus.IcmpScanStarted) started.TrySetResult(); });
-            var discovery = _provider.GetRequiredService<INetworkDiscovery>();
+            var discovery = _provider.Get<INetworkDiscovery>();
             discovery.GetScanInterfaces();
             var scan = Task.Run(() => discovery.StartScan("stop", null,
                 new ScanProfile(new ScanParameters(IxvaliaProtocolType.Icmp, new IcmpScanParameters(1000, 1, "127.0.0.1-127.15.255.255"))), result));
             Assert.True(started.Task.Wait(TimeSpan.FromSeconds(30)));
             Task.Delay(200).Wait();
 
-            _provider.Send<StopScanDevicesRequest>();
+            Send("req-stop-nodescan");
             Assert.True(scan.Wait(TimeSpan.FromSeconds(20)));
             Assert.True(found.Count < (1 << 20) - 1);
         }
@@ -184,14 +172,26 @@ namespace Ixvalia.Pni.Tests.NetworkDiscovery
         [Fact]
         public void DeviceJobsStopAtAMissingInterfaceOrInvalidParameters()
         {
-            var persistence = _provider.GetRequiredService<IProjectPersistence>();
+            var settings = _provider.Get<IAppSettingManagement>();
+            var before = new PniAppSetting();
+            settings.GetAppSettings("admin", ref before);
+            var persistence = _provider.Get<IProjectPersistence>();
             persistence.Delete<AppSetting>(s => s.UserName == "admin");
             persistence.SaveChanges();
-            var device = new { ScanProtocol = "Dcp", MacAddress = "02504E490001", IpAddress = "0.0.0.0", SubnetMask = "255.255.255.0", Gateway = "0.0.0.0" };
-            Assert.Equal("DeviceScan-NoInterfaceSelected", Assert.Single(_provider.Send<SetIpAddressRequest>(device)).Data.Code());
+            try
+            {
+                var device = new { ScanProtocol = "Dcp", MacAddress = "02504E490001", IpAddress = "0.0.0.0", SubnetMask = "255.255.255.0", Gateway = "0.0.0.0" };
+                Assert.Equal("DeviceScan-NoInterfaceSelected", Code(Assert.Single(Send("req-set-ip-address", device)).Data));
 
-            SelectScanInterface(_provider.GetRequiredService<INetworkDiscovery>().GetScanInterfaces().First().PhysicalAddress.ToString());
-            Assert.Equal("IpParametersInvalid", Assert.Single(_provider.Send<SetIpAddressRequest>(device)).Data.Code());
+                var mac = _provider.Get<INetworkDiscovery>().GetScanInterfaces().First().PhysicalAddress.ToString();
+                settings.SaveAppSettings(new PniAppSetting { SelectedScanInterface = new PniScanInterface { PhysicalAddress = mac }, IsDcp = true }, "admin");
+                Assert.Equal("IpParametersInvalid", Code(Assert.Single(Send("req-set-ip-address", device)).Data));
+            }
+            finally
+            {
+                if (before.SelectedScanInterface != null)
+                    settings.SaveAppSettings(before, "admin");
+            }
         }
     }
 }
