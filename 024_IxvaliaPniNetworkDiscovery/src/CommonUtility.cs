@@ -131,12 +131,12 @@ namespace Ixvalia.Pni.NetworkDiscovery
         }
 
         /// <summary>
-        /// Only an interface that is present but inactive fails. A null interface counts as valid
-        /// and sends nothing.
+        /// A null interface fails without a message (GetSelectedScanInterfaceAndCheckL2Protocols has
+        /// sent it); one that is present but inactive fails with the message below.
         /// </summary>
         public static bool IsInterfaceValid(IScanInterface _SelectedInterface,IClientContext clientContext)
         {
-            bool result = true;
+            bool result = _SelectedInterface != null;
             if (_SelectedInterface != null && !_SelectedInterface.IsActive)
             {
                 var scanFailureData = new NotificationActionData()
