@@ -46,6 +46,7 @@ namespace Ixvalia.Pni.Utilities
                                   operatingSystem: deviceOperatingSystem,
                                   ipConfiguration: ipAddressConfiguration,
                                   family: deviceFamily,
+                                  deviceType: deviceScanData.Manufacturer,
                                   deviceId: deviceScanData.DeviceId,
                                   vendorId: deviceScanData.VendorId,
                                   mlfb: deviceScanData.MLFB,
