@@ -35,15 +35,24 @@ namespace Ixvalia.Pni.Tests.Rtls
             responder.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             responder.Client.Bind(new IPEndPoint(IPAddress.Any, 30718));
             var cancel = new CancellationTokenSource();
-            _ = Task.Run(async () =>
+            // A thread of its own answers within the discovery's short reply window even when the thread pool is busy.
+            new Thread(() =>
             {
-                while (!cancel.IsCancellationRequested)
+                try
                 {
-                    var query = await responder.ReceiveAsync(cancel.Token);
-                    var answer = query.Buffer[3] == 0xF8 ? new byte[] { 0, 0, 0, 0xF9 }.Concat(record) : new byte[] { 0, 0, 0, 0xF7 }.Concat(firmware);
-                    await responder.SendAsync(answer.ToArray(), query.RemoteEndPoint, cancel.Token);
+                    while (!cancel.IsCancellationRequested)
+                    {
+                        var from = new IPEndPoint(IPAddress.Any, 0);
+                        var query = responder.Receive(ref from);
+                        var answer = query[3] == 0xF8 ? new byte[] { 0, 0, 0, 0xF9 }.Concat(record) : new byte[] { 0, 0, 0, 0xF7 }.Concat(firmware);
+                        responder.Send(answer.ToArray(), answer.Count(), from);
+                    }
                 }
-            });
+                catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+                {
+                    // The responder is closed when the test ends.
+                }
+            }) { IsBackground = true }.Start();
 
             var loopback = NetworkInterface.GetAllNetworkInterfaces().First(n => n.NetworkInterfaceType == NetworkInterfaceType.Loopback)
                 .GetIPProperties().UnicastAddresses.Where(a => a.Address.AddressFamily == AddressFamily.InterNetwork).ToList();
