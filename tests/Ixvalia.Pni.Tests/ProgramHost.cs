@@ -23,6 +23,12 @@ namespace Ixvalia.Pni.Tests
     {
         public IWebHost Host { get; } = new WebHostBuilder().UseStartup<Startup>().Build();
 
+        /// <summary>
+        /// One container for the jobs that scan the test network's interface: 014 keeps one packet manager per
+        /// interface for the process, tied to the NetworkDiscovery that made it (in the program, the one singleton).
+        /// </summary>
+        public static ProgramHost Scanning { get; } = new ProgramHost();
+
         public T Get<T>() => Host.Services.GetRequiredService<T>();
 
         public Client Send(string key, object data = null, string userName = "admin")

@@ -16,9 +16,7 @@ namespace Ixvalia.Pni.Tests.DcpJobs
     {
         private const string Pni0 = "02504E49FF01";
         private static readonly string[] Macs = { "02504E490001", "02504E490002" };
-        // One container for the class: 014 keeps one packet manager per interface for the process, and the scan's end
-        // reaches only the NetworkDiscovery that made it (in the program, the one singleton).
-        private static readonly ProgramHost _Host = new ProgramHost();
+        private static readonly ProgramHost _Host = ProgramHost.Scanning;
 
         public DcpJobsTests()
         {

@@ -17,13 +17,13 @@ namespace Ixvalia.Pni.Tests.RtlsJobs
     {
         private const string Host = "02504E49FF01", Device1 = "0252544C5301", Device2 = "0252544C5302", Device3 = "0252544C5303";
 
-        private static ProgramHost NewHost()
+        private static ProgramHost ScanningHost()
         {
-            var host = new ProgramHost();
+            var host = ProgramHost.Scanning;
             host.Send("pnikey-save-app-settings", new { SelectedScanInterface = new { PhysicalAddress = Host }, IsRtls = true });
             // As the client does at its start: list the interfaces (their set-up finishes in the background).
             host.Send("req-get-scan_interfaces");
-            SpinWait.SpinUntil(() => host.Get<INetworkDiscovery>().GetScanInterfaces().Any(i => i.IsInitialized && i.PhysicalAddress.ToString() == Host), 10000);
+            SpinWait.SpinUntil(() => host.Get<INetworkDiscovery>().GetScanInterfaces()?.Any(i => i.IsInitialized && i.PhysicalAddress.ToString() == Host) == true, 10000);
             return host;
         }
 
@@ -62,7 +62,7 @@ namespace Ixvalia.Pni.Tests.RtlsJobs
         [Fact]
         public void NodeScanListsTheRtlsDevicesAndEnds()
         {
-            using var host = NewHost();
+            var host = ScanningHost();
             var devices = Scan(host).OrderBy(d => (string)d["MacAddress"]).ToArray();
             Assert.Equal(new[] { Device1, Device2, Device3 }, devices.Select(d => (string)d["MacAddress"]));
             var third = devices[2];
@@ -74,7 +74,7 @@ namespace Ixvalia.Pni.Tests.RtlsJobs
         [Fact]
         public void SetIpAddressMovesTheDeviceAndReportsIt()
         {
-            using var host = NewHost();
+            var host = ScanningHost();
             var device = Scan(host).Single(d => (string)d["MacAddress"] == Device1);
             var set = Configure(host, "req-set-ip-address", device, "IpAddress", "192.168.250.110");
             Assert.Equal(new[] { OverallStatus.IpSuccess }, set.Statuses);
@@ -88,7 +88,7 @@ namespace Ixvalia.Pni.Tests.RtlsJobs
         [Fact]
         public void SetDhcpClientSwitchesDhcpOnAndOff()
         {
-            using var host = NewHost();
+            var host = ScanningHost();
             var device = Scan(host).Single(d => (string)d["MacAddress"] == Device2);
             Assert.Equal(new[] { OverallStatus.DchpSuccess }, Configure(host, "req-set-dhcp-client", device, "IsDhcpEnabled", true).Statuses);
             device = ScanUntil(host, Device2, "IsDhcpEnabled", true);
@@ -101,7 +101,7 @@ namespace Ixvalia.Pni.Tests.RtlsJobs
         [Fact]
         public void ADeviceThatIsNotThereOrRefusesTcpFails()
         {
-            using var host = NewHost();
+            var host = ScanningHost();
             var devices = Scan(host);
             // A record of a device no longer at its address: the reachability check fails.
             var gone = devices.Single(d => (string)d["MacAddress"] == Device2).DeepClone();
