@@ -1,9 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
-using MediatR;
-using Microsoft.Extensions.DependencyInjection;
-using Newtonsoft.Json;
 using Ixvalia.Pni.Core.Interfaces;
 using Ixvalia.Pni.Core.Model;
 using Newtonsoft.Json.Linq;
@@ -15,18 +10,6 @@ namespace Ixvalia.Pni.Tests.BL
         /// <summary>Sends the job's key through the program (ProgramHost) and returns what the client got.</summary>
         public static List<(JToken Data, bool HasStatus)> Answers(this ProgramHost host, string key, object data = null,
             string userName = "admin") => host.Send(key, data, userName).Quiet(300);
-
-        /// <summary>Sends the request type through the given provider's IMediator, as RequestProcessor does.</summary>
-        public static List<(JToken Data, bool HasStatus)> Send<T>(this IServiceProvider provider, object data = null,
-            string userName = "admin") where T : ApiBaseRequest, new()
-        {
-            using var scope = provider.CreateScope();
-            var context = (RecordingClientContext)scope.ServiceProvider.GetRequiredService<IClientContext>();
-            context.UserData = new PniUser { UserName = userName };
-            var request = new T { ClientContext = context, Data = new TransferData { Value = JsonConvert.SerializeObject(data) } };
-            scope.ServiceProvider.GetRequiredService<IMediator>().Send((IRequest<Unit>)request).GetAwaiter().GetResult();
-            return context.Sent.Select(s => (JToken.Parse(s.Data), s.HasStatus)).ToList();
-        }
 
         public static string Code(this JToken status) => (string)status["Messages"][0]["Code"];
     }
