@@ -5,7 +5,7 @@
  * It talks SNMP/CLI/NetConf to no device: it keeps per device address the parameters earlier sets wrote and the
  * credentials it holds (SNMP "public"/"private", no v3 user, CLI "admin"/"admin" until a SetLocalUser changes them) and
  * answers gets from them, with defaults for a device it has not seen (DeviceFamily from PNI_IO_STUB_FAMILY, for all or
- * per address, else MSPS).
+ * per address, else MSPS); a device identification passes only for the OS of the device's family.
  * File transfers are done for real: a load reads the local file, else pulls it from the given server (TFTP, or HTTP
  * for LoadFirmwareToDevice_5); a save writes the device's parameters to the local path (SFTP) or pushes them to the
  * server by TFTP write. Other credentials, a missing file or a failed transfer answer "failed" with an error. */
@@ -180,6 +180,7 @@ static const char *fallback(dev *d, const char *k, char *tmp) /* value of a devi
         }
         return all;
     }
+    if (!strcmp(k, "Device Type")) return "PNI stand-in device";
     if (!strcmp(k, "DHCP Mode")) return "Static";
     if (!strcmp(k, "IPAddress")) return d->ip;
     if (!strcmp(k, "Firmware version") || !strcmp(k, "Software version")) return *d->fw ? d->fw : "V1.0";
@@ -322,6 +323,11 @@ static void answer(const char *session, const char *ip, const char *op, int is_g
     pthread_mutex_lock(&mx);
     for (i = 0; i < 16; i++) if (cancelled[i] && session && !strcmp(cancelled[i], session)) ok = 0, snprintf(err, sizeof err, "Error : Cancelled");
     dev *d = device(ip);
+    if (strstr(action, "DeviceInformation_ROS") || strstr(action, "ScanInfo") || strstr(action, "ROX2Device")) { /* identification */
+        const char *f = get_p(d, "DeviceFamily") ? get_p(d, "DeviceFamily") : fallback(d, "DeviceFamily", tmp);
+        int os = !strcmp(f, "ROS") ? 'R' : !strcmp(f, "ROX2") ? 'X' : 'S'; /* only a device of the action's OS answers */
+        if (os != (strstr(action, "_ROS") ? 'R' : strstr(action, "ROX2") ? 'X' : 'S')) ok = 0, snprintf(err, sizeof err, "Error : No answer from %s", ip);
+    }
     puts_(&b, ok ? ",\"actionStatus\":\"passed\",\"resultData\":[" : ",\"actionStatus\":\"failed\",\"resultData\":[");
     if (!ok) param(&b, "Description", err, err);
     else {

@@ -62,6 +62,27 @@ namespace Ixvalia.Pni.Tests.DcpJobs
         }
 
         [Fact]
+        public void IcmpScanIdentifiesTheDevicesThroughTheIOLayer()
+        {
+            // DCP off, so the devices are found by ping; the IO layer stand-in holds them as MSPS (SCALANCE) devices.
+            Dictionary<string, JToken> ScanByPing(object modes)
+            {
+                var settings = JObject.FromObject(new { SelectedScanInterface = new { PhysicalAddress = Pni0 }, IsIcmp = true,
+                    IpRange = "192.168.250.11-192.168.250.12", TimeOutIntervalInMilliSeconds = 1000, NumberOfTrials = 2 });
+                settings.Merge(JObject.FromObject(modes));
+                _Host.Send("pnikey-save-app-settings", settings.ToString());
+                return Scan();
+            }
+            var unidentified = ScanByPing(new { IsRosIcmp = true });
+            Assert.Equal(Macs, unidentified.Keys.OrderBy(m => m));
+            Assert.All(unidentified.Values, d => Assert.Equal(("Icmp", ""), ((string)d["ScanProtocol"], (string)d["Manufacturer"])));
+
+            var identified = ScanByPing(new { IsRosIcmp = true, IsScalanceIcmp = true });
+            Assert.Equal(new[] { "ScalanceIcmp PNI stand-in device SN-192.168.250.11", "ScalanceIcmp PNI stand-in device SN-192.168.250.12" },
+                identified.Values.Select(d => $"{d["ScanProtocol"]} {d["Manufacturer"]} {d["SerialNumber"]}").OrderBy(d => d));
+        }
+
+        [Fact]
         public void NameAndIpSetShowInTheNextScan()
         {
             var found = Scan();
