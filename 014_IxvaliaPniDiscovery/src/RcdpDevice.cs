@@ -37,7 +37,7 @@ namespace Ixvalia.Pni.Discovery
 
         #region IDeviceImData
 
-        public IxvaliaProtocolType IxvaliaProtocol { get; } = IxvaliaProtocolType.Profinet;
+        public IxvaliaProtocolType IxvaliaProtocol { get; } = IxvaliaProtocolType.Rcdp;
         public string DevicePendingBootSwVersion { get; private set; }
         public string SystemName { get; private set; }
         public string SystemLocation { get; private set; }

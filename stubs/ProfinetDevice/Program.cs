@@ -2,10 +2,11 @@
 // not a device implementation. Run it as root inside the network namespace that netns.sh makes, on
 // the device end of the veth pair:
 //   ip netns exec pnidev dotnet ProfinetDevice.dll [--interface pnidev0] [--devices 2] [--ip 192.168.250.11]
-//       [--mask 255.255.255.0] [--gateway 0.0.0.0]
+//       [--mask 255.255.255.0] [--gateway 0.0.0.0] [--rcdp-devices 2] [--rcdp-ip 192.168.250.31]
 // It simulates --devices devices, device n with MAC 02:50:4E:49:00:0n and the n-th address from --ip,
 // and answers for each of them, from its state: DCP (Device.cs), ARP and ICMP echo for its address,
-// and DCE/RPC on UDP 34964 (Rpc.cs). Frames are sent only on the given interface.
+// and DCE/RPC on UDP 34964 (Rpc.cs). It also simulates --rcdp-devices RCDP devices (Rcdp.cs), device n
+// with MAC 02:50:4E:49:01:0n and the n-th address from --rcdp-ip. Frames are sent only on the given interface.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,6 +23,7 @@ namespace ProfinetDevice
     internal static class Program
     {
         private static List<Device> _Devices;
+        private static List<RcdpDevice> _RcdpDevices;
         private static LibPcapLiveDevice _Nic;
 
         private static int Main(string[] args)
@@ -33,14 +35,17 @@ namespace ProfinetDevice
             }
 
             var ifName = Arg("interface", "pnidev0");
-            var first = IPAddress.Parse(Arg("ip", "192.168.250.11")).GetAddressBytes();
-            _Devices = Enumerable.Range(1, int.Parse(Arg("devices", "2"))).Select(n =>
-            {
-                var ip = (byte[])first.Clone();
-                ip[3] += (byte)(n - 1);
-                return new Device(n, new IPAddress(ip), IPAddress.Parse(Arg("mask", "255.255.255.0")),
-                    IPAddress.Parse(Arg("gateway", "0.0.0.0")));
-            }).ToList();
+            // Device n gets the n-th address from the first one.
+            List<T> Devices<T>(string prefix, string firstIp, Func<int, IPAddress, IPAddress, IPAddress, T> device) =>
+                Enumerable.Range(1, int.Parse(Arg(prefix + "devices", "2"))).Select(n =>
+                {
+                    var ip = IPAddress.Parse(Arg(prefix + "ip", firstIp)).GetAddressBytes();
+                    ip[3] += (byte)(n - 1);
+                    return device(n, new IPAddress(ip), IPAddress.Parse(Arg("mask", "255.255.255.0")),
+                        IPAddress.Parse(Arg("gateway", "0.0.0.0")));
+                }).ToList();
+            _Devices = Devices("", "192.168.250.11", (n, ip, mask, gateway) => new Device(n, ip, mask, gateway));
+            _RcdpDevices = Devices("rcdp-", "192.168.250.31", (n, ip, mask, gateway) => new RcdpDevice(n, ip, mask, gateway));
 
             _Nic = CaptureDeviceList.Instance.OfType<LibPcapLiveDevice>().FirstOrDefault(x => x.Name == ifName);
             if (_Nic == null)
@@ -49,10 +54,11 @@ namespace ProfinetDevice
                 return 1;
             }
             _Nic.Open(DeviceModes.Promiscuous, 10);
-            _Nic.Filter = "ether proto 0x8892 or arp or icmp or udp port 34964 or (vlan and ether proto 0x8892)";
+            _Nic.Filter = "ether proto 0x8892 or arp or icmp or udp port 34964 or (vlan and ether proto 0x8892) or ether[14:2] == 0xaaaa";
             _Nic.OnPacketArrival += (s, e) => Receive(e.GetPacket().Data);
             _Nic.StartCapture();
             _Devices.ForEach(d => Console.WriteLine($"ready on {ifName}: {d}"));
+            _RcdpDevices.ForEach(d => Console.WriteLine($"ready on {ifName}: {d}"));
             Thread.Sleep(Timeout.Infinite);
             return 0;
         }
@@ -64,7 +70,13 @@ namespace ProfinetDevice
                 if (f.Length < 14) return;
                 var dst = new PhysicalAddress(f[..6]);
                 var src = new PhysicalAddress(f[6..12]);
-                if (_Devices.Any(d => d.Mac.Equals(src))) return; // our own replies
+                if (_Devices.Any(d => d.Mac.Equals(src)) || _RcdpDevices.Any(d => d.Mac.Equals(src))) return; // our own replies
+                if (Buf.Be16(f, 12) <= 1500 && f[14] == 0xAA && f[15] == 0xAA) // IEEE 802.3 with LLC/SNAP: RCDP
+                {
+                    foreach (var answer in _RcdpDevices.Select(d => (d.Mac, llc: d.Rcdp(f, dst))).Where(x => x.llc != null))
+                        Send(new Buf().Raw(src.GetAddressBytes()).Raw(answer.Mac.GetAddressBytes()).U16(answer.llc.Length).Raw(answer.llc).ToArray());
+                    return;
+                }
                 int o = Buf.Be16(f, 12) == 0x8100 ? 16 : 12;
                 if (Buf.Be16(f, o) == 0x8892 && f.Length >= o + 14)
                 {

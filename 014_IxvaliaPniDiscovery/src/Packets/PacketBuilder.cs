@@ -4,6 +4,7 @@ using System.Net.NetworkInformation;
 using System.Text;
 using Ixvalia.Pni.Discovery.Command;
 using Ixvalia.Pni.Discovery.Interfaces;
+using Ixvalia.Pni.Discovery.Interfaces.Enums;
 using Ixvalia.Pni.Discovery.Packets.Extensions;
 using Ixvalia.Pni.Discovery.Statics;
 using PacketDotNet;
@@ -16,7 +17,7 @@ namespace Ixvalia.Pni.Discovery.Packets
     /// Builds the frames of the DCP and RCDP requests. A DCP request is an Ethernet frame with a
     /// priority-only VLAN tag around the DCP PDU: Identify goes to the DCP multicast address with
     /// FrameID 0xFEFE, Get and Set go to the device with FrameID 0xFEFD. An RCDP request is an
-    /// IEEE 802.3 frame with the LLC/SNAP header and the RCDP header.
+    /// IEEE 802.3 frame with the LLC/SNAP header and the RCDP header, and for a Get or Set the SNMP variables.
     /// </summary>
     internal static class PacketBuilder
     {
@@ -62,13 +63,15 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         public static IPacketBuilder BuildRcdpPacket(RcdpCommandParameters parameters)
         {
+            // A Get or a Set carries its SNMP variables after the header, in the form SnmpV2Pdu reads them.
+            var snmp = parameters.OperationCode == RcdpOperationCode.Snmp ? SnmpVariables(parameters) : new byte[0];
             var rcdp = new byte[RcdpV3Fields.HeaderLength];
             var offset = 0;
-            rcdp.Write(ref offset, (ushort)rcdp.Length, Endianness.BigEndian);
+            rcdp.Write(ref offset, (ushort)(rcdp.Length + snmp.Length), Endianness.BigEndian);
             rcdp[offset++] = (byte)parameters.ProtocolVersion;
             rcdp.Write(ref offset, (ushort)_RcdpSequenceGenerator.NextId, Endianness.BigEndian);
             rcdp[offset] = (byte)parameters.OperationCode;
-            var rcdpPacket = new RcdpV3PacketBuilder(new RcdpV3Packet(new ByteArraySegment(rcdp)));
+            var rcdpPacket = new RcdpV3PacketBuilder(new RcdpV3Packet(new ByteArraySegment(rcdp)) { PayloadData = snmp });
 
             var llc = new byte[LlcFields.HeaderLength];
             offset = 0;
@@ -82,7 +85,66 @@ namespace Ixvalia.Pni.Discovery.Packets
             var destination = parameters.RcdpDevice?.MacAddress ?? PhysicalAddress.Parse(FixedMacIp.RcdpMulticastMac);
             // IEEE 802.3: the type field carries the length of the LLC frame.
             return new EthernetPacketBuilder(parameters.ScanInterface.PhysicalAddress, destination,
-                (EthernetType)(llc.Length + rcdp.Length), llcPacket);
+                (EthernetType)(llc.Length + rcdp.Length + snmp.Length), llcPacket);
+        }
+
+        /// <summary>
+        /// The SNMP variable bindings of the sub-commands, a BER SEQUENCE of SEQUENCE { OBJECT IDENTIFIER, value }:
+        /// a Get asks for each OID with NULL, a Set carries the device's wanted value. An identification has none.
+        /// </summary>
+        private static byte[] SnmpVariables(RcdpCommandParameters parameters)
+        {
+            var isSet = parameters.Command == RcdpControlCommand.Set;
+            var bindings = parameters.SubCommands.SelectMany(x => SnmpBindings(x, parameters.RcdpDevice))
+                .SelectMany(x => Ber(0x30, Ber(0x06, Oid(x.oid)).Concat(isSet ? x.value : Ber(0x05)).ToArray())).ToArray();
+            return bindings.Length == 0 ? bindings : Ber(0x30, bindings);
+        }
+
+        /// <summary>
+        /// The OIDs of a sub-command and, for a Set, their BER values: IP address, name, contact and location of
+        /// the device; the LED flashes while DeviceCommIdentify is 300 and stops at 0 (what RcdpOperatingUnit checks).
+        /// </summary>
+        private static IEnumerable<(string oid, byte[] value)> SnmpBindings(RcdpControlSubCommand subCommand, IRcdpDevice device)
+        {
+            switch (subCommand)
+            {
+                case RcdpControlSubCommand.Snmp:
+                    return typeof(RcdpV3DiscoveryOid).GetFields().Select(x => ((string)x.GetRawConstantValue(), (byte[])null));
+                case RcdpControlSubCommand.IpAddress:
+                    return new[] { (RcdpV3DiscoveryOid.IpAddress, Ber(0x40, device.IpAddress.GetAddressBytes())),
+                        (RcdpV3DiscoveryOid.SubnetMask, Ber(0x40, device.SubnetMask.GetAddressBytes())),
+                        (RcdpV3DiscoveryOid.DefaultGateway, Ber(0x40, device.Gateway.GetAddressBytes())) };
+                case RcdpControlSubCommand.SystemName:
+                    return new[] { (RcdpV3DiscoveryOid.SystemName, Ber(0x04, Encoding.UTF8.GetBytes(device.SystemName ?? string.Empty))) };
+                case RcdpControlSubCommand.SystemContact:
+                    return new[] { (RcdpV3DiscoveryOid.SystemContact, Ber(0x04, Encoding.UTF8.GetBytes(device.SystemContact ?? string.Empty))) };
+                case RcdpControlSubCommand.SystemLocation:
+                    return new[] { (RcdpV3DiscoveryOid.SystemLocation, Ber(0x04, Encoding.UTF8.GetBytes(device.SystemLocation ?? string.Empty))) };
+                case RcdpControlSubCommand.FlashLedStart:
+                case RcdpControlSubCommand.FlashLedStop:
+                    return new[] { (RcdpV3DiscoveryOid.DeviceCommIdentify,
+                        Ber(0x02, subCommand == RcdpControlSubCommand.FlashLedStart ? new byte[] { 0x01, 0x2C } : new byte[] { 0 })) };
+                default:
+                    return new (string, byte[])[0];
+            }
+        }
+
+        /// <summary>
+        /// BER tag, length (short form, or long form from 128 bytes on) and contents.
+        /// </summary>
+        private static byte[] Ber(byte tag, params byte[] contents) => new[] { tag }
+            .Concat(contents.Length < 0x80 ? new[] { (byte)contents.Length } : new byte[] { 0x82, (byte)(contents.Length >> 8), (byte)contents.Length })
+            .Concat(contents).ToArray();
+
+        /// <summary>
+        /// BER contents of an OBJECT IDENTIFIER: 40 * first + second, then each number in base 128, high bit on all
+        /// bytes but the last.
+        /// </summary>
+        private static byte[] Oid(string oid)
+        {
+            var ids = oid.Split('.').Select(uint.Parse).ToList();
+            return new[] { ids[0] * 40 + ids[1] }.Concat(ids.Skip(2)).SelectMany(id => Enumerable.Range(0, 5).Reverse()
+                .Where(i => i == 0 || id >> (7 * i) != 0).Select(i => (byte)((id >> (7 * i)) & 0x7F | (i > 0 ? 0x80 : 0)))).ToArray();
         }
 
         /// <summary>

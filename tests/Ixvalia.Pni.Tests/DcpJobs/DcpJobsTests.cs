@@ -25,8 +25,8 @@ namespace Ixvalia.Pni.Tests.DcpJobs
             _Host.Send("req-get-scan_interfaces").WaitFor(p => p["Value"] != null);
         }
 
-        private void Settings(string nic = Pni0, bool imData = false, string icmpRange = null) => _Host.Send("pnikey-save-app-settings",
-            new { SelectedScanInterface = new { PhysicalAddress = nic }, IsDcp = true, IsAdditionalInfoRequired = imData,
+        private void Settings(string nic = Pni0, bool imData = false, string icmpRange = null, bool rcdp = false) => _Host.Send("pnikey-save-app-settings",
+            new { SelectedScanInterface = new { PhysicalAddress = nic }, IsDcp = true, IsRcdp = rcdp, IsAdditionalInfoRequired = imData,
                 IsIcmp = icmpRange != null, IpRange = icmpRange, TimeOutIntervalInMilliSeconds = 2000, NumberOfTrials = 3 });
 
         private static string Code(JToken push) => (string)push["Messages"]?[0]?["Code"];
@@ -59,6 +59,19 @@ namespace Ixvalia.Pni.Tests.DcpJobs
 
             Settings("02504E49FFFF");
             Assert.Equal("DeviceScan-AppSettingError", Code(_Host.Send("req-nodescan").WaitFor(p => Code(p) != null)));
+        }
+
+        [Fact]
+        public void RcdpScanListsTheRcdpDevicesWithTheirData()
+        {
+            // The RCDP devices of the stand-in (02504E490101/2) answer the RCDP scan that runs after DCP with IsRcdp.
+            Settings(rcdp: true);
+            var client = _Host.Send("req-nodescan");
+            client.WaitFor(p => (string)p["Status"] == "ScanCompleted");
+            var found = client.Received.Select(r => r.Data).Where(d => ((string)d["MacAddress"])?.StartsWith("02504E4901") == true)
+                .Select(d => $"{d["MacAddress"]} {d["ScanProtocol"]} {d["Manufacturer"]} {d["DeviceName"]} {d["IpAddress"]}").Distinct();
+            Assert.Equal(new[] { "02504E490101 Rcdp RCDP stand-in device 1$%2.1.1$%RC00000001 rcdp-standin-1 192.168.250.31",
+                "02504E490102 Rcdp RCDP stand-in device 2$%2.1.2$%RC00000002 rcdp-standin-2 192.168.250.32" }, found.OrderBy(d => d));
         }
 
         [Fact]
