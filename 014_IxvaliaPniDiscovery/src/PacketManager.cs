@@ -426,6 +426,11 @@ namespace Ixvalia.Pni.Discovery
                 }
             }
 
+            // The identify before a bulk unit's Sets looks for the device by the name the scan found, not the one to set.
+            if (command == DcpControlCommand.IdentifyRequest && subCommand == DcpControlSubCommand.TemporarilyForOnce
+                && _DcpDevices.TryGetValue(dcpDevice.MacAddress, out var scannedDevice))
+                dcpDevice = scannedDevice;
+
             var packet =
                 DiscoveryServiceUtils.CreatePacket(_ScanInterface, command, subCommand, dcpDevice);
             // If no DCP builder is produced, nothing is sent and no XID is recorded.

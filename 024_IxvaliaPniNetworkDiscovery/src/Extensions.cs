@@ -309,6 +309,11 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 case IxvaliaProtocolType.Rox2WinIcmp:
                 case IxvaliaProtocolType.ROSIcmp:
                 case IxvaliaProtocolType.ScalanceIcmp:
+                case IxvaliaProtocolType.LLrpIxvalia:
+                case IxvaliaProtocolType.RpcIxvalia:
+                case IxvaliaProtocolType.WsIxvalia:
+                case IxvaliaProtocolType.WssIxvalia:
+                case IxvaliaProtocolType.OpcUa:
                     return GetIODevice(deviceScanData);
                 case IxvaliaProtocolType.Rtls:
                     return GetRtlsDevice(deviceScanData);

@@ -13,7 +13,8 @@ namespace Ixvalia.Pni.Utilities
             List<Operations> operations = new List<Operations>();
             foreach(Operations operation in Enum.GetValues(typeof(Operations)))
             {
-                if (operation.Equals(Operations.None)==false)
+                // Aliases give a value once per name; each operation is listed once.
+                if (operation.Equals(Operations.None)==false && !operations.Contains(operation))
                 {
                     if (operationsList.HasFlag(operation))
                     {

@@ -27,7 +27,7 @@ namespace Ixvalia.Pni.Tests.Start
             "pnikey-open-online-help pnikey-open-license-agreement req-stop-nodescan req-get-all-available-ip-addresses req-ping " +
             "req-check-connection req-set-ip-address req-set-profinet-name req-set-dhcp-client req-reset-to-factory req-flash-led " +
             "req-read-im-data req-restart-device req-file-upload req-file-download req-firmware-upload req-parse-firmware-file " +
-            "req-export-view req-cancel-background-operations req-close-internal-server req-open-system-defined-browser";
+            "req-export-view req-cancel-background-operations req-close-internal-server req-open-system-defined-browser req-bulk-configuration";
 
         [Fact]
         public void HostRoutesEveryJobKeyToARequestAndItsHandler()

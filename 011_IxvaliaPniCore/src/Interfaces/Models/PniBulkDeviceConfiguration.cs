@@ -17,7 +17,7 @@ namespace Ixvalia.Pni.Core.Interfaces.Models
 
         public Operations OperationsList { get; set; }
 
-        public PniConfigurationData ChangedData { get; set; }
+        public DeviceScanData ChangedData { get; set; }
 
         public SelectedProfinetNameIdentifer SelectedProfinetNameIdentifer { get; set; }
 

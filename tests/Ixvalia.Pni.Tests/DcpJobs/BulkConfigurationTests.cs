@@ -1,0 +1,95 @@
+using System.Collections.Generic;
+using System.Linq;
+using Ixvalia.Pni.Core.Interfaces;
+using Ixvalia.Pni.Core.Interfaces.Enums;
+using Ixvalia.Pni.Utilities;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Ixvalia.Pni.Tests.DcpJobs
+{
+    /// <summary>
+    /// req-bulk-configuration sent as the program routes it (ProgramHost) to the PROFINET device stand-ins of the
+    /// test network and to the IO layer stand-in. Each test sets back what it changes.
+    /// </summary>
+    public class BulkConfigurationTests
+    {
+        private static readonly string[] Macs = { "02504E490001", "02504E490002" };
+        private static readonly ProgramHost _Host = ProgramHost.Scanning;
+
+        public BulkConfigurationTests()
+        {
+            // As Program.Main does once the container is built: the IO layer's progress goes through this service.
+            ServiceUtilities.ConfigurationsStatusService = _Host.Get<IDeviceConfigruationsStatusService>();
+            _Host.Send("pnikey-save-app-settings", new { SelectedScanInterface = new { PhysicalAddress = "02504E49FF01" }, IsDcp = true });
+            _Host.Send("req-get-scan_interfaces").WaitFor(p => p["Value"] != null);
+        }
+
+        private static Dictionary<string, JToken> Scan()
+        {
+            var client = _Host.Send("req-nodescan");
+            client.WaitFor(p => (string)p["Status"] == "ScanCompleted");
+            return client.Received.Select(r => r.Data).Where(d => Macs.Contains((string)d["MacAddress"])).ToDictionary(d => (string)d["MacAddress"]);
+        }
+
+        /// <summary>Sends the request and returns what the client got until its end.</summary>
+        private static List<JToken> Bulk(IEnumerable<JToken> devices, Operations operations, object changedData = null)
+        {
+            var client = _Host.Send("req-bulk-configuration", new { ChangedDeviceList = devices, OperationsList = operations, ChangedData = changedData,
+                SelectedProfinetNameIdentifer = SelectedProfinetNameIdentifer.Sequence, SeqeunceStartIdentifier = 1 });
+            client.WaitFor(p => (string)p["Status"] == "End", 60);
+            // The discovery closes its capture just after the end; a scan waits for that.
+            client.Quiet(1000);
+            return client.Received.Select(r => r.Data).ToList();
+        }
+
+        private static void Set(string key, JToken device, object changes)
+        {
+            var d = device.DeepClone();
+            ((JObject)d).Merge(JObject.FromObject(changes));
+            _Host.Send(key, d.ToString()).WaitFor(p => p["Messages"] != null);
+        }
+
+        [Fact]
+        public void OneRequestNamesAndAddressesTheDevicesAndConfiguresAnIODevice()
+        {
+            var found = Scan();
+            // A device the IO layer configures (the stand-in answers any address as an MSPS device).
+            var io = JToken.FromObject(new { ScanProtocol = "LLrpIxvalia", MacAddress = "02504E490040", IpAddress = "192.168.250.40",
+                SubnetMask = "255.255.255.0", Gateway = "0.0.0.0", DeviceFamily = DeviceFamily.ScalanceMsps });
+            var changed = (JObject)found[Macs[0]].DeepClone();
+            changed.Merge(JObject.FromObject(new { IpAddress = "192.168.250.30", NameOfStation = "bulk-" }));
+            var pushes = Bulk(Macs.Select(m => found[m]).Append(io), Operations.SetIp | Operations.SetProfinetName, changed);
+
+            Assert.All(Macs, m => Assert.Equal(new[] { "IpSetSuccess", "ProfinetNameSetSuccess" },
+                pushes.Where(p => (string)p["DeviceIdentifier"] == m).Select(p => (string)p["Status"]).Where(s => s.EndsWith("SetSuccess"))));
+            // The IO device: the progress of its IP set, then its end.
+            Assert.Contains(pushes, p => (string)p["DevicePhysicalAddress"] == "02504E490040" && (int)p["StatusType"] == (int)ConfigStatusType.Completed
+                && (double)p["Progress"] > 0);
+            Assert.Contains(pushes, p => (string)p["DeviceIdentifier"] == "02504E490040" && (string)p["Status"] == "DeviceOperationComplete");
+
+            var after = Scan();
+            Assert.Equal(new[] { ("bulk-1", "192.168.250.30"), ("bulk-2", "192.168.250.30") },
+                Macs.Select(m => ((string)after[m]["NameOfStation"], (string)after[m]["IpAddress"])));
+            foreach (var mac in Macs)
+            {
+                Set("req-set-profinet-name", after[mac], new { NameOfStation = (string)found[mac]["NameOfStation"] });
+                Set("req-set-ip-address", after[mac], new { IpAddress = (string)found[mac]["IpAddress"] });
+            }
+            var back = Scan();
+            Assert.All(Macs, m => Assert.Equal(((string)found[m]["NameOfStation"], (string)found[m]["IpAddress"]),
+                ((string)back[m]["NameOfStation"], (string)back[m]["IpAddress"])));
+        }
+
+        [Fact]
+        public void AnOperationTheDeviceRefusesIsReportedAndSkipped()
+        {
+            var found = Scan();
+            // DCP devices take no PROFIBUS parameters (DeviceOperationApplicability).
+            var pushes = Bulk(Macs.Select(m => found[m]), Operations.SetProfiBus);
+            Assert.Equal(Macs.Select(m => (m, "NotSupported", "SetProfiBus")),
+                pushes.Where(p => (string)p["DeviceIdentifier"] != null)
+                    .Select(p => ((string)p["DeviceIdentifier"], (string)p["Status"], (string)p["Description"])));
+        }
+    }
+}
