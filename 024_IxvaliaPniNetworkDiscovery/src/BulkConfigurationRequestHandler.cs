@@ -154,13 +154,14 @@ namespace Ixvalia.Pni.NetworkDiscovery
         /// <summary>
         /// A status of a device, from its DCP/RCDP operating unit or from the IO layer, goes to the client. The end
         /// of a device's IP set brings its current record to the new address and releases its operations that
-        /// wait for it; the end of all operating units (no device) ends that part of the job.
+        /// wait for it; the end of all operating units (no device), or their end when the discovery's capture falls
+        /// idle (RCDP units stay registered), ends that part of the job.
         /// </summary>
         private void StatusHandler(OverallStatus status, IDiscoveryDevice device, string channel, string description)
         {
             if (device is null)
             {
-                if (status == OverallStatus.OperationsCompleted)
+                if (status is OverallStatus.OperationsCompleted or OverallStatus.OperationCompleted)
                 {
                     PartCompleted();
                 }

@@ -15,13 +15,14 @@ namespace Ixvalia.Pni.Tests.DcpJobs
     public class BulkConfigurationTests
     {
         private static readonly string[] Macs = { "02504E490001", "02504E490002" };
+        private static readonly string[] RcdpMacs = { "02504E490101", "02504E490102" };
         private static readonly ProgramHost _Host = ProgramHost.Scanning;
 
         public BulkConfigurationTests()
         {
             // As Program.Main does once the container is built: the IO layer's progress goes through this service.
             ServiceUtilities.ConfigurationsStatusService = _Host.Get<IDeviceConfigruationsStatusService>();
-            _Host.Send("pnikey-save-app-settings", new { SelectedScanInterface = new { PhysicalAddress = "02504E49FF01" }, IsDcp = true });
+            _Host.Send("pnikey-save-app-settings", new { SelectedScanInterface = new { PhysicalAddress = "02504E49FF01" }, IsDcp = true, IsRcdp = true });
             _Host.Send("req-get-scan_interfaces").WaitFor(p => p["Value"] != null);
         }
 
@@ -29,7 +30,8 @@ namespace Ixvalia.Pni.Tests.DcpJobs
         {
             var client = _Host.Send("req-nodescan");
             client.WaitFor(p => (string)p["Status"] == "ScanCompleted");
-            return client.Received.Select(r => r.Data).Where(d => Macs.Contains((string)d["MacAddress"])).ToDictionary(d => (string)d["MacAddress"]);
+            return client.Received.Select(r => r.Data).Where(d => Macs.Concat(RcdpMacs).Contains((string)d["MacAddress"]))
+                .GroupBy(d => (string)d["MacAddress"]).ToDictionary(g => g.Key, g => g.Last());
         }
 
         /// <summary>Sends the request and returns what the client got until its end.</summary>
@@ -59,10 +61,13 @@ namespace Ixvalia.Pni.Tests.DcpJobs
                 SubnetMask = "255.255.255.0", Gateway = "0.0.0.0", DeviceFamily = DeviceFamily.ScalanceMsps });
             var changed = (JObject)found[Macs[0]].DeepClone();
             changed.Merge(JObject.FromObject(new { IpAddress = "192.168.250.30", NameOfStation = "bulk-" }));
-            var pushes = Bulk(Macs.Select(m => found[m]).Append(io), Operations.SetIp | Operations.SetProfinetName, changed);
+            var pushes = Bulk(Macs.Concat(RcdpMacs).Select(m => found[m]).Append(io), Operations.SetIp | Operations.SetProfinetName, changed);
 
             Assert.All(Macs, m => Assert.Equal(new[] { "IpSetSuccess", "ProfinetNameSetSuccess" },
                 pushes.Where(p => (string)p["DeviceIdentifier"] == m).Select(p => (string)p["Status"]).Where(s => s.EndsWith("SetSuccess"))));
+            // RCDP devices take the IP address; the name of station is refused for them (DeviceOperationApplicability).
+            Assert.All(RcdpMacs, m => Assert.Equal(new[] { "NotSupported", "IpSetSuccess" }, pushes.Where(p => (string)p["DeviceIdentifier"] == m)
+                .Select(p => (string)p["Status"]).Where(s => s == "NotSupported" || s.EndsWith("SetSuccess"))));
             // The IO device: the progress of its IP set, then its end.
             Assert.Contains(pushes, p => (string)p["DevicePhysicalAddress"] == "02504E490040" && (int)p["StatusType"] == (int)ConfigStatusType.Completed
                 && (double)p["Progress"] > 0);
@@ -71,12 +76,16 @@ namespace Ixvalia.Pni.Tests.DcpJobs
             var after = Scan();
             Assert.Equal(new[] { ("bulk-1", "192.168.250.30"), ("bulk-2", "192.168.250.30") },
                 Macs.Select(m => ((string)after[m]["NameOfStation"], (string)after[m]["IpAddress"])));
+            Assert.All(RcdpMacs, m => Assert.Equal("192.168.250.30", (string)after[m]["IpAddress"]));
             foreach (var mac in Macs)
             {
                 Set("req-set-profinet-name", after[mac], new { NameOfStation = (string)found[mac]["NameOfStation"] });
                 Set("req-set-ip-address", after[mac], new { IpAddress = (string)found[mac]["IpAddress"] });
             }
+            foreach (var mac in RcdpMacs)
+                Bulk(new[] { after[mac] }, Operations.SetIp, found[mac]);
             var back = Scan();
+            Assert.All(RcdpMacs, m => Assert.Equal((string)found[m]["IpAddress"], (string)back[m]["IpAddress"]));
             Assert.All(Macs, m => Assert.Equal(((string)found[m]["NameOfStation"], (string)found[m]["IpAddress"]),
                 ((string)back[m]["NameOfStation"], (string)back[m]["IpAddress"])));
         }
