@@ -26,13 +26,7 @@ namespace Ixvalia.Pni.Tests.DcpJobs
             _Host.Send("req-get-scan_interfaces").WaitFor(p => p["Value"] != null);
         }
 
-        private static Dictionary<string, JToken> Scan()
-        {
-            var client = _Host.Send("req-nodescan");
-            client.WaitFor(p => (string)p["Status"] == "ScanCompleted");
-            return client.Received.Select(r => r.Data).Where(d => Macs.Concat(RcdpMacs).Contains((string)d["MacAddress"]))
-                .GroupBy(d => (string)d["MacAddress"]).ToDictionary(g => g.Key, g => g.Last());
-        }
+        private static Dictionary<string, JToken> Scan() => DcpJobsTests.Scan(Macs.Concat(RcdpMacs));
 
         /// <summary>Sends the request and returns what the client got until its end.</summary>
         private static List<JToken> Bulk(IEnumerable<JToken> devices, Operations operations, object changedData = null)
@@ -43,13 +37,6 @@ namespace Ixvalia.Pni.Tests.DcpJobs
             // The discovery closes its capture just after the end; a scan waits for that.
             client.Quiet(1000);
             return client.Received.Select(r => r.Data).ToList();
-        }
-
-        private static void Set(string key, JToken device, object changes)
-        {
-            var d = device.DeepClone();
-            ((JObject)d).Merge(JObject.FromObject(changes));
-            _Host.Send(key, d.ToString()).WaitFor(p => p["Messages"] != null);
         }
 
         [Fact]
@@ -79,8 +66,8 @@ namespace Ixvalia.Pni.Tests.DcpJobs
             Assert.All(RcdpMacs, m => Assert.Equal("192.168.250.30", (string)after[m]["IpAddress"]));
             foreach (var mac in Macs)
             {
-                Set("req-set-profinet-name", after[mac], new { NameOfStation = (string)found[mac]["NameOfStation"] });
-                Set("req-set-ip-address", after[mac], new { IpAddress = (string)found[mac]["IpAddress"] });
+                DcpJobsTests.Set("req-set-profinet-name", after[mac], new { NameOfStation = (string)found[mac]["NameOfStation"] });
+                DcpJobsTests.Set("req-set-ip-address", after[mac], new { IpAddress = (string)found[mac]["IpAddress"] });
             }
             foreach (var mac in RcdpMacs)
                 Bulk(new[] { after[mac] }, Operations.SetIp, found[mac]);

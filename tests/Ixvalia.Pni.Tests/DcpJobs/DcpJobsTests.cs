@@ -31,16 +31,17 @@ namespace Ixvalia.Pni.Tests.DcpJobs
 
         private static string Code(JToken push) => (string)push["Messages"]?[0]?["Code"];
 
-        /// <summary>The stand-in devices as the scan reports them, by MAC.</summary>
-        private Dictionary<string, JToken> Scan()
+        /// <summary>The stand-in devices (by default the PROFINET ones) as the scan last reports them, by MAC.</summary>
+        internal static Dictionary<string, JToken> Scan(IEnumerable<string> macs = null)
         {
             var client = _Host.Send("req-nodescan");
             client.WaitFor(p => (string)p["Status"] == "ScanCompleted");
-            return client.Received.Select(r => r.Data).Where(d => Macs.Contains((string)d["MacAddress"])).ToDictionary(d => (string)d["MacAddress"]);
+            return client.Received.Select(r => r.Data).Where(d => (macs ?? Macs).Contains((string)d["MacAddress"]))
+                .GroupBy(d => (string)d["MacAddress"]).ToDictionary(g => g.Key, g => g.Last());
         }
 
         /// <summary>Sends a job for the device with the changed fields; returns the code of its reply.</summary>
-        private string Set(string key, JToken device, object changes)
+        internal static string Set(string key, JToken device, object changes)
         {
             var d = device.DeepClone();
             ((JObject)d).Merge(JObject.FromObject(changes));
