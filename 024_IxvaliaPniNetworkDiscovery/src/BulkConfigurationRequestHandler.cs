@@ -183,12 +183,13 @@ namespace Ixvalia.Pni.NetworkDiscovery
         }
 
         /// <summary>
-        /// An operation that a device refuses, or that the IO layer leaves out, is reported for that device.
+        /// An operation that a device refuses, or that the IO layer leaves out, is reported as the device's bulk result.
         /// </summary>
         private void OperationStatusHandler(DeviceScanData device, Operations operation, OperationStatus status, bool isIntermediateResponse)
         {
-            _Request.ClientContext.NotifyData(new ScanActionStatusData { Status = status.FirstName(), DeviceIdentifier = device?.MacAddress.ToString(),
-                Description = operation.FirstName() }.ToTransferObjectData());
+            _Request.ClientContext.NotifyData(new PniBulkConfigResponseData { DeviceMacAddress = device?.MacAddress.ToString(),
+                ConfigurationResponseList = new() { new(operation, status, string.Empty) }, UpdatedDeviceData = device,
+                IsIntermediateResponse = isIntermediateResponse }.ToTransferObjectData());
         }
 
         /// <summary>

@@ -39,6 +39,11 @@ namespace Ixvalia.Pni.Tests.DcpJobs
             return client.Received.Select(r => r.Data).ToList();
         }
 
+        /// <summary>The per-operation results of the bulk result pushes: device, operation, status.</summary>
+        private static IEnumerable<(string, Operations, OperationStatus)> Results(IEnumerable<JToken> pushes) =>
+            pushes.Where(p => p["ConfigurationResponseList"] != null).SelectMany(p => p["ConfigurationResponseList"]
+                .Select(t => ((string)p["DeviceMacAddress"], t["Item1"].ToObject<Operations>(), t["Item2"].ToObject<OperationStatus>())));
+
         [Fact]
         public void OneRequestNamesAndAddressesTheDevicesAndConfiguresAnIODevice()
         {
@@ -53,8 +58,8 @@ namespace Ixvalia.Pni.Tests.DcpJobs
             Assert.All(Macs, m => Assert.Equal(new[] { "IpSetSuccess", "ProfinetNameSetSuccess" },
                 pushes.Where(p => (string)p["DeviceIdentifier"] == m).Select(p => (string)p["Status"]).Where(s => s.EndsWith("SetSuccess"))));
             // RCDP devices take the IP address; the name of station is refused for them (DeviceOperationApplicability).
-            Assert.All(RcdpMacs, m => Assert.Equal(new[] { "NotSupported", "IpSetSuccess" }, pushes.Where(p => (string)p["DeviceIdentifier"] == m)
-                .Select(p => (string)p["Status"]).Where(s => s == "NotSupported" || s.EndsWith("SetSuccess"))));
+            Assert.All(RcdpMacs, m => Assert.Contains(pushes, p => (string)p["DeviceIdentifier"] == m && (string)p["Status"] == "IpSetSuccess"));
+            Assert.Equal(RcdpMacs.Select(m => (m, Operations.SetProfinetName, OperationStatus.NotSupported)), Results(pushes));
             // The IO device: the progress of its IP set, then its end.
             Assert.Contains(pushes, p => (string)p["DevicePhysicalAddress"] == "02504E490040" && (int)p["StatusType"] == (int)ConfigStatusType.Completed
                 && (double)p["Progress"] > 0);
@@ -83,9 +88,9 @@ namespace Ixvalia.Pni.Tests.DcpJobs
             var found = Scan();
             // DCP devices take no PROFIBUS parameters (DeviceOperationApplicability).
             var pushes = Bulk(Macs.Select(m => found[m]), Operations.SetProfiBus);
-            Assert.Equal(Macs.Select(m => (m, "NotSupported", "SetProfiBus")),
-                pushes.Where(p => (string)p["DeviceIdentifier"] != null)
-                    .Select(p => ((string)p["DeviceIdentifier"], (string)p["Status"], (string)p["Description"])));
+            Assert.Equal(Macs.Select(m => (m, Operations.SetProfiBus, OperationStatus.NotSupported)), Results(pushes));
+            Assert.DoesNotContain(pushes, p => (string)p["DeviceIdentifier"] != null);
+            Assert.Equal("End", (string)pushes.Last()["Status"]);
         }
     }
 }
