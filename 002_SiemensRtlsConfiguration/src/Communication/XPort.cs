@@ -60,18 +60,25 @@ namespace Siemens.Rtls.Configuration.Communication
                         break;
                     case XPortCommands.DisableNode:
                         data = DisableNode();
+                        if (data == null)
+                        {
+                            break;
+                        }
                         HandleRestart();
-                        // Disable reports the command back to the parent, while enable below sends
-                        // it to itself; both happen after HandleRestart has already asked for this
-                        // actor to stop.
+                        // Disable and enable both report the command back to the parent; this
+                        // happens after HandleRestart has already asked for this actor to stop.
                         Parent.Tell(XPortCommands.DisableNode);
                         break;
                     case XPortCommands.EnableNode:
                         data = EnableNode();
+                        if (data == null)
+                        {
+                            break;
+                        }
                         HandleRestart();
-                        // Self is stopped by HandleRestart before this message is processed, so it
-                        // is not handled by this actor.
-                        Self.Tell(XPortCommands.EnableNode);
+                        // Completion is reported to the parent, since Self is stopped by
+                        // HandleRestart.
+                        Parent.Tell(XPortCommands.EnableNode);
                         break;
                     case XPortCommands.Test:
                         data = QuerySetupRecord();
@@ -270,9 +277,8 @@ namespace Siemens.Rtls.Configuration.Communication
 
             if (setupRecord.Length > 29)
             {
-                // OR sets bits 0 and 2 in the low nibble so it reads 5 when it was 0, but any bits
-                // already set are kept.
-                setupRecord[28] |= 0b1100_0101;
+                // Sets the low nibble to 5 and bits 6 and 7, keeping bits 4 and 5.
+                setupRecord[28] = (byte)((setupRecord[28] & 0b1111_0000) | 0b1100_0101);
                 setupRecord[29] |= 0b0000_0001;
             }
 
