@@ -65,10 +65,13 @@ namespace Siemens.Rtls.Configuration.Protocols
 
 				for(int i=0; i< buffer.Length; i++)
 				{
-					// A new start byte resets the state and continues into the existing result, so
-					// bytes from an earlier unfinished frame stay in it.
+					// A new start byte resets the state and clears the result, so
+					// bytes from an earlier unfinished frame are dropped.
 					if(buffer[i] == ESC_START)
+					{
+						result = new byte[0];
 						state = 1; //Data available
+					}
 					else
 						if(buffer[i] == ESC_ESC && state == 1)
 						state = 3; //Last byte was ESC, waiting for X-OR byte
