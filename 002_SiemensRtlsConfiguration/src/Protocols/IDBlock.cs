@@ -186,7 +186,7 @@ namespace Siemens.Rtls.Configuration.Protocols
             {
                 this._Version = 1;
             }
-            else if (data[0] == '2') // V2
+            else if (data[0] == 2 || data[0] == '2') // V2
             {
                 this._Version = 2;
                 length = 8;
