@@ -54,8 +54,8 @@ namespace Siemens.Rtls.Configuration.Protocols
             else
                 _srcAdd = SourceAddress;
 
-            _destAdd_Tag = null;
-            _srcAdd_Tag = null;
+            _destAdd_Tag = new byte[0];
+            _srcAdd_Tag = new byte[0];
             _data = data;
             _port = port;
             _flags = flags;
