@@ -65,6 +65,12 @@ namespace Siemens.Rtls.Configuration
 		{
 		}
 
+		protected override void PostStop()
+		{
+			xportActorSystem?.Terminate();
+			tcpActorSystem?.Terminate();
+		}
+
 		protected override void OnReceive (object message)
 		{
 			#region Data
@@ -298,7 +304,8 @@ namespace Siemens.Rtls.Configuration
 						#region InitRequestReceived
 						case RTLSDeviceAction.InitRequestReceived:
 						var xPortprops = Akka.Actor.Props.Create(() => new XPort(IP, Self));
-						xportActorSystem = Akka.Actor.ActorSystem.Create("xportActor");
+						if(xportActorSystem == null)
+							xportActorSystem = Akka.Actor.ActorSystem.Create("xportActor");
 						xportActorReference = xportActorSystem.ActorOf(xPortprops);
 
 						xportActorReference.Tell(XPortCommands.GetSetupRecord);
@@ -329,7 +336,8 @@ namespace Siemens.Rtls.Configuration
 						else
 						{
 							var tcpProps = Akka.Actor.Props.Create(() => new TcpClient(IP, Port, Self));
-							tcpActorSystem = Akka.Actor.ActorSystem.Create("tcpActor");
+							if(tcpActorSystem == null)
+								tcpActorSystem = Akka.Actor.ActorSystem.Create("tcpActor");
 							tcpActorReference = tcpActorSystem.ActorOf(tcpProps);
 
 
@@ -420,12 +428,13 @@ namespace Siemens.Rtls.Configuration
 							{
 
 
-								// A queued command always needs a current block for its block ID.
-								// SoftReset enqueues commands directly, so before any block has
-								// been dequeued it only reports MessageBlockError.
+								// A queued command takes the current block's ID. SoftReset enqueues
+								// commands directly, so before any block has been dequeued they are
+								// sent outside a block with block ID -1.
 								if (currentMessagBlock==null)
 								{
-									parent.Tell(InternalCommandsErros.MessageBlockError);
+									SendMessage(nextCommand, -1, 1000, 3);
+									SendQueueIsBusy =true;
 								}
 								else
 								{
@@ -462,7 +471,7 @@ namespace Siemens.Rtls.Configuration
 				else if(message is XPortCommands)
 				{
 					var xCommand = (XPortCommands)message;
-					if((XPortCommands)message == XPortCommands.DisableNode)
+					if((XPortCommands)message == XPortCommands.DisableNode && CurrentDeviceState.AutoDisableEnable)
 					{
 						CurrentDeviceState.AutoDisableEnable = false;
 						Self.Tell(RTLSDeviceAction.XPortInitialized);
@@ -544,7 +553,7 @@ namespace Siemens.Rtls.Configuration
 
 											// Answers for messages sent outside a block carry
 											// block ID -1 and are not added to any block.
-											if(currentMessagBlock!= null)
+											if(currentMessagBlock!= null && message.MessageID == parsedSMGR.MessageID && !currentMessagBlock.IncomingMessages.Contains(message))
 											{
 												if(currentMessagBlock.ID==message.MessageBlockID)
 												{
