@@ -35,8 +35,9 @@ namespace Siemens.Rtls.Configuration
 				for (int i = 0; i < slicedArray.Length; i++) {
 					result += slicedArray [i].ToString () + ".";
 				}
-				// Removes the trailing dot. An empty array would make this throw.
-				result = result.Remove (result.Length -1, 1);
+				// Removes the trailing dot. An empty array leaves the result empty.
+				if (result.Length > 0)
+					result = result.Remove (result.Length -1, 1);
 			}
 
 			return result;
