@@ -37,6 +37,9 @@ namespace Siemens.Rtls.Services
         private bool _IsSoftResetRequired;
         private bool _AnySuccessfulOperationOnDevice;
 
+        private HashSet<PhysicalAddress> _DevicesNeedingSoftReset = new HashSet<PhysicalAddress>();
+        private HashSet<PhysicalAddress> _DevicesWithSuccessfulOperation = new HashSet<PhysicalAddress>();
+
         #endregion
 
         #region --Constructor--
@@ -119,12 +122,12 @@ namespace Siemens.Rtls.Services
                 // Any pending set other than exactly deviceIPWrite marks a soft reset as required.
                 if (!_ConfigurationResultProcessor[configResult.device.MacAddress].TypeOfConfiguration.Equals(ConfigurationType.deviceIPWrite))
                 {
-                    _IsSoftResetRequired = true;
+                    _DevicesNeedingSoftReset.Add(configResult.device.MacAddress);
                 }
 
                 if (configResult.configurationResult.Equals(ConfigurationResult.ok))
                 {
-                    _AnySuccessfulOperationOnDevice = true;
+                    _DevicesWithSuccessfulOperation.Add(configResult.device.MacAddress);
                 }
 
                 // Clears only the flag just answered; the entry stays until every requested flag
@@ -136,6 +139,9 @@ namespace Siemens.Rtls.Services
                 {
                     _Log.InfoEvent(LogScenarioEvent.Unit, "No further operations on device : {configResult.device.DeviceIpAddress}", configResult.device.DeviceIpAddress);
 
+                    _IsSoftResetRequired = _DevicesNeedingSoftReset.Remove(configResult.device.MacAddress);
+                    _AnySuccessfulOperationOnDevice = _DevicesWithSuccessfulOperation.Remove(configResult.device.MacAddress);
+
                     // A reset is sent only when some response succeeded and the work was not just
                     // an IP write.
                     if (_IsSoftResetRequired && _AnySuccessfulOperationOnDevice)
@@ -145,8 +151,8 @@ namespace Siemens.Rtls.Services
                     }
 
                     _ConfigurationResultProcessor.Remove(configResult.device.MacAddress);
-                    // These flags are actor-wide, not per device, so they are reset each time a
-                    // device finishes.
+                    // These flags only hold the finishing device's state, so they are reset each
+                    // time a device finishes.
                     _IsSoftResetRequired = false;
                     _AnySuccessfulOperationOnDevice = false;
                 }
