@@ -56,6 +56,15 @@ namespace Ixvalia.Pni.ActorSystem
         }
 
         /// <inheritdoc/>
+        protected override void PostStop()
+        {
+            // Removes the subscription made in the constructor as soon as the actor stops; the IO
+            // service finds it by this actor as the sender.
+            GlobalActorsStage.IOServiceActor.Tell(new UnSubscribeDeviceNetworkResult());
+            base.PostStop();
+        }
+
+        /// <inheritdoc/>
         protected override void ExecuteInternal(IOTaskStepType nextStepType)
         {
             // Progress is reported to the parent before the request goes out; the task name has
