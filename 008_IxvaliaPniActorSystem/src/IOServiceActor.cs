@@ -19,6 +19,7 @@ namespace Ixvalia.Pni.ActorSystem
     private readonly IList<(string deviceId, IActorRef actor, string sessionId)> _IODeviceNetworkResultSubscribers;
     private readonly IList<(string actionName, IActorRef actor)> _IOActionNetworkResultSubscribers;
     private readonly IList<IActorRef> _IOAAllNetworkResultSubscribers;
+    private readonly object _SubscribersLock = new object();
 
     public IOServiceActor(IIOServiceRaw ioService)
     {
@@ -35,12 +36,18 @@ namespace Ixvalia.Pni.ActorSystem
     }
 
     /// <summary>
-    /// A finalizer is the only place the listener is removed; nothing removes it when the actor
+    /// The finalizer also removes the listener; PostStop removes it when the actor
     /// stops.
     /// </summary>
     ~IOServiceActor()
     {
       _IoService?.RemoveActionStatusListener(HandleIoActionResult);
+    }
+
+    protected override void PostStop()
+    {
+      _IoService?.RemoveActionStatusListener(HandleIoActionResult);
+      base.PostStop();
     }
 
     private void ReceiveMessageHandlers()
@@ -54,37 +61,37 @@ namespace Ixvalia.Pni.ActorSystem
       Receive<SubscribeDeviceNetworkResult>(msg =>
                                              {
                                                LogMessageReceived<SubscribeDeviceNetworkResult>();
-                                               HandleSubscribeIODeviceNetworkResult(msg.DeviceIdentifier, Sender, msg.SessionIdentifier);
+                                               lock (_SubscribersLock) { HandleSubscribeIODeviceNetworkResult(msg.DeviceIdentifier, Sender, msg.SessionIdentifier); }
                                              });
 
       Receive<UnSubscribeDeviceNetworkResult>(msg =>
                                                {
                                                  LogMessageReceived<UnSubscribeDeviceNetworkResult>();
-                                                 HandleUnSubscribeIODeviceNetworkResult(Sender);
+                                                 lock (_SubscribersLock) { HandleUnSubscribeIODeviceNetworkResult(Sender); }
                                                });
 
       Receive<SubscribeActionNetworkResult>(msg =>
                                              {
                                                LogMessageReceived<SubscribeActionNetworkResult>();
-                                               HandleSubscribeIOActionNetworkResult(msg.ActionName, Sender);
+                                               lock (_SubscribersLock) { HandleSubscribeIOActionNetworkResult(msg.ActionName, Sender); }
                                              });
 
       Receive<UnSubscribeActionNetworkResult>(msg =>
                                                {
                                                  LogMessageReceived<UnSubscribeActionNetworkResult>();
-                                                 HandleUnSubscribeIOActionNetworkResult(Sender);
+                                                 lock (_SubscribersLock) { HandleUnSubscribeIOActionNetworkResult(Sender); }
                                                });
 
       Receive<SubscribeAllNetworkResults>(msg =>
                                            {
                                              LogMessageReceived<SubscribeAllNetworkResults>();
-                                             HandleSubscribeAllNetworkResults(Sender);
+                                             lock (_SubscribersLock) { HandleSubscribeAllNetworkResults(Sender); }
                                            });
 
       Receive<UnSubscribeAllNetworkResults>(msg =>
                                              {
                                                LogMessageReceived<UnSubscribeAllNetworkResults>();
-                                               HandleUnSubscribeAllNetworkResults(Sender);
+                                               lock (_SubscribersLock) { HandleUnSubscribeAllNetworkResults(Sender); }
                                              });
 
       Receive<PerformIOGetOperation>(msg =>
@@ -177,9 +184,12 @@ namespace Ixvalia.Pni.ActorSystem
     /// </summary>
     private void HandleIoActionResult(IOActionResultData resultData)
     {
-      NotifyDeviceResultSubscribers(resultData);
-      NotifyActionResultSubscribers(resultData);
-      NotifyGeneralSubscribers(resultData);
+      lock (_SubscribersLock)
+      {
+        NotifyDeviceResultSubscribers(resultData);
+        NotifyActionResultSubscribers(resultData);
+        NotifyGeneralSubscribers(resultData);
+      }
     }
 
     private void NotifyDeviceResultSubscribers(IOActionResultData resultData)
@@ -213,8 +223,8 @@ namespace Ixvalia.Pni.ActorSystem
     {
       if (_IOAAllNetworkResultSubscribers?.Count > 0)
       {
-        // This loops over the live list with no snapshot, so a subscribe or unsubscribe running at
-        // the same time can throw during the loop.
+        // This loops over the live list; the caller holds the subscriber lock, so a subscribe or
+        // unsubscribe waits until the loop ends.
         foreach (var subs in _IOAAllNetworkResultSubscribers)
         {
           subs.Tell(new NetworkActionResult(resultData));

@@ -264,10 +264,14 @@ namespace Ixvalia.Pni.IO
                 {
                     if (_IoActionResultHandlers?.Count > 0)
                     {
-                        // The count is read again on each pass of this indexed loop.
-                        for (int i = 0; i < _IoActionResultHandlers.Count; i++)
+                        // The loop runs over a copy taken under the add/remove lock, so a listener
+                        // added or removed meanwhile does not disturb it.
+                        Action<IOActionResultData>[] handlers;
+                        lock (_AddActionsLockObject)
+                            handlers = _IoActionResultHandlers.ToArray();
+                        for (int i = 0; i < handlers.Length; i++)
                         {
-                            _IoActionResultHandlers[i]?.Invoke(resultData);
+                            handlers[i]?.Invoke(resultData);
                         _Log?.VerboseEvent(LogScenarioEvent.Method, "Invoked action result handler for {Device}", resultData.DeviceIdentifier);
                         }
                     }
