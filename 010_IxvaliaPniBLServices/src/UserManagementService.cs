@@ -41,8 +41,10 @@ namespace Ixvalia.Pni.BL.Services
         public PniStatus Login(LoginActionData loginActionData, ref PniUser pniUser)
         {
             //Get Login Response and Assign to User Data
-            loginActionData.UserName = "admin";
-            pniUser = GetUserData(loginActionData.UserName);
+            var user = _persistence.Find<User>(x => x.Name.Equals(loginActionData.UserName));
+            pniUser = user != null && user.Hash.Equals(PersisenceUtils.CalculateHash(loginActionData.Password, user.Salt))
+                ? GetUserData(loginActionData.UserName)
+                : null;
 
             if (pniUser == null)
             {
