@@ -143,7 +143,6 @@ namespace Ixvalia.Pni.Core.Model
                     ClientId)
                 {
                     DeviceContact = DeviceContact,
-                    ImDataParameters = ImDataParameters,
                     DeviceName = DeviceName,
                     DeviceLocation = DeviceLocation,
                     DeviceFamily = DeviceFamily,
