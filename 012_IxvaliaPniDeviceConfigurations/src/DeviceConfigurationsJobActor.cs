@@ -131,7 +131,8 @@ namespace Ixvalia.Pni.DeviceConfigurations
             Receive<CancelJob>((msg) =>
             {
                 LogMessageReceived<CancelJob>();
-                FinishProcessing(msg.ExecuteStash);
+                Become(() => { });
+                NotifyAllOperationsComplete();
             });
             Receive<DeviceTaskStatus>((msg) =>
             {
@@ -176,8 +177,7 @@ namespace Ixvalia.Pni.DeviceConfigurations
 
         protected override void FinishProcessing(bool executeStash)
         {
-            // Counts the whole batch as finished, whether the batch ended by completion or by
-            // cancellation.
+            // Counts the whole batch as finished.
             TotalOperationsFinished += _CurrentDeviceOperations.Count;
             _Log?.InfoEvent(LogScenarioEvent.Completed, "Batch {BatchNumber} with {Count} remiaining Operations", CurrentBatchNumber, RemainingOperationsPresent);
             // Runs the next batch immediately after the wait; when no batch remains, the job
