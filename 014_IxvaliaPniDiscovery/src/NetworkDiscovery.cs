@@ -306,10 +306,17 @@ namespace Ixvalia.Pni.Discovery
             // async void, so the caller gets no completion or error.
             if (DiscoveryServiceUtils.IsCommandVerified())
             {
-                await PacketManager.CreateInstance(scanInterface, ScanDataCallback,
-                        ScanDeviceDataCallback)
-                    .DoDcpOperationAsync(command, subCommand, dcpDevice)
-                    .ConfigureAwait(false);
+                try
+                {
+                    await PacketManager.CreateInstance(scanInterface, ScanDataCallback,
+                            ScanDeviceDataCallback)
+                        .DoDcpOperationAsync(command, subCommand, dcpDevice)
+                        .ConfigureAwait(false);
+                }
+                catch (Exception exception)
+                {
+                    _Log?.ErrorEvent(LogScenarioEvent.Exception, "with Error: {Error}", exception);
+                }
             }
         }
 
@@ -493,15 +500,13 @@ namespace Ixvalia.Pni.Discovery
                 catch (Exception ex)
                 {
                     // On PcapException, both flags are set together. Waiters stop, and
-                    // IsDriverInstalled returns false. Other exceptions leave
-                    // _IsNetworkInitialized unchanged.
-                    if (ex is PcapException)
+                    // IsDriverInstalled returns false. Other exceptions only mark
+                    // initialization as finished so that waiters stop.
+                    lock (_InterfacesLock)
                     {
-                        lock (_InterfacesLock)
-                        {
+                        if (ex is PcapException)
                             _IsPcapInstalled = false;
-                            _IsNetworkInitialized = true;
-                        }
+                        _IsNetworkInitialized = true;
                     }
                     _Log?.ErrorEvent(LogScenarioEvent.Icmp,"Loading interfaces error from Pcap with: {Error}",ex);
                 }
