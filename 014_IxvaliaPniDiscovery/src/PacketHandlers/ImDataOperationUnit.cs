@@ -96,6 +96,7 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
                 isRetried = true;
                 CurrentImStatus = BulkDeviceStatus.Identifying;
                 ImDataStatus = ImDataStatus.Identifying;
+                _DevicePortNo = 34964;
                 Execute();
             }
 
@@ -411,6 +412,30 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
                                         break;
                                     }
                                 }
+                        }
+                        else if (DcpDevice.ImDataInfo.AdditionalInfo.Item1)
+                        {
+                            _PacketManager.DoSingleOperationAsync(
+                                ImControlCommand.Im3WriteReqHeader,
+                                DcpDevice,
+                                this,
+                                _DevicePortNo,
+                                null,
+                                _Endianness,
+                                _SlotNumber,
+                                _SubSlotNumber,
+                                _ObjectUuid,
+                                _InterfaceUuid,
+                                DcpDevice.ImDataInfo.AdditionalInfo.Item2,
+                                string.Empty
+                            );
+
+                            CurrentImStatus = BulkDeviceStatus.Setting;
+                            ImDataStatus = ImDataStatus.WriteIM3Sent;
+
+                            _Log?.DebugEvent(LogScenarioEvent.OperationEvent,
+                                "IM Data {ImOperation} operation {OperationStatus} status Device {Device}:{IpAddress}",
+                                ImDataStatus, CurrentStatus, Device?.MacAddress, Device?.IpAddress);
                         }
                         else
                         {
