@@ -208,7 +208,7 @@ namespace Ixvalia.Pni.Discovery
                                subCommand == DcpControlSubCommand.FactoryResetReset;
             // A new token source is created only for real operations, so the stop command cancels
             // the source of the operation that is already running.
-            if (!requiredStop)
+            if (!requiredStop && (_CancellationTokenSource == null || _CancellationTokenSource.IsCancellationRequested))
                 _CancellationTokenSource = new CancellationTokenSource();
             var token = _CancellationTokenSource.Token;
             if (requiredStop)
@@ -523,8 +523,11 @@ namespace Ixvalia.Pni.Discovery
             {
                 // A scan replaces the RCDP device map. ReadIeee8023Packet adds the devices that
                 // answer, and replies from devices not in the map are dropped.
-                _RcdpDevices = null;
-                _RcdpDevices = new Dictionary<PhysicalAddress, IRcdpDevice>();
+                lock (_ScannedDevicesLock)
+                {
+                    _RcdpDevices = null;
+                    _RcdpDevices = new Dictionary<PhysicalAddress, IRcdpDevice>();
+                }
             }
 
             var packet =
@@ -574,7 +577,10 @@ namespace Ixvalia.Pni.Discovery
                 return;
             // The target is registered so that its IpConfiguration and SNMP responses pass the
             // known-device check, even if it was not found by a scan.
-            _RcdpDevices[rcdpDevice.MacAddress] = rcdpDevice;
+            lock (_ScannedDevicesLock)
+            {
+                _RcdpDevices[rcdpDevice.MacAddress] = rcdpDevice;
+            }
             var seqNumber = rcdpPacketBuilder.SequenceNumber;
             _Log?.VerboseEvent(LogScenarioEvent.Discovery, "Rcdp SeqNum : " + seqNumber.ToString());
             var now = DateTime.Now;
@@ -653,7 +659,7 @@ namespace Ixvalia.Pni.Discovery
                             _BulkManager.RemoveOperationUnit(retryOperation);
                             if (_CurrentOperationSessions.TryRemove(operationsIdentifier, out DateTime _))
                             {
-                                _Log.DebugEvent(LogScenarioEvent.Discovery, "Removed operationIdentifier {operationIdentifier} from _CurrentOperationSessions", operationsIdentifier?.ToString());
+                                _Log?.DebugEvent(LogScenarioEvent.Discovery, "Removed operationIdentifier {operationIdentifier} from _CurrentOperationSessions", operationsIdentifier?.ToString());
                             }
                         }
                         else if (operationUnits[0] is RcdpOperatingUnit rcdpOperatingUnit)
@@ -664,7 +670,7 @@ namespace Ixvalia.Pni.Discovery
                                 _BulkManager.RemoveOperationUnit(retryOperation);
                                 if (_CurrentOperationSessions.TryRemove(operationsIdentifier, out DateTime _))
                                 {
-                                    _Log.DebugEvent(LogScenarioEvent.Discovery, "Removed operationIdentifier {operationIdentifier} from _CurrentOperationSessions", operationsIdentifier?.ToString());
+                                    _Log?.DebugEvent(LogScenarioEvent.Discovery, "Removed operationIdentifier {operationIdentifier} from _CurrentOperationSessions", operationsIdentifier?.ToString());
                                 }
                             }
                         }
@@ -916,10 +922,10 @@ namespace Ixvalia.Pni.Discovery
                         return false;
                     }
                     _BulkManager.Notify(operationIdentifier);
-                    _Log.DebugEvent(LogScenarioEvent.Discovery, "Stopping Operating units forcefully! in terminate");
+                    _Log?.DebugEvent(LogScenarioEvent.Discovery, "Stopping Operating units forcefully! in terminate");
                     if (_CurrentOperationSessions.TryRemove(operationIdentifier, out DateTime _))
                     {
-                        _Log.DebugEvent(LogScenarioEvent.Discovery, "Removed operationIdentifier {operationIdentifier} from _CurrentOperationSessions", operationIdentifier?.ToString());
+                        _Log?.DebugEvent(LogScenarioEvent.Discovery, "Removed operationIdentifier {operationIdentifier} from _CurrentOperationSessions", operationIdentifier?.ToString());
                     }
                     _Log?.DebugEvent(LogScenarioEvent.Discovery, "All Operating units operations Completed for {SessionId}", operationIdentifier);
                 }
