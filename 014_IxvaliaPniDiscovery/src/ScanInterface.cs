@@ -61,7 +61,7 @@ namespace Ixvalia.Pni.Discovery
         public IPAddress IpAddress { get; private set; }
         public IPAddress SubnetMask { get; private set; }
         public IPAddress GatewayIpAddress { get; private set; }
-        public string DisplayName => _NetInterface.Name;
+        public string DisplayName => _NetInterface?.Name ?? CaptureDevice?.Name;
 
         /// <summary>
         /// An adapter counts as active only once it has sent bytes. With no NetworkInterface the
