@@ -193,6 +193,10 @@ namespace Ixvalia.Pni.Discovery.Utils
                 // Swapped because the IPAddress(long) constructor expects the value in network
                 // byte order.
                 ipAddresses.Add(new IPAddress(ipAdress.Reverse()));
+                if (ipAdress == endAddress)
+                {
+                    break;
+                }
                 ipAdress++;
             }
         }
