@@ -118,7 +118,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             }
 
             TargetPort = Floors
-                .FirstOrDefault(x => x.Protocol == EpmFloorProtocol.Udp).UdpPort;
+                .FirstOrDefault(x => x.Protocol == EpmFloorProtocol.Udp)?.UdpPort ?? 0;
         }
 
         private int GetPadding(int offset)

@@ -90,6 +90,13 @@ namespace Ixvalia.Pni.Discovery.Packets
                         Endianness.LittleEndian);
                     offset += 4;
                     break;
+                default:
+                    offset = 2 + LhsLength;
+                    RhsLength = ByteArrayExtensions.ReadUShort(Header.Bytes,
+                        Header.Offset + offset,
+                        Endianness.LittleEndian);
+                    offset += 2 + RhsLength;
+                    break;
             }
 
             FloorLength = offset;
