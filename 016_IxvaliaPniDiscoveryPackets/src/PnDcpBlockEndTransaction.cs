@@ -11,7 +11,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         private readonly byte[] _Payload;
 
         /// <summary>
-        /// Builds an outgoing block; the qualifier is written in place of a length field.
+        /// Builds an outgoing block; the qualifier follows the length field.
         /// </summary>
         public PnDcpBlockEndTransaction(DcpOption option, byte subOption, ushort dcpBlockLength, ushort blockQualifier)
             : base(option, subOption, dcpBlockLength)
@@ -34,13 +34,13 @@ namespace Ixvalia.Pni.Discovery.Packets
         }
 
         /// <summary>
-        /// Unlike most blocks, no length field is written: the two header bytes are followed
-        /// directly by the qualifier.
+        /// The two header bytes are followed by the length field and then the qualifier.
         /// </summary>
         public override void WriteToByteArray(byte[] bytes, ref int offset)
         {
             bytes[offset++] = (byte)Option;
             bytes[offset++] = SubOption;
+            bytes.Write(ref offset, DcpBlockLength, Endianness.BigEndian);
             bytes.Write(ref offset, BlockQualifier, Endianness.BigEndian);
         }
 
