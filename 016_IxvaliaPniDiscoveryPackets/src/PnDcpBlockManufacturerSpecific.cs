@@ -44,10 +44,10 @@ namespace Ixvalia.Pni.Discovery.Packets
             bytes.Write(ref offset, DcpBlockLength, Endianness.BigEndian);
             bytes.Write(ref offset, BlockInfo, Endianness.BigEndian);
             // The raw payload bytes are copied back rather than the cleaned string. The copy count
-            // is the string's character count, which differs from the byte count whenever NULs or
-            // whitespace were stripped or multi-byte UTF-8 was present.
-            ByteArrayExtensions.BlockCopy(_Payload, Offset.DeviceVendorValue, bytes, offset, DeviceVendorValue.Length);
-            offset = offset + DeviceVendorValue.Length;
+            // is the same raw byte count that was read when the value was parsed.
+            int vendorValueLength = Math.Max(0, Math.Min(DcpBlockLength, _Payload.Length) - Offset.DeviceVendorValue);
+            ByteArrayExtensions.BlockCopy(_Payload, Offset.DeviceVendorValue, bytes, offset, vendorValueLength);
+            offset = offset + vendorValueLength;
         }
 
         private void ParseValues()
