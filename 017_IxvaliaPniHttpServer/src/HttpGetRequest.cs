@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -166,9 +167,9 @@ namespace Ixvalia.Pni.HttpServer
                     lastModified.Minute, lastModified.Second, 0, lastModified.Kind);
 
                 modifiedDate = lastModified.ToUniversalTime()
-                    .ToString(HttpServerUtility.DateTimeFormat);
+                    .ToString(HttpServerUtility.DateTimeFormat, CultureInfo.InvariantCulture);
 
-                if (DateTime.Parse(requestedDate) < lastModified)
+                if (DateTime.Parse(requestedDate, CultureInfo.InvariantCulture) < lastModified)
                 {
                     statusCode = HttpStatusCode.OK;
                     return true;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -77,7 +78,7 @@ namespace Ixvalia.Pni.HttpServer
                 try
                 {
                     var contentLength = (int) fileInfo.Length;
-                    var lastModified = fileInfo.LastWriteTimeUtc.ToString(HttpServerUtility.DateTimeFormat);
+                    var lastModified = fileInfo.LastWriteTimeUtc.ToString(HttpServerUtility.DateTimeFormat, CultureInfo.InvariantCulture);
 
                     var additionalHeaders = new Dictionary<string, string>
                     {
