@@ -106,13 +106,13 @@ namespace Ixvalia.Pni.IO
                 _Log = _Log?.ForScenario(LogScenario.BackgroundSearch);
             }
 
-            // After reporting completion here, execution still goes on to create and run the
-            // operation, so subscribers can see AllOperationsCompleted before work has actually
-            // started.
+            // When the IO layer is not initialized, completion is reported here and no operation
+            // is created or run.
             if(!_IOService.IsIOLayerInitialized)
             {
                 AllOperationsCompleted?.Invoke();
                 _Log?.DebugEvent(LogScenarioEvent.IOOperationManager, "Aborting Bulk Operations as IO Layer Not Initialized");
+                return;
             }
             _IOActionType = ioActionType;
             var operation = _IOService.GetOperationManager(deviceIdentifier, devicePhysicalAddress, operationsIdentifier, _IOActionType, actionsData, priorityData, deviceOsType, deviceFamily, OperationActionResultCallback);
@@ -143,6 +143,7 @@ namespace Ixvalia.Pni.IO
             if (!_IOService.IsIOLayerInitialized)
             {
                 AllOperationsCompleted?.Invoke();
+                return;
             }
             // The lookup matches deviceIdentifier against keys that were stored under the physical
             // address, so the caller must pass that same address.
