@@ -376,10 +376,10 @@ namespace Ixvalia.Pni.IO
                 {
                     var processSpecificIOActions = IOActionsMeta.GetIOActions(_DeviceOsType, _DeviceFamily, _IOActionType, ioActionData.ioActionName);
                     var pendingAction = new IOActionProgress(_IOActionType, ioActionData.ioActionName, processSpecificIOActions, actionState, ioActionData.actionData, 0);
-                    _PendingIOActions.Add(pendingAction);
                     //Get first action
                     if (processSpecificIOActions.Count != 0)
                     {
+                        _PendingIOActions.Add(pendingAction);
                         ioAction = processSpecificIOActions[0];
                     }
                 }
