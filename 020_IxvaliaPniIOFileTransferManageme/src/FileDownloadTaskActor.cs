@@ -651,7 +651,11 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                     }
 
                     #endregion
-                    UpdateDeviceFamily(fileDownloadData, isTransferFailed);
+                    if (!fileDownloadData.ServerType.Equals(PniFileTransferServerType.Internal) &&
+                        !fileDownloadData.Device.DeviceFamily.Equals(DeviceFamily.NornedexROS))
+                    {
+                        UpdateDeviceFamily(fileDownloadData, isTransferFailed);
+                    }
                 }
                 catch (ArgumentNullException e)
                 {
@@ -668,8 +672,8 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
         private void UpdateDeviceFamily(PniFileDownload fileDownloadData, bool isTransferFailed)
         {
             // The flag is false only when no file succeeded. The device family is then stepped
-            // down the same way as in OnDownloadFailure, so on a failed internal or NorneDex path
-            // it may be lowered twice.
+            // down the same way as in OnDownloadFailure. It is only called on paths where
+            // OnDownloadFailure did not run.
             if (isTransferFailed == false)
             {
                 // This matches by the enum name text, not by the enum value as elsewhere.
