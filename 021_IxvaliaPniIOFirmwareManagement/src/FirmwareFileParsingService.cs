@@ -195,7 +195,7 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
             if (!string.IsNullOrEmpty(folderOrFilePath))
             {
                 // The root and its direct subdirectories are each searched recursively, so files
-                // below a subdirectory are found more than once and parsed once per hit.
+                // below a subdirectory are found more than once but added only once.
                 var subDirectories = Directory.GetDirectories(folderOrFilePath);
                 var allDirectoriesToConsider = new List<string>() { folderOrFilePath };
                 allDirectoriesToConsider.AddRange(subDirectories);
@@ -209,12 +209,12 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
 
                     if (roxFilesForParsing.Count != 0)
                     {
-                        firmwareFilesToConsider.AddRange(roxFilesForParsing);
+                        firmwareFilesToConsider.AddRange(roxFilesForParsing.Except(firmwareFilesToConsider).ToList());
                     }
 
                     if (fwPkFilesForParsing.Count != 0)
                     {
-                        firmwareFilesToConsider.AddRange(fwPkFilesForParsing);
+                        firmwareFilesToConsider.AddRange(fwPkFilesForParsing.Except(firmwareFilesToConsider).ToList());
                     }
                 }
             }
