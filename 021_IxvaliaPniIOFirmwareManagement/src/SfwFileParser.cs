@@ -64,9 +64,9 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
         {
             try
             {
-                // Read, ReadChars and PeekChar all decode through UTF-7, so block codes, types and
-                // lengths come from decoded characters.
-                _SfwFileHandler = new BinaryReader(File.OpenRead(fullFileName), Encoding.UTF7);
+                // Read, ReadChars and PeekChar all decode through ISO-8859-1, so each byte maps to
+                // exactly one character for block codes, types and lengths.
+                _SfwFileHandler = new BinaryReader(File.OpenRead(fullFileName), Encoding.GetEncoding(28591));
                 _SfwFirmwareFileData = new SfwFirmwareFileData();
             }
             catch (IOException exception)
@@ -168,13 +168,14 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
                         if (_BlockCode == 0x0006)
                         {
                             GetSubTypeNLength();
-                            // Reads _Length + 1 characters, then seeks past the padding so the
-                            // total rounds up to a multiple of 4. For _Length 6, it reads 7
-                            // characters, the padding is 2 and the seek skips 1, making 8 in all.
-                            _SfwFirmwareFileData.FirmwareVersion = new string(_SfwFileHandler.ReadChars(_Length + 1));
+                            // Reads _Length characters, plus one when padding follows, then seeks
+                            // past the rest of the padding so the total rounds up to a multiple of 4.
+                            // For _Length 6, it reads 7 characters, the padding is 2 and the seek
+                            // skips 1, making 8 in all.
                             int PaddingCount = _Length % 4;
                             if (PaddingCount > 0)
                                 PaddingCount = 4 - PaddingCount;
+                            _SfwFirmwareFileData.FirmwareVersion = new string(_SfwFileHandler.ReadChars(PaddingCount != 0 ? _Length + 1 : _Length));
 
                             if (PaddingCount != 0)
                             {
@@ -220,11 +221,11 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
                                 // Trailing nulls are trimmed before the number is stored. Padding
                                 // is consumed as for the version: for _Length 18, it reads 19
                                 // characters and skips 1, making 20 in all.
-                                ArticleNumber = new string(_SfwFileHandler.ReadChars(_Length + 1));
-                                _SfwFirmwareFileData.ArticleNumbers.Add(ArticleNumber.TrimEnd(charPadding));
                                 int paddingCount = _Length % 4;
                                 if (paddingCount > 0)
                                     paddingCount = 4 - paddingCount;
+                                ArticleNumber = new string(_SfwFileHandler.ReadChars(paddingCount != 0 ? _Length + 1 : _Length));
+                                _SfwFirmwareFileData.ArticleNumbers.Add(ArticleNumber.TrimEnd(charPadding));
 
                                 if (paddingCount != 0)
                                 {
