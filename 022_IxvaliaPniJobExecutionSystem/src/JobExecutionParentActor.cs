@@ -72,7 +72,7 @@ namespace Ixvalia.Pni.JobExecutionSystem
         /// </summary>
         private void ScheduleJob(JobData jobData, JobOptions jobOptions)
         {
-            _Log = _Log?.ForScenario(jobData.JobScenario);
+            var log = _Log?.ForScenario(jobData.JobScenario);
             // Cleanup runs only here, so finished jobs linger until the next job is scheduled.
             CleanLongFinishedJobs();
             IActorRef jobActor = Context.GetJobActor(jobData.JobName);
@@ -86,11 +86,10 @@ namespace Ixvalia.Pni.JobExecutionSystem
                 JobData = jobData
             };
 
-            // The entry is stored even when the job name was unknown and jobActor is null; later
-            // updates or cancels on it will dereference that null actor.
+            // The entry is stored even when the job name was unknown and jobActor is null.
             _ActiveJobs.Add(jobData.Identifier, jobExecution);
 
-            _Log?.DebugEvent(LogScenarios.JobExecution, "Initializing and starting Job {JobName} with JobType {JopType}", jobData.Identifier, jobOptions?.JobType);
+            log?.DebugEvent(LogScenarios.JobExecution, "Initializing and starting Job {JobName} with JobType {JopType}", jobData.Identifier, jobOptions?.JobType);
 
             // Initialization is sent before StartJob, and actor mailboxes keep per-sender order,
             // so the worker sees them in that order.
@@ -103,10 +102,10 @@ namespace Ixvalia.Pni.JobExecutionSystem
             _ActiveJobs.TryGetValue(jobData.Identifier, out JobExecutionInformation jobExecution);
             if (jobExecution != null)
             {
-                _Log = _Log?.ForScenario(jobExecution.JobData?.JobScenario);
+                var log = _Log?.ForScenario(jobExecution.JobData?.JobScenario);
 
-                _Log?.InfoEvent(LogScenarios.JobExecution, "for Job {JobName}", jobData.Identifier);
-                jobExecution.JobActor.Tell(new UpdateJob(jobData));
+                log?.InfoEvent(LogScenarios.JobExecution, "for Job {JobName}", jobData.Identifier);
+                jobExecution.JobActor?.Tell(new UpdateJob(jobData));
             }
         }
 
@@ -123,9 +122,9 @@ namespace Ixvalia.Pni.JobExecutionSystem
                 jobExecution.JobData?.CompleteJob();
                 jobExecution.FinishedTime = DateTime.Now;
 
-                _Log = _Log?.ForScenario(jobExecution.JobData?.JobScenario);
+                var log = _Log?.ForScenario(jobExecution.JobData?.JobScenario);
 
-                _Log?.InfoEvent(LogScenarios.JobExecution, "for Job {JobName}", jobExecution.JobData?.Identifier);
+                log?.InfoEvent(LogScenarios.JobExecution, "for Job {JobName}", jobExecution.JobData?.Identifier);
             }
         }
 
@@ -134,14 +133,14 @@ namespace Ixvalia.Pni.JobExecutionSystem
             _ActiveJobs.TryGetValue(jobIdentifier, out JobExecutionInformation jobExecution);
             if (jobExecution != null)
             {
-                _Log = _Log?.ForScenario(jobExecution.JobData?.JobScenario);
+                var log = _Log?.ForScenario(jobExecution.JobData?.JobScenario);
 
-                _Log?.InfoEvent(LogScenarios.CancelJob, "for Job {JobName}", jobExecution.JobData?.Identifier);
+                log?.InfoEvent(LogScenarios.CancelJob, "for Job {JobName}", jobExecution.JobData?.Identifier);
 
                 // CancelJob is queued ahead of the PoisonPill, so the worker handles cancellation
                 // before it stops.
-                jobExecution.JobActor.Tell(new CancelJob(false));
-                jobExecution.JobActor.Tell(PoisonPill.Instance);
+                jobExecution.JobActor?.Tell(new CancelJob(false));
+                jobExecution.JobActor?.Tell(PoisonPill.Instance);
                 _ActiveJobs.Remove(jobIdentifier);
             }
         }
