@@ -57,9 +57,9 @@ namespace Ixvalia.Pni.JobExecutionSystem
         /// </summary>
         public string ScheduleJob(JobData jobData, JobOptions jobOptions)
         {
-            _Log = _Log?.ForScenario(jobData.JobScenario);
+            var log = _Log?.ForScenario(jobData.JobScenario);
 
-            _Log?.DebugEvent(LogScenarios.JobExecution, "{JobName}", jobData.Identifier);
+            log?.DebugEvent(LogScenarios.JobExecution, "{JobName}", jobData.Identifier);
 
             _JobExecutionParentActor.Tell(new ScheduleJob(jobData, jobOptions));
             return jobData.Identifier;
@@ -67,9 +67,9 @@ namespace Ixvalia.Pni.JobExecutionSystem
 
         public string UpdateJob(JobData jobData)
         {
-            _Log = _Log?.ForScenario(jobData?.JobScenario);
+            var log = _Log?.ForScenario(jobData?.JobScenario);
 
-            _Log?.DebugEvent(LogScenarios.JobExecution, "{JobName}", jobData?.Identifier);
+            log?.DebugEvent(LogScenarios.JobExecution, "{JobName}", jobData?.Identifier);
             _JobExecutionParentActor.Tell(new UpdateJob(jobData));
             // Returns null when jobData is null, while the UpdateJob message is still sent.
             return jobData?.Identifier;
