@@ -25,10 +25,9 @@ namespace Ixvalia.Pni.NetworkDiscovery
         }
 
         /// <summary>
-        /// Declared async void, so callers cannot await completion or observe exceptions thrown
-        /// from the file writes.
+        /// Runs synchronously, so exceptions from the file writes reach the caller.
         /// </summary>
-        protected override async void Handle(ExportViewRequest request)
+        protected override void Handle(ExportViewRequest request)
         {
             _Logger.Info("Inside the export device data request handler");
             if (null == request)
@@ -57,14 +56,18 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
         private void WriteString(string data, StreamWriter writer, bool firstInLine)
         {
+            // A value containing a comma, quote or line break is quoted, with inner quotes doubled.
+            if (data != null && data.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0)
+            {
+                data = "\"" + data.Replace("\"", "\"\"") + "\"";
+            }
             if (firstInLine)
             {
                 writer.Write(data);
             }
             else
             {
-                // Values are written as they are, so a value containing a comma shifts the columns
-                // that follow it.
+                // Later values in the line are preceded by the separating comma.
                 writer.Write("," + data);
             }
         }
