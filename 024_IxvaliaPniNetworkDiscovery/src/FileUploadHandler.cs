@@ -421,6 +421,12 @@ namespace Ixvalia.Pni.NetworkDiscovery
             if (uploadData.ServerProtocol.Equals(PniFileTransferProtocol.TFTP))
             {
                 var filePath = uploadData.FileToUpload.First();
+                // A ROS entry has the form "prefix:path"; the server directory and file name are
+                // taken from the path after the first colon.
+                if (_OperatingSystem.Equals(DeviceOperatingSystem.ScalanceRos))
+                {
+                    filePath = filePath.Substring(filePath.IndexOf(":") + 1);
+                }
                 // The file is split into a server directory and a bare file name. For example,
                 // "V4.4/Firmware/img.bin" gives the directory "V4.4/Firmware" and the file "img.bin";
                 // without a folder the directory stays empty.

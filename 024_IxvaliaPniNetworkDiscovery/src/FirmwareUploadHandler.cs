@@ -302,6 +302,11 @@ namespace Ixvalia.Pni.NetworkDiscovery
             if (firmwareUpdateData != null)
             {
                 var firmwareFile = firmwareUpdateData.FirmwareFiles.First();
+                // A ROS entry has the form "<name>:<path>"; only the path is split.
+                if (_OperatingSystem.Equals(DeviceOperatingSystem.ScalanceRos))
+                {
+                    firmwareFile = firmwareFile.Substring(firmwareFile.IndexOf(":") + 1);
+                }
                 updatedFilePath = Path.GetDirectoryName(firmwareFile) ?? string.Empty;
                 // The firmware file list is replaced by the bare file name. For example,
                 // "/fw/image.bin" returns "/fw" and leaves FirmwareFiles as ["image.bin"]. The
