@@ -223,7 +223,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 SubnetMask = configurationData.SubnetMask,
                 Router = configurationData.Gateway,
                 DHCPMode = configurationData.IsDhcpEnabled ? EnableDhcp : DisableDhcp,
-                DHCPModeType = configurationData.DhcpSelectedOption.ToString(),
+                DHCPModeType = GetDHCPModeType(configurationData.DhcpSelectedOption),
                 DHCPModeTypeValue = configurationData.ClientId
             };
         }
