@@ -42,7 +42,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
         /// to handle flash led request
         /// </summary>
         /// <param name="request"></param>
-        protected override async void  Handle(FlashLedRequest request)
+        protected override void  Handle(FlashLedRequest request)
         {
             _Logger.Info("Inside the flash led request handler");
 

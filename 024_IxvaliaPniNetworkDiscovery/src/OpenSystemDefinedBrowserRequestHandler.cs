@@ -29,7 +29,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
         }
 
         // Handle the request and return an empty message
-        protected override async void Handle(OpenSystemDefinedBrowserRequest request)
+        protected override void Handle(OpenSystemDefinedBrowserRequest request)
         {
             _Logger.Info($"Inside the open system defined browser request handler");
             PniDeviceConfigurationData deviceConfigurationData = ModelConverter.ToModel<PniDeviceConfigurationData>(request.Data);
