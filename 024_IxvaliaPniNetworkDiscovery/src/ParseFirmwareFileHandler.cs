@@ -159,10 +159,10 @@ namespace Ixvalia.Pni.NetworkDiscovery
             // string.
             if (requestData.DeviceOperatingSystem.Equals(DeviceOperatingSystem.ROS))
             {
-                data = $"{requestData.RowId},{parsedFile.FirmwareFileParseResult}";
+                data = $"{requestData.RowId},{parsedFile?.FirmwareFileParseResult}";
             }
             _Logger?.ErrorEvent(LogScenarioEvent.DeviceOperation, "Parsing failed for file {filePath} due to {ParsingError}",
-                parsedFile.FirmwareFilePath, parsedFile.FirmwareFileParseResult);
+                parsedFile?.FirmwareFilePath, parsedFile?.FirmwareFileParseResult);
            
             this.NotifyClient(clientContext, FirmwareUpdateStatus.ParseFail.ToString(), data);
         }
