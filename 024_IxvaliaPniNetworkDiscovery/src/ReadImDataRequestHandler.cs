@@ -94,10 +94,10 @@ namespace Ixvalia.Pni.NetworkDiscovery
         }
 
         /// <summary>
-        /// Async void with no await, so callers cannot observe completion or exceptions. Results
-        /// reach the client only through NotifyData.
+        /// Runs synchronously, so exceptions reach the caller. Results reach the client only
+        /// through NotifyData.
         /// </summary>
-        protected override async void Handle(ReadImDataRequest request)
+        protected override void Handle(ReadImDataRequest request)
         {
             _Request = request;
 
@@ -145,7 +145,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                         }
                     }
 
-                    // With no Profinet device queued, no status message is sent at all.
+                    // With no Profinet device queued, the request is completed at once.
                     if (pendingOperations.Count > 0)
                     {
                         // A copy is taken so Resume can replay whatever remains in it,
@@ -156,6 +156,11 @@ namespace Ixvalia.Pni.NetworkDiscovery
                         // Both pending collections must exist before the first DeviceUpdate
                         // callback, which appends to them.
                         ExecuteOperations(pendingOperations, _Request.ClientContext.OperationsIdentifier.ToString());
+                    }
+                    else
+                    {
+                        _RequestHandlersManager.RemoveHandler(_OriginalOperationsIdentifier);
+                        SendImReadStatus("ImDataReadCompleted", "The read Im data is completed", Core.Model.Status.Success);
                     }
                 }
                 else
@@ -376,6 +381,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                             _PendingOperations = _ImDataPendingOperations.ToList();
                             _CurrentOperationsIdentifier = Guid.NewGuid().ToString();
                             GetIoImDataInformation(_ImDataPendingDevices, _CurrentOperationsIdentifier);
+                            return;
                         }
 
                     }
