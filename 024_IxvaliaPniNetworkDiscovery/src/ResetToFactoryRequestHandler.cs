@@ -27,7 +27,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 			_Logger = logger;
 		}
 
-		protected override async void Handle(ResetToFactoryRequest request)
+		protected override void Handle(ResetToFactoryRequest request)
 		{
 			_Logger.Info("Inside the reset to factory handler");
 			var requestData = request.Data.ToModel<Core.Model.DeviceScanData>();
@@ -41,11 +41,9 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
 
             IDcpDevice dcpDevice = requestData.GetDcpDevice();
-            // Not awaited. The fixed 1 s delay only holds the handler open briefly, so failures of
-            // the reset are not observed here.
+            // Not awaited, so failures of the reset are not observed here.
             _NetworkDiscovery.DoDcpOperationAsync(_SelectedInterface, DcpControlCommand.Reset, DcpControlSubCommand.ResetToFactoryParameters,
                                                         null, dcpDevice);
-            await Task.Delay(1000).ConfigureAwait(false);
 		}
     }
 }
