@@ -197,12 +197,17 @@ namespace Ixvalia.Pni.NetworkDiscovery
                     // each device from it as its result arrives, so after a Pause it holds exactly
                     // the devices whose system data is still missing, and Resume refetches only
                     // those.
-                    _PendingOperations = _DiscoveredDevices.ToList();
+                    List<IDiscoveryDevice> devices;
+                    lock (deviceScanLock)
+                    {
+                        devices = _DiscoveredDevices.ToList();
+                    }
+                    _PendingOperations = devices.ToList();
                     // The handler is registered under the original identifier before any fetch
                     // starts, so Pause, Resume and Cancel can reach it. It is removed again in
                     // IODeviceConfigurationManager_OperationsCompleted.
                     _RequestHandlersManager.AddBackGroundHandler(_OriginalOperationsIdentifier, this);
-                    GetSystemDataInformation(_DiscoveredDevices, _OriginalOperationsIdentifier);
+                    GetSystemDataInformation(devices, _OriginalOperationsIdentifier);
                 }
             }
             else
@@ -602,6 +607,11 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 if (IsCancelled || !IsPaused)
                     return;
 
+                // The pause flag is cleared before the restart is queued, so a completion that the
+                // restart reports synchronously is not dropped. Status callbacks from the
+                // cancelled session still wait on _Lock until the restart returns.
+                IsPaused = false;
+
                 if (_PendingOperations?.Count > 0)
                 {
                     // Fire and forget
@@ -612,11 +622,6 @@ namespace Ixvalia.Pni.NetworkDiscovery
                     // inside it is also spent holding the lock.
                     GetSystemDataInformation(_PendingOperations, _CurrentOperationsIdentifier);
                 }
-
-                // The pause flag is cleared only after the restart has been queued. Until then,
-                // StatusHandler and the completion callback keep ignoring events from the
-                // cancelled session.
-                IsPaused = false;
             }
         }
 
