@@ -42,7 +42,8 @@ namespace Ixvalia.Pni.RequestProcessor
                 if (_GateKeeper.CheckRequestValidity(clientContext, request))
                 {
                     _Log?.VerboseEvent(LogScenarioEvent.RequestExecutionStarting, "Security Check Success. Executing actionRequest for {Key}", new object[] { request?.Key });
-                    var actionReqeust = _actionRouter.GetActionRequest(request.Key);
+                    // A request object of the routed type for each call, so requests never share a client.
+                    var actionReqeust = (IRequestBase)System.Activator.CreateInstance(_actionRouter.GetActionRequest(request.Key).GetType());
                     actionReqeust.ClientContext = clientContext;
                     actionReqeust.Data = request.Data;
                     mediator.Send((IRequest<Unit>)actionReqeust);
