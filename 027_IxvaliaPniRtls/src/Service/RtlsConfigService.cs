@@ -15,7 +15,7 @@ namespace Ixvalia.Pni.Rtls.Service
         #region Private Members
 
         /// <summary>
-        /// Stays null until the first scan.
+        /// Created by each scan; a Set or Get before any scan runs a scan of no networks first.
         /// </summary>
         private IRtlsService _RtlsService;
 
@@ -40,8 +40,10 @@ namespace Ixvalia.Pni.Rtls.Service
         /// </summary> 
         public void SetTheConfiguration(IRtlsDevice device, object configData, ConfigurationType typeOfConfiguration, string operationsIdentifier, Action<IRtlsDevice, ConfigurationType, ConfigurationResult> configurationResult)
         {           
-            // ScanRtlsDevices must have run first, because it is the only place the service is
-            // created; before that this call throws a NullReferenceException.
+            // Uses the service created by the most recent ScanRtlsDevices call; before any scan,
+            // a scan of no networks sets up the service the configuration needs.
+            if (_RtlsService == null)
+                ScanRtlsDevices(new List<UnicastIPAddressInformation>(), operationsIdentifier, discovered => { });
             _RtlsService.SetTheConfiguration(device, configData, typeOfConfiguration, operationsIdentifier, configurationResult);
         }
 
@@ -50,8 +52,10 @@ namespace Ixvalia.Pni.Rtls.Service
         /// </summary>         
         public void GetTheConfiguration(IRtlsDevice rtlsDevice, ConfigurationType typeOfConfiguration, string operationsIdentifier, Action<IRtlsDevice, ConfigurationType, ConfigurationResult> rtlsConfigurationResultHandler)
         {
-             // Needs a prior ScanRtlsDevices call for the same reason as SetTheConfiguration; the
+             // Obtains the service the same way as SetTheConfiguration; the
              // result comes back through the handler.
+             if (_RtlsService == null)
+                 ScanRtlsDevices(new List<UnicastIPAddressInformation>(), operationsIdentifier, discovered => { });
              _RtlsService.GetTheConfiguration(rtlsDevice, typeOfConfiguration, operationsIdentifier, rtlsConfigurationResultHandler);
         }
 
