@@ -45,8 +45,8 @@ namespace Ixvalia.Pni.Utilities.Converters
             bool checksumRequired;
             string partialResult;
             // Lower-casing happens before escaping, so the escape table and the checksum both
-            // operate on lower-case text. This relies on the current culture's casing rules.
-            string nameInDnsStyle = stationName.ToLower(CultureInfo.CurrentCulture);
+            // operate on lower-case text. This uses the invariant culture's casing rules.
+            string nameInDnsStyle = stationName.ToLower(CultureInfo.InvariantCulture);
             if (EscapeDnsName(nameInDnsStyle, out partialResult, out checksumRequired, true) != ProfinetNameConversionStatus.Success)
             {
                 output = null;
@@ -135,9 +135,9 @@ namespace Ixvalia.Pni.Utilities.Converters
 
             try
             {
-                // Everything from the last NUL character onward is cut off. An index of 0 is not
+                // Everything from the first NUL character onward is cut off. An index of 0 is not
                 // cut, so a name that starts with NUL is passed to GetUnicode unchanged.
-                var indexOfZero = input.LastIndexOf('\0');
+                var indexOfZero = input.IndexOf('\0');
                 if (indexOfZero > 0)
                 {
                     input = input.Substring(0, indexOfZero);
@@ -151,7 +151,7 @@ namespace Ixvalia.Pni.Utilities.Converters
                 return ProfinetNameConversionStatus.InvalidPnNameOfStation;
             }
 
-            labels = utf8Name.ToLower(CultureInfo.CurrentCulture).Split('.');
+            labels = utf8Name.ToLower(CultureInfo.InvariantCulture).Split('.');
 
             pnStationNameFound = false;
             dnsNameBuilder = new StringBuilder();
