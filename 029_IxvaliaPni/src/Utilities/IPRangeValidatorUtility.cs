@@ -49,8 +49,12 @@ namespace Ixvalia.Pni.Utilities
                 else
                 {
                     rangeInput = rangeInput.Replace(";", ",", StringComparison.InvariantCultureIgnoreCase);
-                    response.IpRange = rangeInput.Trim(',');
-                    response.IsValid = true;
+                    string validInputs = ParseIpRange(rangeInput.Trim());
+                    if (string.IsNullOrEmpty(validInputs) == false)
+                    {
+                        response.IpRange = validInputs.Trim(',');
+                        response.IsValid = true;
+                    }
                 }
             }
             return response;
