@@ -91,11 +91,14 @@ namespace Ixvalia.Pni.WebServer
 
         public void Dispose()
         {
-            _hub = null;
-            _response = null;
-            _connectionIdentifier = string.Empty;
-            UserData = null;
-            _isDisposed = true;
+            lock(_LockObject)
+            {
+                _isDisposed = true;
+                _hub = null;
+                _response = null;
+                _connectionIdentifier = string.Empty;
+                UserData = null;
+            }
         }
         #endregion
     }
