@@ -37,6 +37,13 @@ namespace Ixvalia.Pni.Tests.BL
                 .Login(new LoginActionData { UserName = "admin", Password = "admin" }, ref user);
             Assert.Equal(Status.Successfull, status.Status);
             Assert.Equal("admin", user.UserName);
+
+            foreach (var (name, password) in new[] { ("admin", "wrong"), ("guest", "admin") })
+            {
+                status = _provider.Get<IUserManagement>().Login(new LoginActionData { UserName = name, Password = password }, ref user);
+                Assert.NotEqual(Status.Successfull, status.Status);
+                Assert.Null(user);
+            }
         }
 
         [Fact]

@@ -26,6 +26,9 @@ namespace Ixvalia.Pni.Tests.Core
             Assert.NotEqual("presse_1", escaped);
             Assert.Equal(ProfinetNameConversionStatus.Success, StationNameConverter.DecodePnNameOfStation(escaped, out var decoded));
             Assert.Equal("presse_1", decoded);
+            // A name read from a buffer padded with NULs.
+            Assert.Equal(ProfinetNameConversionStatus.Success, StationNameConverter.DecodePnNameOfStation(escaped + "\0\0\0", out decoded));
+            Assert.Equal("presse_1", decoded);
 
             Assert.Equal(ProfinetNameConversionStatus.ProfinetNameLengthAfterConversionIsExceeded,
                 StationNameConverter.EncodeStationName(new string('a', 300), out var tooLong));

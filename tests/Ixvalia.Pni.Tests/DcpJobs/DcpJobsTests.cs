@@ -171,6 +171,11 @@ namespace Ixvalia.Pni.Tests.DcpJobs
             var im = client.Received.Select(r => r.Data["ImDataParameters"]).Where(d => d?.Type == JTokenType.Object).ToList();
             Assert.Equal(new[] { "PNI-STANDIN-001 SN00000001 function 1", "PNI-STANDIN-002 SN00000002 function 2" }, im.Select(d =>
                 $"{d["OrderId"]["Value"]} {d["SerialNumber"]["Value"]} {d["PlantDesignation"]["Value"]}").OrderBy(o => o));
+
+            // No PROFINET device with an address: the read completes at once.
+            Assert.Equal("ImDataReadCompleted", Code(_Host.Send("req-read-im-data", new { ProcessingType = 2, ScannedDeviceList = new[] {
+                new { ScanProtocol = "Dcp", MacAddress = "02504E490009", IpAddress = "0.0.0.0", SubnetMask = "255.255.255.0", Gateway = "0.0.0.0" } } })
+                .WaitFor(p => Code(p) != null, 5)));
         }
 
         [Fact]

@@ -61,6 +61,13 @@ namespace Ixvalia.Pni.Tests.Firmware
             var data = (SfwFirmwareFileData)Parse(Write("a.sfw", sfw), DeviceOperatingSystem.SCALANCE, FirmwareParseStatus.FileParseSuccess);
             Assert.Equal("V1.2.3", data.FirmwareVersion.TrimEnd('\0'));
             Assert.Equal(new[] { "6GK5204-2BB10-2AA3" }, data.ArticleNumbers);
+            // A length byte of 43 ('+') and a version whose length is a multiple of 4 (no padding).
+            sfw = Ascii("SIMATIC NET FIRMWARE UPDATE\0").Concat(Block(0x8100, length: 0)).Concat(Block(0x000b, new string('a', 43)))
+                .Concat(Block(0x8120, length: 0)).Concat(Block(0x0001, length: 0)).Concat(Block(0x0006, "V1.2.3.4"))
+                .Concat(Block(0x8180, length: 0)).Concat(Block(0x8181, length: 0)).Concat(Block(0x0004, "6GK5204-2BB10-2AA3")).ToArray();
+            data = (SfwFirmwareFileData)Parse(Write("aligned.sfw", sfw), DeviceOperatingSystem.SCALANCE, FirmwareParseStatus.FileParseSuccess);
+            Assert.Equal("V1.2.3.4", data.FirmwareVersion.TrimEnd('\0'));
+            Assert.Equal(new[] { "6GK5204-2BB10-2AA3" }, data.ArticleNumbers);
 
             var fwl = new byte[] { 1, 0, 0x2C, 0x01, 21 }.Concat(Ascii("SIMATIC-NET FW-Loader")).Concat(new byte[] { 1, 9, 0, 0, 0, 0, 0, 38 })
                 .Concat(Ascii("6GK5204-2BB10-2AA3\r\n6GK5208-0BA00-2AA3")).ToArray();
@@ -81,6 +88,7 @@ namespace Ixvalia.Pni.Tests.Firmware
             Write("rox/dists/rox2/Release", Ascii("Origin: RX\nLabel: ROX II\nSuite: rox2\nCodename: v2.16\nDate: Mon, 01 Jan 2024\n" +
                 "Architectures: powerpc\nComponents: main\nDescription: ROX 2.16.0\nMD5Sum:\n 0123 456 main/Packages\n"));
             var roxData = (RoxFirmwareFileData)Parse(Path.Combine(_Dir, "rox"), DeviceOperatingSystem.ROX2, FirmwareParseStatus.FileParseSuccess);
+            Assert.Single(_Parser.ParseFirmwareFiles(Path.Combine(_Dir, "rox"), DeviceOperatingSystem.ROX2));
             Assert.Equal(("RX", "ROX II", "rox2", "v2.16", "powerpc", "main", "ROX 2.16.0"),
                 (roxData.Origin, roxData.Label, roxData.Suite, roxData.Codename, roxData.Architectures, roxData.Components, roxData.Description));
         }

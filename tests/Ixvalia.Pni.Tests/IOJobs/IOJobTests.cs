@@ -86,6 +86,11 @@ namespace Ixvalia.Pni.Tests.IOJobs
             var statuses = Run("req-file-upload", new { Devices = new[] { Device(32) }, ServerAddress = "192.168.250.1", ServerPort = FreePort(),
                 FileToUpload = new[] { file }, ServerType = "Internal", ServerProtocol = "Tftp", DeviceOperatingSystem = "SCALANCE" }, 32);
             EndsWith(DeviceStatusType.DeviceFileUploadSuccess, statuses);
+
+            // A ROS entry "prefix:path" is served from the path's folder.
+            statuses = Run("req-file-upload", new { Devices = new[] { Device(39, "ROS", "NornedexROS") }, ServerAddress = "192.168.250.1", ServerPort = FreePort(),
+                FileToUpload = new[] { "config:" + file }, ServerType = "Internal", ServerProtocol = "Tftp", DeviceOperatingSystem = "ROS" }, 39);
+            EndsWith(DeviceStatusType.DeviceFileUploadSuccess, statuses);
         }
 
         [Fact]
@@ -172,6 +177,28 @@ namespace Ixvalia.Pni.Tests.IOJobs
             Assert.Equal(OverallStatus.DeviceSummary, summary);
             Assert.True(statuses.TryTake(out var end, 30000));
             Assert.Equal(OverallStatus.Invalid, end); // AllOperationsCompleted
+        }
+
+        [Fact]
+        public void BulkSnmpCommunitiesOnAFamilyWithoutAReadCommunityMethodStillComplete()
+        {
+            // VxWorks 200 has a write-community method but no read-community one; both go in one batch.
+            var device = new DeviceScanData(IxvaliaProtocolType.LLrpIxvalia.ToString(), "SCALANCE XB208", "", IPAddress.Parse(Ip(40)),
+                IPAddress.Parse("255.255.255.0"), IPAddress.Any, PhysicalAddress.Parse(Mac(40)), null, null, DhcpSelectedOption.None, null)
+                { DeviceFamily = DeviceFamily.ScalanceVxWorks200 };
+            var changed = device.Clone();
+            changed.SnmpData = new SnmpData { IsSnmpVersion1Required = true, SnmpVersion = "v1", IsSnmpV1V2ReadOnly = "false",
+                ReadCommunityString = "pub2", WriteCommunityString = "priv2" };
+            var cache = new Dictionary<string, DeviceConfigurationsActionData> { [Mac(40)] = new() { CurrentDeviceData = device, NewConfigurationData = changed } };
+            var completed = new ManualResetEventSlim();
+            var bulk = new IOBulkConfigurationHandler(_Host.Get<IIOService>(), (s, d, c, t) => { }, null, IOActionType.Setter,
+                (RequestPriorityType.Normal, RequestPriorityValue.Medium), cache, null, "bulk-snmp", false, false);
+            bulk.DeviceConfigurationManager.AllOperationsCompleted += completed.Set;
+            bulk.CheckAndAddIOLayerActionNeededDevice(changed, device, Operations.SetSnmpData);
+            Assert.True(bulk.IOActionsNeeded);
+            bulk.Execute();
+
+            Assert.True(completed.Wait(30000));
         }
     }
 }

@@ -91,6 +91,13 @@ namespace Ixvalia.Pni.Tests.NetworkDiscovery
                     new { IpAddress = "10.0.0.6", Gateway = "0.0.0.0", MacAddress = "02504E490006", NameOfStation = "plc-2" } }
             });
             Assert.Equal(new[] { "IP address,Other,Name", "10.0.0.5,,plc-1", "10.0.0.6,,plc-2" }, File.ReadAllLines(file));
+            // A folder that is not there fails to the caller.
+            Assert.Throws<DirectoryNotFoundException>(() => Send("req-export-view", new
+            {
+                FilePath = Path.Combine(_dir, "missing", "view.csv"),
+                ActiveColumns = new System.Collections.Generic.Dictionary<string, string> { ["IpAddress"] = "IP address" },
+                ChangedDeviceList = new[] { new { IpAddress = "10.0.0.5", Gateway = "0.0.0.0", MacAddress = "02504E490005" } }
+            }));
         }
 
         [Fact]

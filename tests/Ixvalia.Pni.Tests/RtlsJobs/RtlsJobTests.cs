@@ -90,7 +90,8 @@ namespace Ixvalia.Pni.Tests.RtlsJobs
         {
             var host = ScanningHost();
             var device = Scan(host).Single(d => (string)d["MacAddress"] == Device2);
-            Assert.Equal(new[] { OverallStatus.DchpSuccess }, Configure(host, "req-set-dhcp-client", device, "IsDhcpEnabled", true).Statuses);
+            // Switched on by a program that has not scanned (left undisposed: that would stop the process-wide IO layer).
+            Assert.Equal(new[] { OverallStatus.DchpSuccess }, Configure(new ProgramHost(), "req-set-dhcp-client", device, "IsDhcpEnabled", true, 40).Statuses);
             device = ScanUntil(host, Device2, "IsDhcpEnabled", true);
             Assert.Equal("192.168.250.102", (string)device["IpAddress"]);
 
