@@ -172,15 +172,15 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
             var nextStep = GetNextAvailableStep();
             // SendResponse may replace nextStep and moves CurrentFileIndex forward. It returns
             // true when nothing is left to transfer.
-            var shouldExecuteTasks = SendResponse(actionResultData, ref nextStep);
-            if (!shouldExecuteTasks)
+            var isDownloadFinished = SendResponse(actionResultData, ref nextStep);
+            if (!isDownloadFinished)
             {
                 // More files remain, so the next step runs and the final notification is skipped.
                 ExecuteInternal(nextStep);
             }
             try
             {
-                if (!shouldExecuteTasks) return;
+                if (!isDownloadFinished) return;
                 OnDownloadComplete(actionResultData);
                 OnAllTaskComplete(actionResultData);
             }
@@ -205,7 +205,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
             {
                 fileName = _RosOtherFiles[_CurrentOtherFileIndex];
             }
-            var shouldExecuteTasks = nextStep.Equals(IOTaskStepType.Completed);
+            var isDownloadFinished = nextStep.Equals(IOTaskStepType.Completed);
             if (actionResultData.Status.Equals(NetworkActionStatus.Success))
             {
                 _FileDownloadResults.Add(actionResultData.Status);
@@ -223,7 +223,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                 }
                 // A CurrentFileIndex of -1 means the last file was handled, so completion also
                 // ends the task even when steps remain.
-                shouldExecuteTasks = nextStep.Equals(IOTaskStepType.Completed) || CurrentFileIndex == -1;
+                isDownloadFinished = nextStep.Equals(IOTaskStepType.Completed) || CurrentFileIndex == -1;
             }
             else if (actionResultData.Status.Equals(NetworkActionStatus.Failure))
             {
@@ -240,7 +240,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                     CurrentFileIndex = GetNextFileToDownload();
                 }
             }
-            return shouldExecuteTasks;
+            return isDownloadFinished;
         }
 
         /// <summary>
@@ -619,14 +619,14 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
         /// <param name="actionResultData">The result from the file download action</param>
         private void OnDownloadComplete(INetworkActionResultData actionResultData)
         {
-            bool isTransferFailed = false;
+            bool hasAnySuccess = false;
             if (actionResultData == null)
             {
                 throw new ArgumentNullException();
             }
-            // Despite its name, this flag is true when at least one file succeeded. That case is
-            // handled as success and leads to OnDownloadSuccess.
-            isTransferFailed = _FileDownloadResults.Contains(NetworkActionStatus.Success);
+            // True when at least one file succeeded. That case is handled as success and leads to
+            // OnDownloadSuccess.
+            hasAnySuccess = _FileDownloadResults.Contains(NetworkActionStatus.Success);
             if (_Operation.Data != null)
             {
                 // The as cast gives null for other data types. The property reads below then throw
@@ -640,7 +640,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                     if (fileDownloadData.ServerType.Equals(PniFileTransferServerType.Internal) ||
                     fileDownloadData.Device.DeviceFamily.Equals(DeviceFamily.NornedexROS))
                     {
-                        if (isTransferFailed)
+                        if (hasAnySuccess)
                         {
                             OnDownloadSuccess(fileDownloadData);
                         }
@@ -654,7 +654,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                     if (!fileDownloadData.ServerType.Equals(PniFileTransferServerType.Internal) &&
                         !fileDownloadData.Device.DeviceFamily.Equals(DeviceFamily.NornedexROS))
                     {
-                        UpdateDeviceFamily(fileDownloadData, isTransferFailed);
+                        UpdateDeviceFamily(fileDownloadData, hasAnySuccess);
                     }
                 }
                 catch (ArgumentNullException e)
@@ -668,13 +668,13 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
         /// Updates Device Family of Device based on FileTransfer success or Failure
         /// </summary>
         /// <param name="fileDownloadData"></param>
-        /// <param name="isTransferFailed"></param>
-        private void UpdateDeviceFamily(PniFileDownload fileDownloadData, bool isTransferFailed)
+        /// <param name="hasAnySuccess"></param>
+        private void UpdateDeviceFamily(PniFileDownload fileDownloadData, bool hasAnySuccess)
         {
             // The flag is false only when no file succeeded. The device family is then stepped
             // down the same way as in OnDownloadFailure. It is only called on paths where
             // OnDownloadFailure did not run.
-            if (isTransferFailed == false)
+            if (hasAnySuccess == false)
             {
                 // This matches by the enum name text, not by the enum value as elsewhere.
                 if (fileDownloadData.Device.DeviceFamily.ToString().Contains("ScalanceMsps"))
@@ -704,16 +704,16 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
             {
                 throw new ArgumentNullException();
             }
-            bool isTransferFailed = false;
+            bool hasAnySuccess = false;
             // As in OnDownloadComplete, this is true when any file succeeded.
-            isTransferFailed = _FileDownloadResults.Contains(NetworkActionStatus.Success);
+            hasAnySuccess = _FileDownloadResults.Contains(NetworkActionStatus.Success);
 
             #region Evaluation of DeviceTask success/ failure notification
             if (actionResultData.Status.Equals(NetworkActionStatus.Success))
             {
                 taskStatus = "Success";
             }
-            else if (isTransferFailed)
+            else if (hasAnySuccess)
             {
                 taskStatus = "Success";
                 // A partial success is reported upward as a plain Success result, so the parent

@@ -190,17 +190,17 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
             var nextStep = GetNextAvailableStep();
 
             //Send response for device file management
-            var responseState = SendResponse(actionResultData, filename, ref nextStep);
+            var endExecution = SendResponse(actionResultData, filename, ref nextStep);
 
             // Execution continues with the next step unless every step or file is finished.
-            if (!responseState)
+            if (!endExecution)
             {
                 base.ExecuteInternal(nextStep);
             }
             try
             {
                 // Completion reporting ends the actor, so it runs only once, on the final result.
-                if (responseState)
+                if (endExecution)
                 {
                     OnAllTaskComplete(actionResultData);
                 }
@@ -220,7 +220,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
         private bool SendResponse(INetworkActionResultData actionResultData, string filename, ref IOTaskStepType nextStep)
         {
             // With no step left, the upload is finished whatever this result was.
-            bool responseState = nextStep.Equals(IOTaskStepType.NotInitialized);
+            bool endExecution = nextStep.Equals(IOTaskStepType.NotInitialized);
             // upload succeeded
             if (actionResultData.Status.Equals(NetworkActionStatus.Success))
             {
@@ -237,7 +237,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                     nextStep = GetNextAvailableStep();
                 }
 
-                responseState = nextStep.Equals(IOTaskStepType.NotInitialized) || _CurrentFileIndex == -1;
+                endExecution = nextStep.Equals(IOTaskStepType.NotInitialized) || _CurrentFileIndex == -1;
             }
             else if (actionResultData.Status.Equals(NetworkActionStatus.Fail))
             {
@@ -255,7 +255,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                 }
             }
 
-            return responseState;
+            return endExecution;
         }
 
         /// <summary>

@@ -201,10 +201,10 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
 			var nextStep = GetNextAvailableStep();
 
 			// SendResponse returns true when execution should end; it may also change nextStep.
-			var shouldProceed = SendResponse(actionResultData, fileName, ref nextStep);
+			var endExecution = SendResponse(actionResultData, fileName, ref nextStep);
 
 			// When execution is not ending, the next step runs before this result is finished.
-			if (!shouldProceed)
+			if (!endExecution)
 			{
 				// proceed with the next Execution step
 				ExecuteInternal(nextStep);
@@ -213,7 +213,7 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
 			try
 			{
 				// The final report is sent only when execution has ended.
-				if (!shouldProceed)
+				if (!endExecution)
 				{
 					return;
 				}

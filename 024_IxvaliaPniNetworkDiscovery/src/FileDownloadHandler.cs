@@ -106,7 +106,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
             // A true result means the request was already answered with a failure, so nothing more
             // is done.
-            if (VerifyInputData(requestData, clientContext, devices)) return;
+            if (IsInputDataInvalid(requestData, clientContext, devices)) return;
 
             if (_TransferServerType.Equals(PniFileTransferServerType.Internal))
             {
@@ -144,9 +144,9 @@ namespace Ixvalia.Pni.NetworkDiscovery
                                                                                                             )
                                                                     }
                                       ).Select(d => d.downloadModel));
-            // VerifyDestinationFolder returns true when the folder is missing, and it has already
-            // sent the failure by then, so scheduling happens only on false.
-            if (!VerifyDestinationFolder(requestData, devices, clientContext))
+            // A missing folder has already been reported as a failure, so scheduling happens only
+            // when the folder is there.
+            if (!IsDestinationFolderMissing(requestData, devices, clientContext))
             {
                 if (_TransferServerType.Equals(PniFileTransferServerType.Internal))
                 {
@@ -291,9 +291,9 @@ namespace Ixvalia.Pni.NetworkDiscovery
             return false;
         }
 
-        private bool VerifyDestinationFolder(FileDownloadRequestData requestData, IList<IDevice> devices, IClientContext clientContext)
+        private bool IsDestinationFolderMissing(FileDownloadRequestData requestData, IList<IDevice> devices, IClientContext clientContext)
         {
-            var isNotAvailable = false;
+            var isMissing = false;
             // TFTP protocol requires destination folder path
             if ((_TransferProtocol.Equals(PniFileTransferProtocol.TFTP) && _TransferServerType.Equals(PniFileTransferServerType.Internal)) ||
                  _TransferProtocol.Equals(PniFileTransferProtocol.HTTP_HTTPS))
@@ -304,14 +304,14 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 {
                     _Log?.ErrorEvent(LogScenarioEvent.DeviceFileDownload_Fail, "Destination path/folder not available.");
                     NotifyDownloadFailure(devices, clientContext, FileTransferStatus.DestinationFolderDoesNotExist.ToString());
-                    isNotAvailable = true;
+                    isMissing = true;
                 }
             }
 
-            return isNotAvailable;
+            return isMissing;
         }
 
-        private bool VerifyInputData(FileDownloadRequestData requestData, IClientContext clientContext, IList<IDevice> devices)
+        private bool IsInputDataInvalid(FileDownloadRequestData requestData, IClientContext clientContext, IList<IDevice> devices)
         {
             // Devices is not checked for null here; Handle only calls this path after it has
             // checked that Devices is not null.

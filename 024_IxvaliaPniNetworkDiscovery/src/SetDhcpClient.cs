@@ -74,9 +74,9 @@ namespace Ixvalia.Pni.NetworkDiscovery
             _NetworkDiscovery.DoDcpOperationAsync(_SelectedInterface, DcpControlCommand.ResetFactorySettings, DcpControlSubCommand.ControlDcp, null, device);
             await Task.Delay(1000).ConfigureAwait(false);
 
-            var respositiveDeviceAReset = CommonUtility.CreateMessage("DhcpParametersSet", "The Dhcp parameters are set successfully", Status.Success);
+            var successMessage = CommonUtility.CreateMessage("DhcpParametersSet", "The Dhcp parameters are set successfully", Status.Success);
 
-            request.ClientContext.NotifyData(respositiveDeviceAReset.ToTransferObjectData(), 100, false);
+            request.ClientContext.NotifyData(successMessage.ToTransferObjectData(), 100, false);
         }
     }
 }

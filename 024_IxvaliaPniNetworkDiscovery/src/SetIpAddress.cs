@@ -72,9 +72,9 @@ namespace Ixvalia.Pni.NetworkDiscovery
             _NetworkDiscovery.DoDcpOperationAsync(_SelectedInterface, DcpControlCommand.ResetFactorySettings, DcpControlSubCommand.ControlIp, null, device);
             await Task.Delay(1000).ConfigureAwait(false);
 
-            var respositiveDeviceAReset = CommonUtility.CreateMessage("IpParametersSet", "The ip parameters are set successfully", Status.Success);
+            var successMessage = CommonUtility.CreateMessage("IpParametersSet", "The ip parameters are set successfully", Status.Success);
 
-            request.ClientContext.NotifyData(respositiveDeviceAReset.ToTransferObjectData(), 100, false);
+            request.ClientContext.NotifyData(successMessage.ToTransferObjectData(), 100, false);
         }
     }
 }

@@ -56,11 +56,11 @@ namespace Ixvalia.Pni.NetworkDiscovery
             // Not awaited, so the success reply below does not depend on the operation's outcome.
             _NetworkDiscovery.DoDcpOperationAsync(_SelectedInterface, DcpControlCommand.ResetFactorySettings, DcpControlSubCommand.ControlName, null, device);
 
-            var respositiveDeviceAReset = CommonUtility.CreateMessage("StationNameParametersSet", "The station name is set successfully", Status.Success);
+            var successMessage = CommonUtility.CreateMessage("StationNameParametersSet", "The station name is set successfully", Status.Success);
 
             await Task.Delay(1000).ConfigureAwait(false);
 
-            request.ClientContext.NotifyData(respositiveDeviceAReset.ToTransferObjectData(), 100, false);
+            request.ClientContext.NotifyData(successMessage.ToTransferObjectData(), 100, false);
         }
     }
 }
