@@ -20,8 +20,8 @@ namespace Ixvalia.Pni.Discovery
         {
             // The first parse only filters. Captures that do not contain a PROFINET payload are
             // dropped before any device is built.
-            var ethernetPacket0200 = Packet.ParsePacket(PacketDotNet.LinkLayers.Ethernet, rawCapture.Data);
-            var profinetPacket = (ProfinetPacket)ethernetPacket0200.Extract<ProfinetPacket>();
+            var parsedPacket = Packet.ParsePacket(PacketDotNet.LinkLayers.Ethernet, rawCapture.Data);
+            var profinetPacket = (ProfinetPacket)parsedPacket.Extract<ProfinetPacket>();
             if (profinetPacket == null)
             {
                 return;

@@ -463,13 +463,13 @@ namespace Ixvalia.Pni.NetworkDiscovery
                             return false;
                         }
 
-                        var imageFileAtdex =
+                        var imageFileIndex =
                             Array.FindIndex(imageFiles, imageFile => Path.GetFileName(imageFile) == targetVersion);
 
-                        if (imageFileAtdex < 0)
+                        if (imageFileIndex < 0)
                             return false;
 
-                        fileName = imageFiles[imageFileAtdex];
+                        fileName = imageFiles[imageFileIndex];
                         return true;
                     }
                 }

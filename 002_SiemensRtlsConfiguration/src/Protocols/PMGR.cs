@@ -104,47 +104,47 @@ namespace Siemens.Rtls.Configuration.Protocols
         /// </summary>
         private static byte[] Generate(byte[] src, byte[] dest, byte[] data, short port, short flags, byte[] tag_src, byte[] tag_dest, int maxSize = 104)
         {
-            byte[] ErrorSituation = new byte[0];
-            int temp = 16;  //Header in Bytes
-            byte[] tempData = new byte[0];
+            byte[] emptyResult = new byte[0];
+            int headerLength = 16;  //Header in Bytes
+            byte[] sourceTag = new byte[0];
             
             // A zero From field (tag origin) makes the header longer by the source tag length.
             if ((flags & 0xC00) == 0) //FROM Tag
             {
-                temp += tag_src.Length;
+                headerLength += tag_src.Length;
             }
 
             // Likewise, a zero To field (tag destination) adds the destination tag length.
             if ((flags & 0x300) == 0) //TO Tag
             {
-                temp += tag_dest.Length;
+                headerLength += tag_dest.Length;
             }
 
-            if (temp + data.Length <= maxSize)
+            if (headerLength + data.Length <= maxSize)
             {
-                byte[] output = new byte[temp + data.Length];
+                byte[] output = new byte[headerLength + data.Length];
 
                 Array.Copy(src, 0, output, 0, 6); //Source Address
                 Array.Copy(dest, 0, output, 6, 6); // Destination Address
 
-                byte[] temp2 = BitConverter.GetBytes(port);
+                byte[] portBytes = BitConverter.GetBytes(port);
                 // BitConverter uses host order, so the reversal gives big-endian on little-endian
                 // hosts. Port 0x0052 becomes 00 52.
-                Array.Reverse(temp2);
-                Array.Copy(temp2, 0, output, 12, 2); // Port
+                Array.Reverse(portBytes);
+                Array.Copy(portBytes, 0, output, 12, 2); // Port
 
-                byte[] temp3 = BitConverter.GetBytes(flags);
-                Array.Reverse(temp3);
-                Array.Copy(temp3, 0, output, 14, 2); // Flags
+                byte[] flagsBytes = BitConverter.GetBytes(flags);
+                Array.Reverse(flagsBytes);
+                Array.Copy(flagsBytes, 0, output, 14, 2); // Flags
 
-                Array.Copy(tempData, 0, output, 16, tempData.Length); // Source Tag ID
+                Array.Copy(sourceTag, 0, output, 16, sourceTag.Length); // Source Tag ID
 
-                Array.Copy(data, 0, output, 16 + tempData.Length, data.Length);
+                Array.Copy(data, 0, output, 16 + sourceTag.Length, data.Length);
 
                 return output;
             }
             
-            return ErrorSituation;
+            return emptyResult;
         }
         #endregion
 

@@ -79,14 +79,14 @@ namespace Ixvalia.Pni.Utilities.Converters
             string unicodeDnsName;
             try
             {
-                string[] splitNices = nameWithCRC.Split(_dot.ToCharArray());
-                if (splitNices.Length > 0)
+                string[] labels = nameWithCRC.Split(_dot.ToCharArray());
+                if (labels.Length > 0)
                 {
 
                     // The result of this call is discarded. GetAscii is run on the last label only
                     // so that it throws ArgumentException for invalid input before the whole name
                     // is mapped.
-                    string tempresult = idnMapping.GetAscii(splitNices[splitNices.Length - 1]);
+                    _ = idnMapping.GetAscii(labels[labels.Length - 1]);
                 }
                 unicodeDnsName = idnMapping.GetAscii(nameWithCRC);
             }

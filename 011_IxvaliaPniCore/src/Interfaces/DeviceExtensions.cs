@@ -3,7 +3,7 @@ namespace Ixvalia.Pni.Core.Interfaces
     /// <summary>
     /// Lookup helpers for device configurations.
     /// </summary>
-    public static class DeviceExtensionscs
+    public static class DeviceExtensions
     {
         #region Public Methods
 
