@@ -17,7 +17,7 @@ namespace Ixvalia.Pni.BL.RequestHandlers
        
         protected override void Handle(ChangePasswordRequest request)
         {
-            ChangePasswordActionData actionData = request.Data.ToModel<ChangePasswordActionData>() as ChangePasswordActionData;
+            ChangePasswordActionData actionData = request.Data.ToModel<ChangePasswordActionData>();
             PniStatus result = _userManagement.ChangePassword(actionData);
             request.ClientContext.NotifyData(result.ToTransferObjectData(), 100, true);
         }

@@ -23,7 +23,7 @@ namespace Ixvalia.Pni.BL.RequestHandlers
         protected override void Handle(ChangeUserLanguageRequest request)
         {
             var userName = request.ClientContext.UserData.UserName;
-            var userLanguageActionData = request.Data.ToModel<UserLanguageActionData>() as UserLanguageActionData;
+            var userLanguageActionData = request.Data.ToModel<UserLanguageActionData>();
             PniStatus result = _userManagement.ChangeUserLanguage(userName, userLanguageActionData.UserLanguage);
             request.ClientContext.NotifyData(result.ToTransferObjectData(), 100, !userLanguageActionData.IsOnAppStartup);
         }

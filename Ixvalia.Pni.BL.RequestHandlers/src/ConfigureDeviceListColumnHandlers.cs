@@ -26,7 +26,7 @@ namespace Ixvalia.Pni.BL.RequestHandlers
 
         protected override void Handle(ConfigureDeviceListColumnRequest request)
         {
-            var PniUserData = request.Data.ToModel<PniUser>() as PniUser;
+            var PniUserData = request.Data.ToModel<PniUser>();
             PniUser currentUserData = request.ClientContext.UserData;
 
             PniUser pniUserData = _UserManagement.GetUserData(currentUserData.UserName);

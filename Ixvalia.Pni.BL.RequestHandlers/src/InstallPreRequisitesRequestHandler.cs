@@ -23,7 +23,7 @@ namespace Ixvalia.Pni.BL.RequestHandlers
         /// <param name="request"> the client request</param>
         protected override void Handle(InstallPreRequisitesRequest request)
         {
-            var preReqData = request.Data.ToModel<PreRequisitesActionData>() as PreRequisitesActionData;
+            var preReqData = request.Data.ToModel<PreRequisitesActionData>();
             if (!preReqData.IsPCapInstalled.Equals(InstalledStatus))
             {
                 preReqData.IsPCapInstalled = _applicationPreRequisitesService.InstallPCap();

@@ -30,7 +30,7 @@ namespace Ixvalia.Pni.BL.RequestHandlers
 
         protected override void Handle(OpenLicenseAgreementRequest request)
         {
-            var userData = request.Data.ToModel<SoftwareAgreementActionData>() as SoftwareAgreementActionData;
+            var userData = request.Data.ToModel<SoftwareAgreementActionData>();
             var filePath = Directory.GetParent(Assembly.GetExecutingAssembly().Location).ToString();
 
             if (userData.UserLanguage == GermanLcid)

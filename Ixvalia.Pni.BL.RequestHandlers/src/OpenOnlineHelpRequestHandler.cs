@@ -25,7 +25,7 @@ namespace Ixvalia.Pni.BL.RequestHandlers
 
         protected override void Handle(OpenOnlineHelpRequest request)
         {
-            var userData = request.Data.ToModel<UserLanguageActionData>() as UserLanguageActionData;
+            var userData = request.Data.ToModel<UserLanguageActionData>();
 
             var filePath = Directory.GetParent(Assembly.GetExecutingAssembly().Location).ToString();
 

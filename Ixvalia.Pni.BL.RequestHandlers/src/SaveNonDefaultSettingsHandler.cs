@@ -28,7 +28,7 @@ namespace Ixvalia.Pni.BL.RequestHandlers
         /// <param name="request"> the client request</param> 
         protected override void Handle(SaveNonDefaultSettingsRequest request)
         {
-            var nonDefaultSettingsData = request.Data.ToModel<PniDeviceCredentials>() as PniDeviceCredentials;
+            var nonDefaultSettingsData = request.Data.ToModel<PniDeviceCredentials>();
             UpdateNonDefaultSnmpCredentials(nonDefaultSettingsData);
             UpdateNonDefaultSshCredentials(nonDefaultSettingsData);
          }

@@ -23,7 +23,7 @@ namespace Ixvalia.Pni.BL.RequestHandlers
         /// <param name="request">the client request</param> 
         protected override void Handle(StationNameEncodeRequest request)
         {
-            var nameEncodeData = request.Data.ToModel<ProfinetNameData>() as ProfinetNameData;
+            var nameEncodeData = request.Data.ToModel<ProfinetNameData>();
 
             PniStatus result = _punycodeConvertService.EncodeProfinetName(nameEncodeData);
             string fromData;

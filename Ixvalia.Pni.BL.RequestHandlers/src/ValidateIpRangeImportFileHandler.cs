@@ -22,7 +22,7 @@ namespace Ixvalia.Pni.BL.RequestHandlers
 
         protected override void Handle(ValidateIpRangeImportFileRequest request)
         {
-            var appSettingIpRangeFilePath = request.Data.ToModel<AppSettingIpRangeFilePath>() as AppSettingIpRangeFilePath;
+            var appSettingIpRangeFilePath = request.Data.ToModel<AppSettingIpRangeFilePath>();
 
             AppSettingIpRangeValidationData ipRangeValidationData = null;
             if (appSettingIpRangeFilePath != null && !string.IsNullOrEmpty(appSettingIpRangeFilePath.FilePath))

@@ -23,7 +23,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             private set
             {
                 char val = (char)value;
-                EndianBitConverter.Big.CopyBytes((char)val, Header.Bytes, Header.Offset + LlcFields.DsapPosition);
+                EndianBitConverter.Big.CopyBytes(val, Header.Bytes, Header.Offset + LlcFields.DsapPosition);
             }
         }
 
@@ -33,7 +33,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             private set
             {
                 char val = (char)value;
-                EndianBitConverter.Big.CopyBytes((char)val, Header.Bytes, Header.Offset + LlcFields.SsapPosition);
+                EndianBitConverter.Big.CopyBytes(val, Header.Bytes, Header.Offset + LlcFields.SsapPosition);
             }
         }
 
@@ -43,7 +43,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             private set
             {
                 char val = (char)value;
-                EndianBitConverter.Big.CopyBytes((char)val, Header.Bytes, Header.Offset + LlcFields.ControlFieldPosition);
+                EndianBitConverter.Big.CopyBytes(val, Header.Bytes, Header.Offset + LlcFields.ControlFieldPosition);
             }
         }
 

@@ -34,7 +34,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             bytes[offset++] = SubOption;
             bytes.Write(ref offset, DcpBlockLength, Endianness.BigEndian);
             // Two zero bytes stand in the place of the block info/qualifier, ahead of the MAC.
-            bytes.Write(ref offset, (ushort)0, Endianness.BigEndian);
+            bytes.Write(ref offset, 0, Endianness.BigEndian);
             bytes.Write(ref offset, MacAddress);
         }
 

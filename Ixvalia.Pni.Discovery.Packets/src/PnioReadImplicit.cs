@@ -66,7 +66,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             // The sum is done in long so that offset plus length cannot overflow int. The array
             // length then caps it. For example, offset 10, length 100 and an 80-byte array give
             // end 80.
-            var end = Math.Min(Header.Offset + (long)_Length, Header.Bytes.Length);
+            var end = Math.Min(Header.Offset + _Length, Header.Bytes.Length);
 
             if (bOffset < end && bOffset + PnioConstants.IodBlockHeaderBlockLength <= end)
             {

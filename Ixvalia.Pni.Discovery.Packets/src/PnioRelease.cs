@@ -106,7 +106,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         {
             var bOffset = Header.Offset;
 
-            var end = Math.Min(Header.Offset + (long)_Length, Header.Bytes.Length);
+            var end = Math.Min(Header.Offset + _Length, Header.Bytes.Length);
 
             // The loop stops when a header or block would cross end, so a truncated trailing block
             // is ignored rather than throwing.

@@ -274,7 +274,7 @@ namespace Ixvalia.Pni.Discovery.Packets
 
             // The sum is computed in long to avoid int overflow, then capped at the array length
             // so reads stay inside the buffer.
-            var end = Math.Min(Header.Offset + (long)_Length, Header.Bytes.Length);
+            var end = Math.Min(Header.Offset + _Length, Header.Bytes.Length);
 
             while (bOffset < end)
             {

@@ -21,7 +21,7 @@ namespace Ixvalia.Pni.Discovery
             // The first parse only filters. Captures that do not contain a PROFINET payload are
             // dropped before any device is built.
             var parsedPacket = Packet.ParsePacket(PacketDotNet.LinkLayers.Ethernet, rawCapture.Data);
-            var profinetPacket = (ProfinetPacket)parsedPacket.Extract<ProfinetPacket>();
+            var profinetPacket = parsedPacket.Extract<ProfinetPacket>();
             if (profinetPacket == null)
             {
                 return;
@@ -29,7 +29,7 @@ namespace Ixvalia.Pni.Discovery
 
             // The raw data is wrapped again under the link-layer type of the other packet library,
             // so that its EthernetPacket can be built from the same bytes.
-            RawCapture rawPacket = new RawCapture((PacketDotNet.LinkLayers)LinkLayers.Ethernet, rawCapture.Timeval, rawCapture.Data);
+            RawCapture rawPacket = new RawCapture(LinkLayers.Ethernet, rawCapture.Timeval, rawCapture.Data);
 
             IDcpDevice dcpDevice = null;
             var ethernetPacket = new EthernetPacket(new ByteArraySegment(rawPacket.Data));

@@ -129,7 +129,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 {
                     // GetDhcp must stay first. It registers the device entry, and its result
                     // updates the stored device data before the later operations use it.
-                    switch (((ControlOperations)deviceInfo.Item3).HasFlag(ControlOperations.GetDhcp))
+                    switch (deviceInfo.Item3.HasFlag(ControlOperations.GetDhcp))
                     {
                         case true:
                             // This one goes before SetDhcp because it needs to get the DHcP parameters and fill our structure first
@@ -146,21 +146,21 @@ namespace Ixvalia.Pni.NetworkDiscovery
                             break;
                     }
 
-                    switch (((ControlOperations)deviceInfo.Item3).HasFlag(ControlOperations.SetLocatingManager))
+                    switch (deviceInfo.Item3.HasFlag(ControlOperations.SetLocatingManager))
                     {
                         case true:
                             HandleSetLocatingManagerOperation(deviceInfo);
                             break;
                     }
 
-                    switch (((ControlOperations)deviceInfo.Item3).HasFlag(ControlOperations.SetIp))
+                    switch (deviceInfo.Item3.HasFlag(ControlOperations.SetIp))
                     {
                         case true:
                             HandleSetIpOperation(deviceInfo);
                             break;
                     }
 
-                    switch (((ControlOperations)deviceInfo.Item3).HasFlag(ControlOperations.SetDhcp))
+                    switch (deviceInfo.Item3.HasFlag(ControlOperations.SetDhcp))
                     {
                         case true:
                             HandleSetDhcpOperation(deviceInfo);

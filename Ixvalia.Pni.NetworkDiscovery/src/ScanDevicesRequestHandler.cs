@@ -129,7 +129,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                     return;
                 }
 
-                var scanProfile = new ScanProfile((IScanParameters)GetScanParameters(_AppSettings));
+                var scanProfile = new ScanProfile(GetScanParameters(_AppSettings));
 
                 _Log?.InfoEvent(LogScenarioEvent.StartedScan, "");
                 _NetworkDiscovery.StartScan(request?.ClientContext?.OperationsIdentifier,  // OperationsIdentifier

@@ -46,7 +46,7 @@ namespace Ixvalia.Pni.RequestProcessor
                     var actionReqeust = (IRequestBase)System.Activator.CreateInstance(_actionRouter.GetActionRequest(request.Key).GetType());
                     actionReqeust.ClientContext = clientContext;
                     actionReqeust.Data = request.Data;
-                    mediator.Send((IRequest<Unit>)actionReqeust);
+                    mediator.Send(actionReqeust);
                 }
                #endregion
             });

@@ -371,8 +371,7 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
                         }
 
                         var writeResHeaderBlock =
-                            ((cmHeaderPacket?.PayloadPacket as PnioWrite)?.PnioIODWriteResHeaderBlock as
-                                PnioIODWriteResHeaderBlock);
+                            (cmHeaderPacket?.PayloadPacket as PnioWrite)?.PnioIODWriteResHeaderBlock;
                         // Later writes use the byte order of this response, falling back to
                         // big-endian.
                         _Endianness = rpcPacket?.Endianness ?? Endianness.BigEndian;
@@ -476,8 +475,7 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
                         // This reads the PnioWrite through the RPC payload's payload, which is the
                         // same chain that the I&M1 and I&M3 steps reach through cmHeaderPacket.
                         var writeResHeaderBlock =
-                            ((rpcPacket?.PayloadPacket?.PayloadPacket as PnioWrite)?.PnioIODWriteResHeaderBlock as
-                                PnioIODWriteResHeaderBlock);
+                            (rpcPacket?.PayloadPacket?.PayloadPacket as PnioWrite)?.PnioIODWriteResHeaderBlock;
 
                         // With no description flagged, the I&M3 write is skipped and the release
                         // is sent directly.
@@ -553,8 +551,7 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
                         }
 
                         var writeResHeaderBlock =
-                            ((cmHeaderPacket?.PayloadPacket as PnioWrite)?.PnioIODWriteResHeaderBlock as
-                                PnioIODWriteResHeaderBlock);
+                            (cmHeaderPacket?.PayloadPacket as PnioWrite)?.PnioIODWriteResHeaderBlock;
                         var index = writeResHeaderBlock?.Index;
                         if (index != null)
                             switch ((int) index)
@@ -732,8 +729,7 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
         private void UpdateImInfo(PnioCmHeaderPacket pnioCmHeaderPacket)
         {
             var readImHeader =
-                ((pnioCmHeaderPacket.PayloadPacket as PnioReadImplicit)?.PnioIodReadImplicitResHeaderBlock as
-                    PnioIodReadImplicitResHeaderBlock)?.ImReadBlockHeader;
+                (pnioCmHeaderPacket.PayloadPacket as PnioReadImplicit)?.PnioIodReadImplicitResHeaderBlock?.ImReadBlockHeader;
             var im0 = readImHeader?.Im0ReadRes;
             if (im0 != null)
             {
@@ -879,8 +875,7 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
             _SlotNumber = 0;
             _SubSlotNumber = 1;
 
-            var readImHeader = ((pnioCmHeaderPacket?.PayloadPacket as PnioReadImplicit)?.PnioIodReadImplicitResHeaderBlock as
-                PnioIodReadImplicitResHeaderBlock)?.ImReadBlockHeader;
+            var readImHeader = (pnioCmHeaderPacket?.PayloadPacket as PnioReadImplicit)?.PnioIodReadImplicitResHeaderBlock?.ImReadBlockHeader;
             // Only the first API, module and submodule are used.
             var module = readImHeader?
                 .Im0FilterDataDevice?

@@ -45,8 +45,8 @@ namespace Ixvalia.Pni.Discovery.Packets
             offset = Uuid(RpcConstants.CmInitiatorUuid).Write(block, offset, Endianness.BigEndian);
             // State Active and DeviceAccess.
             offset = block.Write(offset, 0x00000101u, Endianness.BigEndian);
-            offset = block.Write(offset, (ushort)600, Endianness.BigEndian);
-            offset = block.Write(offset, (ushort)0x8892, Endianness.BigEndian);
+            offset = block.Write(offset, 600, Endianness.BigEndian);
+            offset = block.Write(offset, 0x8892, Endianness.BigEndian);
             offset = block.Write(offset, (ushort)name.Length, Endianness.BigEndian);
             name.BlockCopy(0, block, offset, name.Length);
             return BuildPnioFrame(scanInterface, device, port, objectUuid, interfaceUuid, RpcOperation.Connect, block, endianness);
@@ -98,7 +98,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             offset = Uuid(RpcConstants.DefaultArUuid).Write(block, offset + 2, Endianness.BigEndian);
             offset = block.Write(offset, SessionKey, Endianness.BigEndian);
             // ControlCommand Release.
-            block.Write(offset + 2, (ushort)0x0004, Endianness.BigEndian);
+            block.Write(offset + 2, 0x0004, Endianness.BigEndian);
             return BuildPnioFrame(scanInterface, device, port, objectUuid, interfaceUuid, RpcOperation.Release, block, endianness);
         }
 
@@ -173,8 +173,8 @@ namespace Ixvalia.Pni.Discovery.Packets
             offset = pdu.Write(offset + 4, interfaceVersion, endianness);
             offset = pdu.Write(offset, _SequenceGenerator.NextId, endianness);
             offset = pdu.Write(offset, (ushort)operation, endianness);
-            offset = pdu.Write(offset, (ushort)0xFFFF, endianness);
-            offset = pdu.Write(offset, (ushort)0xFFFF, endianness);
+            offset = pdu.Write(offset, 0xFFFF, endianness);
+            offset = pdu.Write(offset, 0xFFFF, endianness);
             pdu.Write(offset, (ushort)body.Length, endianness);
             body.CopyTo(pdu, RpcHeaderLength);
 

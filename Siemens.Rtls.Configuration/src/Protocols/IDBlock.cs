@@ -221,7 +221,7 @@ namespace Siemens.Rtls.Configuration.Protocols
                 dataIndex += length;
                 length = 1;
                 // The V2 flags byte is always the last byte, not taken at dataIndex.
-                this._secBrownout = (Byte)data[data.Length - 1];
+                this._secBrownout = data[data.Length - 1];
             }
             else if (data[0] == 3 || data[0] == '3') // V3
             {

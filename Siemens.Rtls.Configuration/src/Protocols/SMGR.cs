@@ -23,7 +23,7 @@ namespace Siemens.Rtls.Configuration.Protocols
         {
             _data = new byte[0];
 
-            byte ID = (byte) MessageID;
+            byte ID = MessageID;
 
             switch (command.ServiceType)
             {
@@ -60,21 +60,21 @@ namespace Siemens.Rtls.Configuration.Protocols
         //GeneratePAPK
         private static byte[] GeneratePAPK(byte messageID,byte controller, byte number, short param1, short param2, uint param3)
         {
-            byte command = (byte)Commands.CALL_PAPK;
+            byte command = Commands.CALL_PAPK;
             return GenerateCommonAPK(messageID,command, controller, number, param1, param2, param3);
         }
 
         //GenerateSAPK
         private static byte[] GenerateSAPK(byte messageID, byte controller, byte number, short param1, short param2, uint param3)
         {
-            byte command = (byte)Commands.CALL_SAPK;
+            byte command = Commands.CALL_SAPK;
             return GenerateCommonAPK(messageID, command, controller, number, param1, param2, param3);
         }
 
         //GenerateTAPK
         private static byte[] GenerateTAPK(byte messageID, byte controller, byte number, short param1, short param2, uint param3)
         {
-            byte command = (byte)Commands.CALL_TAPK;
+            byte command = Commands.CALL_TAPK;
             return GenerateCommonAPK(messageID, command, controller, number, param1, param2, param3);
         }
 
@@ -106,7 +106,7 @@ namespace Siemens.Rtls.Configuration.Protocols
             param2_bytes.CopyTo(data, 4);
             param3_bytes.CopyTo(data, 6);
 
-            byte[] command_apk_bytes = GeneratePureMessage(ID, (byte)ServiceTypes.DIAG, CPU, data);
+            byte[] command_apk_bytes = GeneratePureMessage(ID, ServiceTypes.DIAG, CPU, data);
             return command_apk_bytes;
         }
 
@@ -148,8 +148,8 @@ namespace Siemens.Rtls.Configuration.Protocols
                 messageCount += 1;
 
             messages = new List<byte[]>(messageCount);
-            byte command = (byte) Commands.CALL_BAPK;
-            byte msgID = (byte) 0x00;
+            byte command = Commands.CALL_BAPK;
+            byte msgID = 0x00;
 
             try
             {
@@ -185,7 +185,7 @@ namespace Siemens.Rtls.Configuration.Protocols
                     Array.Copy(data, si, tempData, 0, tempData.Length);
                     tempData.CopyTo(datageneric, 6);
 
-                    datageneric = GeneratePureMessage(msgID, (byte)ServiceTypes.DIAG, controller, datageneric);
+                    datageneric = GeneratePureMessage(msgID, ServiceTypes.DIAG, controller, datageneric);
                     messages.Add(datageneric);
                     msgID++;
                     index++;
@@ -224,7 +224,7 @@ namespace Siemens.Rtls.Configuration.Protocols
             param1_bytes.CopyTo(data, 2);
             param2_bytes.CopyTo(data, 4);
 
-            byte[] message = GeneratePureMessage(ID, (byte)ServiceTypes.DIAG, CPU, data);
+            byte[] message = GeneratePureMessage(ID, ServiceTypes.DIAG, CPU, data);
             ID++;
             return message;
 
