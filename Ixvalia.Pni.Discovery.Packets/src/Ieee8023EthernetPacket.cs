@@ -101,8 +101,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             }
             private set
             {
-                var val = value;
-                EndianBitConverter.Big.CopyBytes(val, Header.Bytes, Header.Offset +
+                EndianBitConverter.Big.CopyBytes(value, Header.Bytes, Header.Offset +
                                                                           Ieee8023EthernetFields.PacketLengthPosition);
             }
         }

@@ -12,9 +12,8 @@ namespace Ixvalia.Pni.Discovery.Packets
         public PnDcpBlockSignal(DcpOption option, byte subOption, ushort dcpBlockLength, byte[] payload)
             : base(option, subOption, dcpBlockLength)
         {
-            var bytes = payload;
-            BlockQualifier = bytes.ReadUShort(Offset.BlockQualifier, PacketDotNet.Utils.Converters.Endianness.BigEndian);
-            Data = bytes.ReadBytes(Offset.Data, (bytes.Length - 2));
+            BlockQualifier = payload.ReadUShort(Offset.BlockQualifier, PacketDotNet.Utils.Converters.Endianness.BigEndian);
+            Data = payload.ReadBytes(Offset.Data, (payload.Length - 2));
         }
 
 

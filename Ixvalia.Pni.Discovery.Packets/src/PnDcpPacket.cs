@@ -59,9 +59,7 @@ namespace Ixvalia.Pni.Discovery.Packets
                 startIndex: Header.Offset + PnDcpFields.XidPosition);
             private set
             {
-                var xid = value;
-
-                EndianBitConverter.Big.CopyBytes(value: xid, buffer: Header.Bytes,
+                EndianBitConverter.Big.CopyBytes(value: value, buffer: Header.Bytes,
                     index: Header.Offset + PnDcpFields.XidPosition);
             }
         }
@@ -73,8 +71,7 @@ namespace Ixvalia.Pni.Discovery.Packets
                 startIndex: Header.Offset + PnDcpFields.ResponseDelayPosition);
             private set
             {
-                var responseDelay = value;
-                EndianBitConverter.Big.CopyBytes(value: responseDelay, buffer: Header.Bytes,
+                EndianBitConverter.Big.CopyBytes(value: value, buffer: Header.Bytes,
                     index: Header.Offset + PnDcpFields.ResponseDelayPosition);
             }
         }
@@ -86,9 +83,7 @@ namespace Ixvalia.Pni.Discovery.Packets
                 startIndex: Header.Offset + PnDcpFields.DcpDataLengthPosition);
             private set
             {
-                var dcpDataLength = value;
-
-                EndianBitConverter.Big.CopyBytes(value: dcpDataLength, buffer: Header.Bytes,
+                EndianBitConverter.Big.CopyBytes(value: value, buffer: Header.Bytes,
                     index: Header.Offset + PnDcpFields.DcpDataLengthPosition);
             }
         }

@@ -38,8 +38,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             get => EndianBitConverter.Big.ToUInt16(Header.Bytes, Header.Offset + RcdpV3Fields.LengthPosition);
             private set
             {
-                var convertedValue = value;
-                EndianBitConverter.Big.CopyBytes(convertedValue, Header.Bytes,
+                EndianBitConverter.Big.CopyBytes(value, Header.Bytes,
                     Header.Offset + RcdpV3Fields.LengthPosition);
             }
         }
@@ -71,8 +70,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             get => EndianBitConverter.Big.ToUInt16(Header.Bytes, Header.Offset + RcdpV3Fields.SequenceNumberPosition);
             private set
             {
-                var convertedValue = value;
-                EndianBitConverter.Big.CopyBytes(convertedValue, Header.Bytes,
+                EndianBitConverter.Big.CopyBytes(value, Header.Bytes,
                     Header.Offset + RcdpV3Fields.SequenceNumberPosition);
             }
         }

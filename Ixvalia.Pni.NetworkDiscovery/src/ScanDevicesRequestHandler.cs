@@ -124,8 +124,7 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 if (retStatus != null)
                 {
                     _Log?.ErrorEvent(LogScenarioEvent.FailedToScanAsNpcapNotInstalled, "");
-                    var status = retStatus;
-                    _Request?.ClientContext?.NotifyData(status.ToTransferObjectData());
+                    _Request?.ClientContext?.NotifyData(retStatus.ToTransferObjectData());
                     return;
                 }
 

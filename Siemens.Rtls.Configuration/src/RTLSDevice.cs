@@ -387,8 +387,7 @@ namespace Siemens.Rtls.Configuration
 						#region MessageBlockReceived
 						case RTLSDeviceAction.MessageBlockReceived:
 
-						var tmp =currentMessagBlock;
-						parent.Tell(tmp);
+						parent.Tell(currentMessagBlock);
 						Console.WriteLine("[" +IP +"] Messageblock received");
 						break;
 						#endregion

@@ -49,8 +49,7 @@ namespace Siemens.Rtls.Configuration.Communication
                 return;
             }
             var stream = client.GetStream();
-            var owner = parent;
-            Task.Run(() => Read(stream, owner));
+            Task.Run(() => Read(stream, parent));
             parent.Tell(RTLSDeviceAction.TCPConnected);
         }
 
