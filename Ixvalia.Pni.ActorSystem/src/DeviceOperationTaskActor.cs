@@ -210,8 +210,13 @@ namespace Ixvalia.Pni.ActorSystem
                 // None or an unknown step falls back to fixed built-in SNMP values rather than the
                 // credentials service.
                 default:
-                    return new SnmpCredentials(2, 161, 1,
-                        3000, "public", "private", "", 0, 1, "", 1, "", "");
+                    return new SnmpCredentials(SnmpCredentials.DefaultVersion, SnmpCredentials.DefaultPort,
+                        SnmpCredentials.DefaultRetries, SnmpCredentials.DefaultTimeOut,
+                        SnmpCredentials.DefaultReadCommunityString, SnmpCredentials.DefaultWriteCommunityString,
+                        SnmpCredentials.DefaultUserName, SnmpCredentials.DefaultSecurityLevel,
+                        SnmpCredentials.DefaultAuthenticationAlgorithm, SnmpCredentials.DefaultAuthenticationPassword,
+                        SnmpCredentials.DefaultEncryptionAlgorithm, SnmpCredentials.DefaultEncryptionPassword,
+                        SnmpCredentials.DefaultContextIdentifier);
 
             }
 
@@ -227,8 +232,8 @@ namespace Ixvalia.Pni.ActorSystem
                     return ActorSystemServices.CredentialsService.GetDefaultSshCredentials().Clone();
                 // None or an unknown step falls back to fixed built-in SSH values.
                 default:
-                    return new SshCredentials("admin", "admin", 22, 1,
-                        3, 60);
+                    return new SshCredentials("admin", "admin", SshCredentials.DefaultSshPort, SshCredentials.DefaultRetryCount,
+                        SshCredentials.DefaultRetryInterval, SshCredentials.DefaultTimeout);
             }
         }
 

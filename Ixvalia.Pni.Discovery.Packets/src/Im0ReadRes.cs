@@ -16,7 +16,7 @@ namespace Ixvalia.Pni.Discovery.Packets
 
         public byte VendorIdHigh => Header.Bytes[Header.Offset];
 
-        public byte VendorIdLow => Header.Bytes[Header.Offset + 1];
+        public byte VendorIdLow => Header.Bytes[Header.Offset + Im0ReadResFields.VendorIdLowPosition];
 
         public string OrderId
         {
@@ -24,8 +24,8 @@ namespace Ixvalia.Pni.Discovery.Packets
             {
                 if (string.IsNullOrEmpty(_OrderId))
                 {
-                    var buffer = new byte[20];
-                    Header.Bytes.BlockCopy(Header.Offset + 2,
+                    var buffer = new byte[Im0ReadResFields.OrderIdLength];
+                    Header.Bytes.BlockCopy(Header.Offset + Im0ReadResFields.OrderIdPosition,
                         dstArray: buffer,
                         dstOffset: 0,
                         count: buffer.Length);
@@ -42,8 +42,8 @@ namespace Ixvalia.Pni.Discovery.Packets
             {
                 if (string.IsNullOrEmpty(_ImSerialNumber))
                 {
-                    var buffer = new byte[16];
-                    Header.Bytes.BlockCopy(Header.Offset + 22,
+                    var buffer = new byte[Im0ReadResFields.ImSerialNumberLength];
+                    Header.Bytes.BlockCopy(Header.Offset + Im0ReadResFields.ImSerialNumberPosition,
                         dstArray: buffer,
                         dstOffset: 0,
                         count: buffer.Length);
@@ -55,41 +55,41 @@ namespace Ixvalia.Pni.Discovery.Packets
         }
 
         public ushort ImHardwareRevision =>
-            Header.Bytes.ReadUShort(offset: Header.Offset + 38,
+            Header.Bytes.ReadUShort(offset: Header.Offset + Im0ReadResFields.ImHardwareRevisionPosition,
                 endian: Endianness.BigEndian);
 
         public byte ImRevisionPrefix =>
-            Header.Bytes[Header.Offset + 40];
+            Header.Bytes[Header.Offset + Im0ReadResFields.ImRevisionPrefixPosition];
 
         public byte ImSwRevisionFunctionalEnhancement =>
-            Header.Bytes[Header.Offset + 41];
+            Header.Bytes[Header.Offset + Im0ReadResFields.ImSwRevisionFunctionalEnhancementPosition];
 
         public byte ImSwRevisionBugFix =>
-            Header.Bytes[Header.Offset + 42];
+            Header.Bytes[Header.Offset + Im0ReadResFields.ImSwRevisionBugFixPosition];
 
         public byte ImSwRevisionInternalChange =>
-            Header.Bytes[Header.Offset + 43];
+            Header.Bytes[Header.Offset + Im0ReadResFields.ImSwRevisionInternalChangePosition];
 
         public ushort ImRevisionCounter =>
-            Header.Bytes.ReadUShort(offset: Header.Offset + 44,
+            Header.Bytes.ReadUShort(offset: Header.Offset + Im0ReadResFields.ImRevisionCounterPosition,
                 endian: Endianness.BigEndian);
 
         public ushort ImProfileId =>
-            Header.Bytes.ReadUShort(offset: Header.Offset + 46,
+            Header.Bytes.ReadUShort(offset: Header.Offset + Im0ReadResFields.ImProfileIdPosition,
                 endian: Endianness.BigEndian);
 
         public ushort ImProfileSpecificType =>
-            Header.Bytes.ReadUShort(offset: Header.Offset + 48,
+            Header.Bytes.ReadUShort(offset: Header.Offset + Im0ReadResFields.ImProfileSpecificTypePosition,
                 endian: Endianness.BigEndian);
 
         public byte ImVersionMajor =>
-            Header.Bytes[Header.Offset + 50];
+            Header.Bytes[Header.Offset + Im0ReadResFields.ImVersionMajorPosition];
 
         public byte ImVersionMinor =>
-            Header.Bytes[Header.Offset + 51];
+            Header.Bytes[Header.Offset + Im0ReadResFields.ImVersionMinorPosition];
 
         public ushort ImSupported =>
-            Header.Bytes.ReadUShort(offset: Header.Offset + 52,
+            Header.Bytes.ReadUShort(offset: Header.Offset + Im0ReadResFields.ImSupportedPosition,
                 endian: Endianness.BigEndian);
     }
 }

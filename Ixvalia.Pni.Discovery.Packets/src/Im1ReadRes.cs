@@ -19,7 +19,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             {
                 if (string.IsNullOrEmpty(_ImTagFunction))
                 {
-                    var buffer = new byte[32];
+                    var buffer = new byte[Im1ReadResFields.ImTagFunctionLength];
                     Header.Bytes.BlockCopy(Header.Offset,
                         dstArray: buffer,
                         dstOffset: 0,
@@ -37,8 +37,8 @@ namespace Ixvalia.Pni.Discovery.Packets
             {
                 if (string.IsNullOrEmpty(_ImTagLocation))
                 {
-                    var buffer = new byte[22];
-                    Header.Bytes.BlockCopy(Header.Offset + 32,
+                    var buffer = new byte[Im1ReadResFields.ImTagLocationLength];
+                    Header.Bytes.BlockCopy(Header.Offset + Im1ReadResFields.ImTagLocationPosition,
                         dstArray: buffer,
                         dstOffset: 0,
                         count: buffer.Length);

@@ -18,7 +18,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             {
                 if (string.IsNullOrEmpty(_ImDate))
                 {
-                    var buffer = new byte[16];
+                    var buffer = new byte[Im2ReadResFields.ImDateLength];
                     Header.Bytes.BlockCopy(Header.Offset,
                         dstArray: buffer,
                         dstOffset: 0,

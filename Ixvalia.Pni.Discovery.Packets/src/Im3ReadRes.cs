@@ -18,7 +18,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             {
                 if (string.IsNullOrEmpty(_ImDescriptor))
                 {
-                    var buffer = new byte[54];
+                    var buffer = new byte[Im3ReadResFields.ImDescriptorLength];
                     Header.Bytes.BlockCopy(Header.Offset,
                         dstArray: buffer,
                         dstOffset: 0,

@@ -39,8 +39,8 @@ namespace Ixvalia.Pni.Discovery.Packets
             {
                 // Copies 20 bytes starting 38 bytes into the block. The caller gets a fresh array
                 // on every read.
-                var buffer = new byte[20];
-                ByteArrayExtensions.BlockCopy(Header.Bytes, Header.Offset + 38, buffer, 0, buffer.Length);
+                var buffer = new byte[PnioIodReadImplicitResHeaderBlockFields.Padding2Length];
+                ByteArrayExtensions.BlockCopy(Header.Bytes, Header.Offset + PnioIodReadImplicitResHeaderBlockFields.Padding2Position, buffer, 0, buffer.Length);
                 return buffer;
             }
         }

@@ -33,7 +33,7 @@ namespace Ixvalia.Pni.Discovery
 
             IDcpDevice dcpDevice = null;
             var ethernetPacket = new EthernetPacket(new ByteArraySegment(rawPacket.Data));
-            if ((int)ethernetPacket.Type == 34962)  // 0x8892, PROFINET frame
+            if (ethernetPacket.Type == EthernetType.Profinet)  // 0x8892, PROFINET frame
             {
                 // No DCP packet is passed here, so the device is built from the source MAC only.
                 // Every other field keeps the default set in GetDcpDeviceInformation.

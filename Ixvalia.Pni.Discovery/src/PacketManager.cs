@@ -1040,7 +1040,7 @@ namespace Ixvalia.Pni.Discovery
                 var ethernetPacket = RpcLayerBuilder.BuildEpmLookupRequestPacketBuilder(
                     ScanInterface,
                     _CurrentDcpDevice,
-                    34964, null, Endianness.LittleEndian);
+                    RpcLayerBuilder.RpcPort, null, Endianness.LittleEndian);
                 _ScanInterface.SendPacket(ethernetPacket);
                 return true;
             }
@@ -1143,7 +1143,7 @@ namespace Ixvalia.Pni.Discovery
                 default:
                     // PROFINET frames are routed by EtherType. All other unknown types are treated
                     // as IEEE 802.3 length-field frames and reparsed from the raw bytes.
-                    if ((int)captureEthernetPacket.Type == 0x8892)
+                    if (captureEthernetPacket.Type == EthernetType.Profinet)
                     {
                         operationPerformed = ReadProfinetPacket(captureEthernetPacket);
                     }
@@ -1208,7 +1208,7 @@ namespace Ixvalia.Pni.Discovery
         private bool ReadUdpPacket(EthernetPacket ethernetPacket)
         {
             if (ethernetPacket.PayloadPacket is IPv4Packet ipV4Packet &&
-                ipV4Packet.PayloadPacket is UdpPacket udpPacket && udpPacket.DestinationPort == 34964)
+                ipV4Packet.PayloadPacket is UdpPacket udpPacket && udpPacket.DestinationPort == RpcLayerBuilder.RpcPort)
             {
                 var rpcPacket = new RpcPacket(new ByteArraySegment(udpPacket.PayloadData));
                 // The RPC window check runs before the device lookup, so stray RPC traffic is

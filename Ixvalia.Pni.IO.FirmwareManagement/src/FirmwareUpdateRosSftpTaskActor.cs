@@ -87,10 +87,10 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
 			var sshCredentials = new SshCredentials(
 									 "admin",
 									 "admin",
-									 22,
-									 1,
-									 3,
-									 60);
+									 SshCredentials.DefaultSshPort,
+									 SshCredentials.DefaultRetryCount,
+									 SshCredentials.DefaultRetryInterval,
+									 SshCredentials.DefaultTimeout);
 
 			switch (actionState)
 			{

@@ -11,17 +11,17 @@ namespace Ixvalia.Pni.IO
             // These defaults are built once per instance and never change; the getters hand back
             // the same objects on every call.
             _DefaultDeviceSnmpCredentials = new SnmpCredentials(
-                version: 2,
+                version: SnmpCredentials.DefaultVersion,
                 port: SnmpCredentials.DefaultPort,
-                retries: 1,
-                timeOut: 3000,
+                retries: SnmpCredentials.DefaultRetries,
+                timeOut: SnmpCredentials.DefaultTimeOut,
                 readCommunityString: "public",
                 writeCommunityString: "private",
                 userName: "",
-                securityLevel: 0,
-                authenticationAlgorithm: 1,
+                securityLevel: SnmpCredentials.DefaultSecurityLevel,
+                authenticationAlgorithm: SnmpCredentials.DefaultAuthenticationAlgorithm,
                 authenticationPassword: "",
-                encryptionAlgorithm: 1,
+                encryptionAlgorithm: SnmpCredentials.DefaultEncryptionAlgorithm,
                 encryptionPassword: "",
                 contextIdentifier: "");
 
@@ -29,9 +29,9 @@ namespace Ixvalia.Pni.IO
                 userIdentifier: "admin",
                 password: "admin",
                 sshPort: SshCredentials.DefaultSshPort,
-                retryCount: 1,
-                retryInterval: 3,
-                timeout: 60);
+                retryCount: SshCredentials.DefaultRetryCount,
+                retryInterval: SshCredentials.DefaultRetryInterval,
+                timeout: SshCredentials.DefaultTimeout);
         }
 
         #endregion Constructors

@@ -650,7 +650,13 @@ namespace Ixvalia.Pni.IO
             }
             // Fallback used only for a state that is neither default nor non-default; it builds
             // fixed SNMP settings directly.
-            return new SnmpCredentials(2, 161, 1, 3000, "public", "private", "", 0, 1, "", 1, "", "");
+            return new SnmpCredentials(SnmpCredentials.DefaultVersion, SnmpCredentials.DefaultPort,
+                SnmpCredentials.DefaultRetries, SnmpCredentials.DefaultTimeOut,
+                SnmpCredentials.DefaultReadCommunityString, SnmpCredentials.DefaultWriteCommunityString,
+                SnmpCredentials.DefaultUserName, SnmpCredentials.DefaultSecurityLevel,
+                SnmpCredentials.DefaultAuthenticationAlgorithm, SnmpCredentials.DefaultAuthenticationPassword,
+                SnmpCredentials.DefaultEncryptionAlgorithm, SnmpCredentials.DefaultEncryptionPassword,
+                SnmpCredentials.DefaultContextIdentifier);
         }
 
         private SshCredentials GetSshCredentials(IOActionState actionState)
@@ -664,7 +670,8 @@ namespace Ixvalia.Pni.IO
             }
             // Same fallback for SSH: the admin role string is used as both user and password, on
             // port 22.
-            return new SshCredentials(AdminRole, AdminRole, 22, 1, 3, 60);
+            return new SshCredentials(AdminRole, AdminRole, SshCredentials.DefaultSshPort, SshCredentials.DefaultRetryCount,
+                SshCredentials.DefaultRetryInterval, SshCredentials.DefaultTimeout);
         }
     }
 }

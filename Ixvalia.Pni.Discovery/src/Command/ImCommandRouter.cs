@@ -27,7 +27,7 @@ namespace Ixvalia.Pni.Discovery.Command
                 case ImControlCommand.EpmLookupRequest:
                     // The initial lookup ignores the parsed port, handle and endianness, and
                     // always uses port 0x8894, no handle and little-endian order.
-                    return RpcLayerBuilder.BuildEpmLookupRequestPacketBuilder(imDataParameters.Interface, imDataParameters.Device, 0x8894, null, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
+                    return RpcLayerBuilder.BuildEpmLookupRequestPacketBuilder(imDataParameters.Interface, imDataParameters.Device, RpcLayerBuilder.RpcPort, null, PacketDotNet.Utils.Converters.Endianness.LittleEndian);
                 case ImControlCommand.EpmLookupRequestPortUpdated:
                     return RpcLayerBuilder.BuildEpmLookupRequestPacketBuilder(imDataParameters.Interface, imDataParameters.Device, imDataParameters.PortNo, imDataParameters.Handle, imDataParameters.Endianness);
                 case ImControlCommand.CompleteConnectRequest:

@@ -33,7 +33,7 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
         /// <summary>
         /// 34964 is the starting RPC port. It is replaced by the port that the EPM lookup returns.
         /// </summary>
-        private ushort _DevicePortNo = 34964;
+        private ushort _DevicePortNo = RpcLayerBuilder.RpcPort;
         private Endianness _Endianness;
         private ushort _SubSlotNumber = 1;
         private PacketManager _PacketManager;
@@ -96,7 +96,7 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
                 isRetried = true;
                 CurrentImStatus = BulkDeviceStatus.Identifying;
                 ImDataStatus = ImDataStatus.Identifying;
-                _DevicePortNo = 34964;
+                _DevicePortNo = RpcLayerBuilder.RpcPort;
                 Execute();
             }
 

@@ -15,7 +15,7 @@ namespace Ixvalia.Pni.Discovery.Packets
     /// </summary>
     internal static class RpcLayerBuilder
     {
-        private const ushort RpcPort = 0x8894;
+        internal const ushort RpcPort = 0x8894;
         private const int RpcHeaderLength = 80;
         private const int IodHeaderLength = 64;
         private const uint ArgsMaximum = 4096;
@@ -46,7 +46,7 @@ namespace Ixvalia.Pni.Discovery.Packets
             // State Active and DeviceAccess.
             offset = block.Write(offset, 0x00000101u, Endianness.BigEndian);
             offset = block.Write(offset, 600, Endianness.BigEndian);
-            offset = block.Write(offset, 0x8892, Endianness.BigEndian);
+            offset = block.Write(offset, (ushort)EthernetType.Profinet, Endianness.BigEndian);
             offset = block.Write(offset, (ushort)name.Length, Endianness.BigEndian);
             name.BlockCopy(0, block, offset, name.Length);
             return BuildPnioFrame(scanInterface, device, port, objectUuid, interfaceUuid, RpcOperation.Connect, block, endianness);

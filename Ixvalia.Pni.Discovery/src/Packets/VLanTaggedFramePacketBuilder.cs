@@ -84,7 +84,7 @@ namespace Ixvalia.Pni.Discovery.Packets
                   PacketDotNet.Utils.Converters.Endianness.BigEndian,
                   flags,
                   //Ethernet Type of PROFINET
-                  0x8892
+                  (ushort)PacketDotNet.EthernetType.Profinet
                 ));
         }
 
