@@ -183,13 +183,13 @@ namespace Ixvalia.Pni.Tests.IOJobs
         public void BulkSnmpCommunitiesOnAFamilyWithoutAReadCommunityMethodStillComplete()
         {
             // VxWorks 200 has a write-community method but no read-community one; both go in one batch.
-            var device = new DeviceScanData(IxvaliaProtocolType.LLrpIxvalia.ToString(), "SCALANCE XB208", "", IPAddress.Parse(Ip(40)),
-                IPAddress.Parse("255.255.255.0"), IPAddress.Any, PhysicalAddress.Parse(Mac(40)), null, null, DhcpSelectedOption.None, null)
+            var device = new DeviceScanData(IxvaliaProtocolType.LLrpIxvalia.ToString(), "SCALANCE XB208", "", IPAddress.Parse(Ip(41)),
+                IPAddress.Parse("255.255.255.0"), IPAddress.Any, PhysicalAddress.Parse(Mac(41)), null, null, DhcpSelectedOption.None, null)
                 { DeviceFamily = DeviceFamily.ScalanceVxWorks200 };
             var changed = device.Clone();
             changed.SnmpData = new SnmpData { IsSnmpVersion1Required = true, SnmpVersion = "v1", IsSnmpV1V2ReadOnly = "false",
                 ReadCommunityString = "pub2", WriteCommunityString = "priv2" };
-            var cache = new Dictionary<string, DeviceConfigurationsActionData> { [Mac(40)] = new() { CurrentDeviceData = device, NewConfigurationData = changed } };
+            var cache = new Dictionary<string, DeviceConfigurationsActionData> { [Mac(41)] = new() { CurrentDeviceData = device, NewConfigurationData = changed } };
             var completed = new ManualResetEventSlim();
             var bulk = new IOBulkConfigurationHandler(_Host.Get<IIOService>(), (s, d, c, t) => { }, null, IOActionType.Setter,
                 (RequestPriorityType.Normal, RequestPriorityValue.Medium), cache, null, "bulk-snmp", false, false);
