@@ -210,13 +210,7 @@ namespace Ixvalia.Pni.ActorSystem
                 // None or an unknown step falls back to fixed built-in SNMP values rather than the
                 // credentials service.
                 default:
-                    return new SnmpCredentials(SnmpCredentials.DefaultVersion, SnmpCredentials.DefaultPort,
-                        SnmpCredentials.DefaultRetries, SnmpCredentials.DefaultTimeOut,
-                        SnmpCredentials.DefaultReadCommunityString, SnmpCredentials.DefaultWriteCommunityString,
-                        SnmpCredentials.DefaultUserName, SnmpCredentials.DefaultSecurityLevel,
-                        SnmpCredentials.DefaultAuthenticationAlgorithm, SnmpCredentials.DefaultAuthenticationPassword,
-                        SnmpCredentials.DefaultEncryptionAlgorithm, SnmpCredentials.DefaultEncryptionPassword,
-                        SnmpCredentials.DefaultContextIdentifier);
+                    return new SnmpCredentials();
 
             }
 

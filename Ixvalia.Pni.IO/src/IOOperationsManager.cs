@@ -650,13 +650,7 @@ namespace Ixvalia.Pni.IO
             }
             // Fallback used only for a state that is neither default nor non-default; it builds
             // fixed SNMP settings directly.
-            return new SnmpCredentials(SnmpCredentials.DefaultVersion, SnmpCredentials.DefaultPort,
-                SnmpCredentials.DefaultRetries, SnmpCredentials.DefaultTimeOut,
-                SnmpCredentials.DefaultReadCommunityString, SnmpCredentials.DefaultWriteCommunityString,
-                SnmpCredentials.DefaultUserName, SnmpCredentials.DefaultSecurityLevel,
-                SnmpCredentials.DefaultAuthenticationAlgorithm, SnmpCredentials.DefaultAuthenticationPassword,
-                SnmpCredentials.DefaultEncryptionAlgorithm, SnmpCredentials.DefaultEncryptionPassword,
-                SnmpCredentials.DefaultContextIdentifier);
+            return new SnmpCredentials();
         }
 
         private SshCredentials GetSshCredentials(IOActionState actionState)
