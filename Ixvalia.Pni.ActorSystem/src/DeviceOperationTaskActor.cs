@@ -226,8 +226,7 @@ namespace Ixvalia.Pni.ActorSystem
                     return ActorSystemServices.CredentialsService.GetDefaultSshCredentials().Clone();
                 // None or an unknown step falls back to fixed built-in SSH values.
                 default:
-                    return new SshCredentials("admin", "admin", SshCredentials.DefaultSshPort, SshCredentials.DefaultRetryCount,
-                        SshCredentials.DefaultRetryInterval, SshCredentials.DefaultTimeout);
+                    return new SshCredentials("admin", "admin");
             }
         }
 

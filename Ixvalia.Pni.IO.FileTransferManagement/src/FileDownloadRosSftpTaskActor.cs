@@ -46,8 +46,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
         {
             // This is the fallback returned when the data is not a PniFileDownload or the step is
             // neither credential step. It uses port 22 and a timeout of 60.
-            var sshCredentials = new SshCredentials("admin", "<password>", SshCredentials.DefaultSshPort,
-                SshCredentials.DefaultRetryCount, SshCredentials.DefaultRetryInterval, SshCredentials.DefaultTimeout);
+            var sshCredentials = new SshCredentials("admin", "<password>");
 
             // CurrentFileIndex must be a valid index into FilesToDownload, or the lookups below
             // throw.

@@ -97,8 +97,7 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
         {
             // This is the fallback returned for any step other than the two credential steps. It
             // uses port 22 and a timeout of 60.
-            var sshCredntials = new SshCredentials("admin", "<password>", SshCredentials.DefaultSshPort,
-                SshCredentials.DefaultRetryCount, SshCredentials.DefaultRetryInterval, SshCredentials.DefaultTimeout);
+            var sshCredntials = new SshCredentials("admin", "<password>");
 
             switch (actionState)
             {

@@ -84,13 +84,7 @@ namespace Ixvalia.Pni.IO.FirmwareManagement
 			IOTaskStepType actionState)
 		{
 			// These values apply to every step except Login and CleanUp.
-			var sshCredentials = new SshCredentials(
-									 "admin",
-									 "admin",
-									 SshCredentials.DefaultSshPort,
-									 SshCredentials.DefaultRetryCount,
-									 SshCredentials.DefaultRetryInterval,
-									 SshCredentials.DefaultTimeout);
+			var sshCredentials = new SshCredentials("admin", "admin");
 
 			switch (actionState)
 			{

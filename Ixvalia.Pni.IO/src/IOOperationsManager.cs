@@ -664,8 +664,7 @@ namespace Ixvalia.Pni.IO
             }
             // Same fallback for SSH: the admin role string is used as both user and password, on
             // port 22.
-            return new SshCredentials(AdminRole, AdminRole, SshCredentials.DefaultSshPort, SshCredentials.DefaultRetryCount,
-                SshCredentials.DefaultRetryInterval, SshCredentials.DefaultTimeout);
+            return new SshCredentials(AdminRole, AdminRole);
         }
     }
 }
