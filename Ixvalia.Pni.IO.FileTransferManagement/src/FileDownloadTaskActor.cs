@@ -649,13 +649,12 @@ namespace Ixvalia.Pni.IO.FileTransferManagement
                             OnDownloadFailure(fileDownloadData);
                         }
                     }
-
-                    #endregion
-                    if (!fileDownloadData.ServerType.Equals(PniFileTransferServerType.Internal) &&
-                        !fileDownloadData.Device.DeviceFamily.Equals(DeviceFamily.NornedexROS))
+                    else
                     {
                         UpdateDeviceFamily(fileDownloadData, hasAnySuccess);
                     }
+
+                    #endregion
                 }
                 catch (ArgumentNullException e)
                 {
