@@ -414,27 +414,7 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
                         }
                         else if (DcpDevice.ImDataInfo.AdditionalInfo.Item1)
                         {
-                            _PacketManager.DoSingleOperationAsync(
-                                ImControlCommand.Im3WriteReqHeader,
-                                DcpDevice,
-                                this,
-                                _DevicePortNo,
-                                null,
-                                _Endianness,
-                                _SlotNumber,
-                                _SubSlotNumber,
-                                _ObjectUuid,
-                                _InterfaceUuid,
-                                DcpDevice.ImDataInfo.AdditionalInfo.Item2,
-                                string.Empty
-                            );
-
-                            CurrentImStatus = BulkDeviceStatus.Setting;
-                            ImDataStatus = ImDataStatus.WriteIM3Sent;
-
-                            _Log?.DebugEvent(LogScenarioEvent.OperationEvent,
-                                "IM Data {ImOperation} operation {OperationStatus} status Device {Device}:{IpAddress}",
-                                ImDataStatus, CurrentStatus, Device?.MacAddress, Device?.IpAddress);
+                            SendIm3Write();
                         }
                         else
                         {
@@ -510,27 +490,7 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
                                     // 0xAFF2.
                                     case 0xAFF2:
                                     {
-                                        _PacketManager.DoSingleOperationAsync(
-                                            ImControlCommand.Im3WriteReqHeader,
-                                            DcpDevice,
-                                            this,
-                                            _DevicePortNo,
-                                            null,
-                                            _Endianness,
-                                            _SlotNumber,
-                                            _SubSlotNumber,
-                                            _ObjectUuid,
-                                            _InterfaceUuid,
-                                            DcpDevice.ImDataInfo.AdditionalInfo.Item2,
-                                            string.Empty
-                                        );
-
-                                        CurrentImStatus = BulkDeviceStatus.Setting;
-                                        ImDataStatus = ImDataStatus.WriteIM3Sent;
-
-                                        _Log?.DebugEvent(LogScenarioEvent.OperationEvent,
-                                            "IM Data {ImOperation} operation {OperationStatus} status Device {Device}:{IpAddress}",
-                                            ImDataStatus, CurrentStatus, Device?.MacAddress, Device?.IpAddress);
+                                        SendIm3Write();
                                         break;
                                     }
                                 }
@@ -691,6 +651,34 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
         #endregion // Public methods
 
         #region Private methods
+
+        /// <summary>
+        /// Sends the I&M3 write of the flagged description and waits for its response.
+        /// </summary>
+        private void SendIm3Write()
+        {
+            _PacketManager.DoSingleOperationAsync(
+                ImControlCommand.Im3WriteReqHeader,
+                DcpDevice,
+                this,
+                _DevicePortNo,
+                null,
+                _Endianness,
+                _SlotNumber,
+                _SubSlotNumber,
+                _ObjectUuid,
+                _InterfaceUuid,
+                DcpDevice.ImDataInfo.AdditionalInfo.Item2,
+                string.Empty
+            );
+
+            CurrentImStatus = BulkDeviceStatus.Setting;
+            ImDataStatus = ImDataStatus.WriteIM3Sent;
+
+            _Log?.DebugEvent(LogScenarioEvent.OperationEvent,
+                "IM Data {ImOperation} operation {OperationStatus} status Device {Device}:{IpAddress}",
+                ImDataStatus, CurrentStatus, Device?.MacAddress, Device?.IpAddress);
+        }
 
         /// <summary>
         /// For write operations the device's I&amp;M info is never refreshed here, and only
