@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -255,7 +256,7 @@ namespace Ixvalia.Pni.HttpServer
         /// This method extracts the Http version string and file string from the received request string.
         /// </summary>
         /// <param name="request">The request string sent by the client.</param>
-        /// <returns>The file requested by the client if valid, null if not.</returns>
+        /// <returns>The file requested by the client if valid and inside the root directory, null if not.</returns>
         private string ExtractHttpVersionAndNameFromRequest(string request)
         {
             if (string.IsNullOrEmpty(request))
@@ -285,7 +286,9 @@ namespace Ixvalia.Pni.HttpServer
             HttpVersion = request.Substring(versionStart, firstLineEnd - versionStart);
             var filename = request.Substring(fileNameStart, versionStart - fileNameStart).TrimEnd();
             filename = HttpUtility.UrlDecode(filename);
-            return RootDirectory + filename;
+            var root = Path.GetFullPath(RootDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            var path = Path.GetFullPath(RootDirectory + filename);
+            return (path + Path.DirectorySeparatorChar).StartsWith(root) ? path : null;
         }
 
         /// <summary>
@@ -326,7 +329,7 @@ namespace Ixvalia.Pni.HttpServer
                 {
                     var key = header.Substring(0, headerEnd);
                     var value = header.Substring(headerEnd + 1);
-                    dictionary.Add(key, value);
+                    dictionary[key] = value;
                 }
             }
 

@@ -132,6 +132,10 @@ namespace Ixvalia.Pni.Tests.TftpHttp
                 Assert.Equal(content.Length, head.Content.Headers.ContentLength);
                 Assert.NotNull(head.Content.Headers.LastModified);
                 Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/missing.bin")).StatusCode);
+                Assert.Equal(HttpStatusCode.BadRequest, (await client.GetAsync("/..%2F..%2F..%2F..%2F..%2F..%2F..%2Fetc%2Fpasswd")).StatusCode);
+                using var raw = new TcpClient("127.0.0.1", port);
+                raw.GetStream().Write(Encoding.ASCII.GetBytes("GET /fw.tar.bz2 HTTP/1.1\r\nAccept: */*\r\nAccept: */*\r\n\r\n"));
+                Assert.StartsWith("HTTP/1.1 200", new StreamReader(raw.GetStream()).ReadLine());
             }
             finally
             {
