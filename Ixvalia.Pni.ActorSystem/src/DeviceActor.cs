@@ -91,7 +91,7 @@ namespace Ixvalia.Pni.ActorSystem
                 // operation is reported below as failed, so its batch still finishes.
                 if (operationActor == null)
                 {
-                    _Log.WarningEvent(LogScenarioEvent.Misc, $"{{ActorCreationStatus}} for {{Operation}} on {{Device}}", "ActorCreationFailed", $"{deviceOperation?.OperationType}-{deviceOperation?.OperationName}", _Device.MacAddress);
+                    _Log?.WarningEvent(LogScenarioEvent.Misc, $"{{ActorCreationStatus}} for {{Operation}} on {{Device}}", "ActorCreationFailed", $"{deviceOperation?.OperationType}-{deviceOperation?.OperationName}", _Device.MacAddress);
                 }
                 else
                 {
