@@ -371,8 +371,8 @@ namespace Ixvalia.Pni.NetworkDiscovery
                 return;
             }
 
-            // Xnet500 is the fallback. Only LLDP maps to SCALANCE, and only Rpc and Ws map to S7,
-            // so Wss and OPC UA keep the fallback.
+            // Xnet500 is the fallback. Only LLDP maps to SCALANCE, and only Rpc, Ws and Wss map to
+            // S7, so OPC UA keeps the fallback.
             OSType osType = OSType.Xnet500;
             if (ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.LLrpIxvalia.FirstName(),
                 StringComparison.InvariantCultureIgnoreCase))
@@ -381,7 +381,8 @@ namespace Ixvalia.Pni.NetworkDiscovery
             }
             else if (ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.RpcIxvalia.FirstName(),
                          StringComparison.InvariantCultureIgnoreCase)
-                     || ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WsIxvalia.FirstName(),StringComparison.InvariantCultureIgnoreCase))
+                     || ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WsIxvalia.FirstName(),StringComparison.InvariantCultureIgnoreCase)
+                     || ioDeviceActionData.CurrentDeviceData.ScanProtocol.Equals(Discovery.Interfaces.Enums.IxvaliaProtocolType.WssIxvalia.FirstName(),StringComparison.InvariantCultureIgnoreCase))
             {
                 osType = OSType.S7;
             }
