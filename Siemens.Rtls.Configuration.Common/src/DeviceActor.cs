@@ -553,7 +553,7 @@ namespace Siemens.Rtls.Configuration.Common
             retDict.Add(AdditionalParameters.MlfbNumber, mlfb == null ? string.Empty : mlfb);
 
             // fw-version holds a JSON object of string values. Its "version" entry is used below.
-            Dictionary<string, string> deserializedFwData = JsonConvert.DeserializeObject<Dictionary<string, string>>(paramsAndValues["fw-version"]?.ToString());
+            Dictionary<string, string> deserializedFwData = paramsAndValues["fw-version"] == null ? null : JsonConvert.DeserializeObject<Dictionary<string, string>>(paramsAndValues["fw-version"].ToString());
 
             // With no firmware data the version is empty, and the "v" form below is skipped.
             if(deserializedFwData == null)
