@@ -34,10 +34,11 @@ namespace Siemens.Rtls.Discovery
                 }
 
                 var returnItem = AgnosticGetBytes(ref inputDataFormatString, inputData[objectItem]);
-                if (isFlip)
+                if (!isFlip && format[0] != '!' && !(inputData[objectItem] is byte[]))
                 {
-                    // Each value is already reversed to big-endian inside AgnosticGetBytes, so
-                    // this flip reverses it a second time.
+                    // AgnosticGetBytes already reverses each number out of machine order, so it is
+                    // turned back only where '<' or '>' asks for machine order. Byte strings keep
+                    // their order.
                     returnItem = returnItem.Reverse().ToArray();
                 }
 
