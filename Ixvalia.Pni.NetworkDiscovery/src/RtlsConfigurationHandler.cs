@@ -345,8 +345,8 @@ namespace Ixvalia.Pni.NetworkDiscovery
 
         /// <summary>
         /// One SetIp entry covers up to three separate requests; each reply clears its
-        /// sub-operation and the last one removes the entry. A failure is reported as IpFail when
-        /// no sub-operation is left.
+        /// sub-operation and the last one removes the entry. Each reply is reported as IpSuccess
+        /// or IpFail.
         /// </summary>
         private RtlsDevice SetIpResponseHandler(ConfigurationType typeOfConfiguration, ConfigurationResult configurationResult, RtlsDevice rtlsDevice)
         {
@@ -361,14 +361,14 @@ namespace Ixvalia.Pni.NetworkDiscovery
                     break;
 
                 case ConfigurationResult.Failed:
+                    // Update the ParamSet status record in the UI
+                    NotifyTheOpeationResult(rtlsDevice.GetModel(), OverallStatus.IpFail);
                     // Remove the subOperation we just did since it failed
                     _DeviceAndOperations[rtlsDevice.MacAddress].IpSubOperations &= ~typeOfConfiguration;
 
                     // No subOperations left
                     if (_DeviceAndOperations[rtlsDevice.MacAddress].IpSubOperations == 0)
                     {
-                        // Update the ParamSet status record in the UI
-                        NotifyTheOpeationResult(rtlsDevice.GetModel(), OverallStatus.IpFail);
                         _DeviceAndOperations[rtlsDevice.MacAddress].Operations.Remove(ControlOperations.SetIp);
                     }
 
