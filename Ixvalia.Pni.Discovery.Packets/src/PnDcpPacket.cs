@@ -17,7 +17,9 @@ namespace Ixvalia.Pni.Discovery.Packets
             Header = new PacketDotNet.Utils.ByteArraySegment(bas)
                      { Length = PnDcpFields.HeaderLength };
 
-            _IsInitialized = false;
+            // The blocks are read here, so that every block property is set before a caller reads it.
+            ReadPacketData();
+            _IsInitialized = true;
         }
 
 

@@ -26,9 +26,10 @@ namespace Ixvalia.Pni.Tests.Packets
             {
                 Assert.Equal(DcpServiceId.Identify, packet.ServiceId);
                 Assert.Equal(0x01020304u, packet.Xid);
+                // A block is read before Metadata.
+                Assert.Equal("plc-1", packet.BlockNameOfStation.NameOfStation);
                 Assert.Equal(new[] { (DcpOption.DeviceProperties, (byte) 2), (DcpOption.Ip, (byte) 2), (DcpOption.DeviceProperties, (byte) 3) },
                     packet.Metadata.Select(m => (m.DcpOption, m.DcpSuboption)));
-                Assert.Equal("plc-1", packet.BlockNameOfStation.NameOfStation);
                 Assert.Equal(IPAddress.Parse("10.77.0.2"), packet.BlockIpParameter.IpAddress);
                 Assert.Equal(IPAddress.Parse("255.255.255.0"), packet.BlockIpParameter.SubnetMask);
                 Assert.Equal(IPAddress.Parse("10.77.0.1"), packet.BlockIpParameter.StandardGateway);
