@@ -155,7 +155,9 @@ namespace Ixvalia.Pni.Discovery.Packets
         private void ReadGetBlocksOnly(int offset)
         {
             DcpGetBlocks = new List<PnDcpBlock>();
-            while (!_AllBlocksRead)
+            // Only the DcpDataLength bytes after the header hold blocks; any bytes past them are padding.
+            var endOffset = System.Math.Min(offset + DcpDataLength, Header.BytesLength);
+            while (!_AllBlocksRead && offset + 2 <= endOffset)
             {
                 var option = (DcpOption)Header.Bytes[offset++];
                 var subOption = Header.Bytes[offset++];
