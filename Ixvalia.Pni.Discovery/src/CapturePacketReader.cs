@@ -21,7 +21,7 @@ namespace Ixvalia.Pni.Discovery
             // The first parse only filters. Captures that do not contain a PROFINET payload are
             // dropped before any device is built.
             var parsedPacket = Packet.ParsePacket(PacketDotNet.LinkLayers.Ethernet, rawCapture.Data);
-            var profinetPacket = parsedPacket.Extract<ProfinetPacket>();
+            var profinetPacket = (parsedPacket as EthernetPacket)?.Type == EthernetType.Profinet ? new ProfinetPacket(new ByteArraySegment(parsedPacket.PayloadData)) : null;
             if (profinetPacket == null)
             {
                 return;
