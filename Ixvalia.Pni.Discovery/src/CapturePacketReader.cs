@@ -35,9 +35,9 @@ namespace Ixvalia.Pni.Discovery
             var ethernetPacket = new EthernetPacket(new ByteArraySegment(rawPacket.Data));
             if (ethernetPacket.Type == EthernetType.Profinet)  // 0x8892, PROFINET frame
             {
-                // No DCP packet is passed here, so the device is built from the source MAC only.
-                // Every other field keeps the default set in GetDcpDeviceInformation.
-                dcpDevice = GetDcpDeviceFromEthernetPacket(ethernetPacket, null);
+                // The device is built from the source MAC and the blocks of the DCP packet; fields
+                // without a block keep the defaults set in GetDcpDeviceInformation.
+                dcpDevice = GetDcpDeviceFromEthernetPacket(ethernetPacket, profinetPacket.PayloadPacket as PnDcpPacket);
             }
 
             if (dcpDevice != null)

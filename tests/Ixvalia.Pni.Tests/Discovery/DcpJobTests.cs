@@ -85,6 +85,9 @@ namespace Ixvalia.Pni.Tests.Discovery
             Assert.Equal(IPAddress.Parse("255.255.255.0"), found.SubnetMask);
             Assert.Equal("pni-standin-1", found.NameOfStation);
             Assert.Equal(new[] { ScanStatus.DcpScanStarted, ScanStatus.ScanCompleted }, statuses.ToArray());
+            // The same reply read from a saved capture gives the same device.
+            CapturePacketReader.ReadPacket(new RawCapture(PacketDotNet.LinkLayers.Ethernet, new PosixTimeval(), File.ReadAllBytes(capture)[40..]), result);
+            Assert.Equal((found.NameOfStation, found.IpAddress), devices.OfType<IDcpDevice>().Skip(1).Select(d => (d.NameOfStation, d.IpAddress)).Single());
         }
 
         private record ResultDelegate(Action<OverallStatus, IDiscoveryDevice, string, string> ScanResult,
