@@ -58,9 +58,9 @@ namespace Ixvalia.Pni.Discovery
                 pBusParameters = new PbusParameters(pbusOptions);
             }
 
-            // Fields missing from the packet stay Unknown, an empty client id or null, so earlier
-            // values are passed on as these defaults.
-            dcpDevice.UpdateAdditionalParameters(dhcpSelectedOption, dhcpClientId, pBusParameters, null);
+            // Fields missing from the packet stay Unknown, an empty client id or null; the
+            // identification data is not in the packet and is kept.
+            dcpDevice.UpdateAdditionalParameters(dhcpSelectedOption, dhcpClientId, pBusParameters, dcpDevice.ImDataInfo);
         }
 
         /// <summary>
