@@ -46,7 +46,7 @@ namespace Ixvalia.Pni.Discovery
             var pbusOptions = dcpPacket.BlockProfibusParameters;
             var dhcpSelectedOption = DhcpSelectedOption.Unknown;
             var dhcpClientId = string.Empty;
-            IPbusParameters pBusParameters = null;
+            IPbusParameters pBusParameters = dcpDevice.PbusParameters;
 
             if (dhcpOptions != null)
             {
@@ -58,8 +58,8 @@ namespace Ixvalia.Pni.Discovery
                 pBusParameters = new PbusParameters(pbusOptions);
             }
 
-            // Fields missing from the packet stay Unknown, an empty client id or null; the
-            // identification data is not in the packet and is kept.
+            // DHCP fields missing from the packet stay Unknown or an empty client id; PROFIBUS
+            // parameters it lacks are kept, as is the identification data, which it never carries.
             dcpDevice.UpdateAdditionalParameters(dhcpSelectedOption, dhcpClientId, pBusParameters, dcpDevice.ImDataInfo);
         }
 
