@@ -371,6 +371,16 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
 
     private void WaitAndSendValidationPacket(PnDcpPacket dcpPacket)
     {
+      // A packet that is not the last Set reply is ignored; the status stays Setting and no
+      // validation request is sent.
+      var set = false;
+      var parseResult = ParseSetReplyPacket(dcpPacket, ref set);
+      if (!parseResult)
+      {
+        _Log?.WarningEvent(LogScenarioEvent.General, "Could not parse Set Reply packet on {Device}", Device?.MacAddress);
+        return;
+      }
+
       // Ten ticks of 300 ms (about 3 s) give the device time to apply its settings before the
       // validation request is sent, while keeping the operation clock updated.
       for (int i = 0; i < 10; i++)
@@ -379,16 +389,7 @@ namespace Ixvalia.Pni.Discovery.PacketHandlers
         Thread.Sleep(300);
       }
 
-      // The validation request is sent before the last Set reply is parsed, so validation is
-      // requested even when that reply cannot be parsed; in that case the status stays Setting.
       _PacketManager.DoSingleOperationAsync(_ActiveSubCommands, DcpDevice, this);
-      var set = false;
-      var parseResult = ParseSetReplyPacket(dcpPacket, ref set);
-      if (!parseResult)
-      {
-        _Log?.WarningEvent(LogScenarioEvent.General, "Could not parse Set Reply packet on {Device}", Device?.MacAddress);
-        return;
-      }
 
       //'-1' is used as we notify last command's status.
       Notify(_ActiveSubCommands[_CurrentIndex - 1].GetOverallStatus(set));
