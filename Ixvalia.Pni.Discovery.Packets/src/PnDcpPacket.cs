@@ -8,7 +8,6 @@ namespace Ixvalia.Pni.Discovery.Packets
     public class PnDcpPacket : Packet
     {
         private bool _AllBlocksRead;
-        private bool _IsInitialized;
         private List<(DcpOption DcpOption, byte DcpSuboption)> _Metadata;
 
 
@@ -19,7 +18,6 @@ namespace Ixvalia.Pni.Discovery.Packets
 
             // The blocks are read here, so that every block property is set before a caller reads it.
             ReadPacketData();
-            _IsInitialized = true;
         }
 
 
@@ -121,19 +119,7 @@ namespace Ixvalia.Pni.Discovery.Packets
         public List<PnDcpBlock> DcpGetBlocks { get; private set; }
 
 
-        public List<(DcpOption DcpOption, byte DcpSuboption)> Metadata
-        {
-            get
-            {
-                if (!_IsInitialized)
-                {
-                    ReadPacketData();
-                    _IsInitialized = true;
-                }
-
-                return _Metadata;
-            }
-        }
+        public List<(DcpOption DcpOption, byte DcpSuboption)> Metadata => _Metadata;
 
         private void ReadPacketData()
         {
