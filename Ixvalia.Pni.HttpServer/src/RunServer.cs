@@ -288,7 +288,7 @@ namespace Ixvalia.Pni.HttpServer
             filename = HttpUtility.UrlDecode(filename);
             var root = Path.GetFullPath(RootDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             var path = Path.GetFullPath(RootDirectory + filename);
-            return (path + Path.DirectorySeparatorChar).StartsWith(root) ? path : null;
+            return (path + Path.DirectorySeparatorChar).StartsWith(root, StringComparison.Ordinal) ? path : null;
         }
 
         /// <summary>
