@@ -44,6 +44,8 @@ namespace Ixvalia.Pni.Tests.Rtls
                     {
                         var from = new IPEndPoint(IPAddress.Any, 0);
                         var query = responder.Receive(ref from);
+                        // A datagram shorter than an opcode is not a query to this responder.
+                        if (query.Length < 4) continue;
                         var answer = query[3] == 0xF8 ? new byte[] { 0, 0, 0, 0xF9 }.Concat(record) : new byte[] { 0, 0, 0, 0xF7 }.Concat(firmware);
                         responder.Send(answer.ToArray(), answer.Count(), from);
                     }
