@@ -8,7 +8,7 @@ namespace Ixvalia.Pni.Discovery.Packets
     public class PnDcpPacket : Packet
     {
         private bool _AllBlocksRead;
-        private List<(DcpOption DcpOption, byte DcpSuboption)> _Metadata;
+        private List<(DcpOption DcpOption, byte DcpSuboption)> _Metadata = new List<(DcpOption DcpOption, byte DcpSuboption)>();
 
 
         public PnDcpPacket(PacketDotNet.Utils.ByteArraySegment bas)

@@ -22,6 +22,10 @@ namespace Ixvalia.Pni.HttpServer
         /// </summary>
         private const int ReceiveBufferSize = 1024;
         /// <summary>
+        /// The time in milliseconds that an accepted client has to send its request.
+        /// </summary>
+        private const int ReceiveTimeoutTime = 5000;
+        /// <summary>
         /// Constant for Http.
         /// </summary>
         private const string HTTP = "HTTP";
@@ -131,6 +135,9 @@ namespace Ixvalia.Pni.HttpServer
                 if (!HttpServer.Pending())
                     continue;
                 _IncomingRequestSocket = HttpServer.AcceptSocket();
+                // A client that sends nothing gets a bad request when the time is up, and the next
+                // client is served.
+                _IncomingRequestSocket.ReceiveTimeout = ReceiveTimeoutTime;
 
                 if (!_IncomingRequestSocket.Connected)
                     continue;
@@ -201,7 +208,9 @@ namespace Ixvalia.Pni.HttpServer
                 {
                     data = _IncomingRequestSocket.Receive(buffer, buffer.Length, SocketFlags.None);
                     datalist.AddRange(buffer);
-                } while (data == ReceiveBufferSize);
+                    // A full buffer with nothing more waiting ends the request, so a request of
+                    // exactly 1024 bytes is not followed by a receive that never returns.
+                } while (data == ReceiveBufferSize && _IncomingRequestSocket.Available > 0);
 
                 buffer = new byte[datalist.Count];
                 datalist.CopyTo(buffer);
@@ -278,7 +287,8 @@ namespace Ixvalia.Pni.HttpServer
                 _Logger?.DebugEvent(LogScenarioEvent.Device, "Request does not contain Http version.");
                 return null;
             }
-            if (fileNameStart < 0)
+            // A slash only in the version text means the path has none.
+            if (fileNameStart < 0 || fileNameStart > versionStart)
             {
                 return RootDirectory;
             }
@@ -313,7 +323,8 @@ namespace Ixvalia.Pni.HttpServer
             }
 
             headersStart = headersStart + "\r\n".Length;
-            var headers = request.Substring(headersStart, (headersEnd - headersStart)).Split("\r\n", StringSplitOptions.None);
+            // A request line followed by the blank line alone has no headers, and is refused below.
+            var headers = request.Substring(headersStart, Math.Max(headersEnd - headersStart, 0)).Split("\r\n", StringSplitOptions.None);
             
             if (headers == null)
             {

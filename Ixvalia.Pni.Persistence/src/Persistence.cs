@@ -49,10 +49,10 @@ namespace Ixvalia.Pni.Persistence
         {
             int skipCount = index * size;
             var _resetSet = filter != null ? Context.Set<T>().Where(filter).AsQueryable() : Context.Set<T>().AsQueryable();
+            // Counted before Skip and Take, so total counts every matching row, not only this page.
+            total = _resetSet.Count();
             // An index of zero takes the first page without a Skip.
             _resetSet = skipCount == 0 ? _resetSet.Take(size) : _resetSet.Skip(skipCount).Take(size);
-            // Counted after Skip and Take, so total counts the rows on this page, at most size.
-            total = _resetSet.Count();
             return _resetSet.AsQueryable();
         }
 

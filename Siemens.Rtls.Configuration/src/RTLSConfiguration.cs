@@ -200,9 +200,9 @@ namespace Siemens.Rtls.Configuration
         {
             var deviceValuePairs = this.GetValueList(IP, new List<string>() { "SSN", "MLFB" });
             var idBlock = this.GetIDBlock(IP);
-            // Throws a NullReferenceException when GetIDBlock returns null because the reply had
-            // the wrong type.
-            var versionJSON = "{ version: \"" + idBlock.SoftwareVersion + "\", date: \"" + idBlock.Date + "\", project: \"" + idBlock.ProjectName + "\"}";
+            // Without an ID block (a reply of the wrong type) fw-version stays null, which the
+            // caller reads as an empty firmware version.
+            var versionJSON = idBlock == null ? null : "{ version: \"" + idBlock.SoftwareVersion + "\", date: \"" + idBlock.Date + "\", project: \"" + idBlock.ProjectName + "\"}";
             deviceValuePairs.Add("fw-version", versionJSON);
             deviceValuePairs.Add("device-type", "");
             return deviceValuePairs;

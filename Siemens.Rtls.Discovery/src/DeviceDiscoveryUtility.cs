@@ -15,17 +15,18 @@ namespace Siemens.Rtls.Discovery
         /// <param name="source">The source byte collection from which the data needs to be transformed.</param>
         /// <param name="position">The position from where the byte must be copied from.</param>
         /// <param name="type">The type of transformation I -> Int H-> Short like uint ushort etc</param>
+        /// <param name="isReversed">Whether the bytes are reversed or kept in their order.</param>
         /// <returns>Transformed byte array</returns>
-        public static byte[] TransformedData ( byte[] source, int position, char type)
+        public static byte[] TransformedData ( byte[] source, int position, char type, bool isReversed)
         {
-            // Only 'H' and 'I' have a size; any other type gives -1 and the array allocation below
-            // throws.
+            // Only the number types have a size; any other type gives -1 and the array allocation
+            // below throws.
             var size = GetSize(type);
             var endian = new byte[size];
-            // Example: 'H' at offset 4 copies bytes 4 and 5, then reverses them into host order on
-            // little-endian machines.
+            // Example: 'H' at offset 4 copies bytes 4 and 5, then, when isReversed, reverses them
+            // into host order on little-endian machines.
             Array.ConstrainedCopy(source, position, endian, 0, size);
-            var transformData = endian.Reverse().ToArray();
+            var transformData = isReversed ? endian.Reverse().ToArray() : endian;
             return transformData;
         }
 
@@ -40,9 +41,14 @@ namespace Siemens.Rtls.Discovery
             switch (type)
             {
                 case 'H':
+                case 'h':
                     return 2;
                 case 'I':
+                case 'i':
                     return 4;
+                case 'Q':
+                case 'q':
+                    return 8;
                 default:
                     return -1;
             }
@@ -70,11 +76,13 @@ namespace Siemens.Rtls.Discovery
                     throw new ArgumentException(string.Format("Invalid format identifier encountered {0}", character));
                 if (int.TryParse(character.ToString(), out var specifierNumber))
                 {
-                    // Digits accumulate into a repeat count, so "48s" gives 4 then 48, and only
-                    // 's' uses and clears it.
+                    // Digits accumulate into a repeat count, so "48s" gives 4 then 48, and the
+                    // type after it uses and clears it.
                     specifier = specifier == 0 ? specifierNumber : int.Parse(specifier.ToString() + specifierNumber, CultureInfo.InvariantCulture);
                     continue;
                 }
+                // A count before any type but 's' repeats it; before 's' it is the length.
+                for (var repeat = character == 's' ? 1 : Math.Max(specifier, 1); repeat > 0; repeat--)
                 switch (character)
                 {
                     case 'Q':
@@ -105,6 +113,7 @@ namespace Siemens.Rtls.Discovery
                         noOfBytes += 0;
                         break;
                 }
+                specifier = 0;
             }
             return noOfBytes;
         }

@@ -38,6 +38,8 @@ namespace Siemens.Rtls.Discovery
             _Log = log;
             Receive<(IPAddress, byte[])>(responseInfo =>
             {
+                // The builders of every scanned interface share the list, each on its own thread.
+                lock (_FirmwareDataReceivedForDevices)
                 if (!_FirmwareDataReceivedForDevices.Contains(responseInfo.Item1))
                 {
                     ParseDeviceInformation(responseInfo.Item1,responseInfo.Item2);

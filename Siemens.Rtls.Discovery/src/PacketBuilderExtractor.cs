@@ -59,6 +59,9 @@ namespace Siemens.Rtls.Discovery
         public static object[] Unpack(string format, byte[] bytes)
         {
             var isFlip = ValidateAndCheckEndianness(format, out var inputDataFormatString);
+            // Numbers are read reversed, as Pack writes them, unless '<' or '>' asks for machine
+            // order.
+            var isReversed = isFlip || format[0] == '!';
             var totalLength = DeviceDiscoveryUtility.GetFormatStringLength(inputDataFormatString);
             // The byte count must match the format length exactly; longer or shorter input throws
             // before any decoding.
@@ -80,33 +83,33 @@ namespace Siemens.Rtls.Discovery
                     }
                     continue;
                 }
+                // A count before any type but 's' repeats it; before 's' it is the length.
+                for (var repeat = item == 's' ? 1 : Math.Max(specifier, 1); repeat > 0; repeat--)
                 switch (item)
                 {
                     case 'q':
-                        // 'q', 'Q', 'i' and 'h' are read in machine order; only 'I' and 'H' are
-                        // byte-swapped here.
-                        returnValues.Add(BitConverter.ToInt64(bytes, offset));
+                        returnValues.Add(BitConverter.ToInt64(DeviceDiscoveryUtility.TransformedData(bytes, offset, 'q', isReversed)));
                         offset += 8;
                         break;
                     case 'Q':
-                        returnValues.Add(BitConverter.ToUInt64(bytes, offset));
+                        returnValues.Add(BitConverter.ToUInt64(DeviceDiscoveryUtility.TransformedData(bytes, offset, 'Q', isReversed)));
                         offset += 8;
                         break;
                     case 'i':
-                        returnValues.Add(BitConverter.ToInt32(bytes, offset));
+                        returnValues.Add(BitConverter.ToInt32(DeviceDiscoveryUtility.TransformedData(bytes, offset, 'i', isReversed)));
                         offset += 4;
                         break;
                     case 'I':
-                        var tempIByteArray = DeviceDiscoveryUtility.TransformedData (bytes,offset, 'I');
+                        var tempIByteArray = DeviceDiscoveryUtility.TransformedData (bytes,offset, 'I', isReversed);
                         returnValues.Add(BitConverter.ToUInt32(tempIByteArray));
                         offset += 4;
                         break;
                     case 'h':
-                        returnValues.Add(BitConverter.ToInt16(bytes, offset));
+                        returnValues.Add(BitConverter.ToInt16(DeviceDiscoveryUtility.TransformedData(bytes, offset, 'h', isReversed)));
                         offset += 2;
                         break;
                     case 'H':
-                        var tempHByteArray = DeviceDiscoveryUtility.TransformedData(bytes, offset, 'H');
+                        var tempHByteArray = DeviceDiscoveryUtility.TransformedData(bytes, offset, 'H', isReversed);
                         returnValues.Add(BitConverter.ToUInt16(tempHByteArray));
                         offset += 2;
                         break;
@@ -123,7 +126,9 @@ namespace Siemens.Rtls.Discovery
                         offset += 1;
                         break;
                     case 's':
-                        // Copies the counted bytes as-is; without a count the copy is zero-length.
+                        // Copies the counted bytes as-is; without a count one byte is copied, as
+                        // GetFormatStringLength counts it.
+                        specifier = specifier != 0 ? specifier : 1;
                         var stringByteArray = new byte[specifier];
                         Array.Copy(bytes, offset, stringByteArray, 0, specifier);
                         returnValues.Add(stringByteArray);
@@ -136,13 +141,7 @@ namespace Siemens.Rtls.Discovery
                     default:
                         throw new ArgumentException($"Invalid format: {format} encountered for the current item : {item}");
                 }
-            }
-            if (isFlip)
-            {
-                // With a flip, the list of values comes back in reverse field order, not the bytes
-                // within each value.
-                returnValues.Reverse();
-                return returnValues.ToArray();
+                specifier = 0;
             }
             return returnValues.ToArray();
         }
@@ -249,13 +248,11 @@ namespace Siemens.Rtls.Discovery
                     case 'x':
                         return Array.Empty<byte>();
                     case 's':
-                        // A byte array is written only when its length equals the count; otherwise
-                        // nothing is written for it.
-                        if(specifier == ((byte[])item).Length)
-                        {
-                            return (byte[])item;
-                        }
-                        return Array.Empty<byte>();
+                        // A byte array is cut or padded with zeros to the count; without a count it
+                        // takes one byte, as GetFormatStringLength counts it.
+                        var fieldBytes = new byte[specifier != 0 ? specifier : 1];
+                        Array.Copy((byte[])item, fieldBytes, Math.Min(fieldBytes.Length, ((byte[])item).Length));
+                        return fieldBytes;
                     default:
                         throw new ArgumentException($"Invalid format encountered for the current item : {format}");
                 }

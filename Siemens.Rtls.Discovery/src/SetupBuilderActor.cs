@@ -42,7 +42,9 @@ namespace Siemens.Rtls.Discovery
             {
                 _Log.InfoEvent(LogScenarioEvent.DiscoveryResponse, "Inside the setup builder receive method received the response from {endpoint}", responseInfo.endpointAdd);
                 // The list is shared with the caller and de-duplicates replies: a device that
-                // answers twice is parsed and reported only once.
+                // answers twice is parsed and reported only once. The builders of every scanned
+                // interface share it, each on its own thread, so it is locked.
+                lock (_SetupDataReceivedForDevices)
                 if (!_SetupDataReceivedForDevices.Contains(responseInfo.endpointAdd))
                 {
                     ParseDeviceInformation(responseInfo.endpointAdd, responseInfo.deviceResponse);

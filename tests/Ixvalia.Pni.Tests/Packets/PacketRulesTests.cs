@@ -42,9 +42,10 @@ namespace Ixvalia.Pni.Tests.Packets
             // The same reply behind an 802.1Q tag (priority 6, EtherType 0x8892).
             var tagged = new VLanTaggedPacket(new ByteArraySegment(Bytes("C000 8892", dcp)));
             AssertBlocks((PnDcpPacket) ((ProfinetPacket) tagged.PayloadPacket).PayloadPacket);
-            // A Get request: one block, then padding of odd length past DcpDataLength.
+            // A Get request: one block, then padding of odd length past DcpDataLength; it lists no parsed blocks.
             var get = (PnDcpPacket) new ProfinetPacket(new ByteArraySegment(Bytes("FEFE 03 00 01020305 0000 0002", "0202 0000 00"))).PayloadPacket;
             Assert.Equal(DcpOption.DeviceProperties, Assert.Single(get.DcpGetBlocks).Option);
+            Assert.Empty(get.Metadata);
         }
 
         [Fact]

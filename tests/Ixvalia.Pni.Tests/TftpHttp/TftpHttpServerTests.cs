@@ -136,6 +136,19 @@ namespace Ixvalia.Pni.Tests.TftpHttp
                 using var raw = new TcpClient("127.0.0.1", port);
                 raw.GetStream().Write(Encoding.ASCII.GetBytes("GET /fw.tar.bz2 HTTP/1.1\r\nAccept: */*\r\nAccept: */*\r\n\r\n"));
                 Assert.StartsWith("HTTP/1.1 200", new StreamReader(raw.GetStream()).ReadLine());
+                // A path without a slash; a request without headers; a client that sends nothing before a request of
+                // exactly 1024 bytes.
+                using var noSlash = new TcpClient("127.0.0.1", port);
+                noSlash.GetStream().Write(Encoding.ASCII.GetBytes("GET fw.tar.bz2 HTTP/1.1\r\nAccept: */*\r\n\r\n"));
+                Assert.Contains(" 404", new StreamReader(noSlash.GetStream()).ReadLine());
+                using var noHeaders = new TcpClient("127.0.0.1", port);
+                noHeaders.GetStream().Write(Encoding.ASCII.GetBytes("GET /fw.tar.bz2 HTTP/1.0\r\n\r\n"));
+                Assert.StartsWith("HTTP/1.0 400", new StreamReader(noHeaders.GetStream()).ReadLine());
+                using var silent = new TcpClient("127.0.0.1", port);
+                using var exact = new TcpClient("127.0.0.1", port) { ReceiveTimeout = 15000 };
+                var request = "GET /fw.tar.bz2 HTTP/1.1\r\nX-Pad: ";
+                exact.GetStream().Write(Encoding.ASCII.GetBytes(request + new string('a', 1024 - request.Length - 4) + "\r\n\r\n"));
+                Assert.StartsWith("HTTP/1.1 200", new StreamReader(exact.GetStream()).ReadLine());
             }
             finally
             {
