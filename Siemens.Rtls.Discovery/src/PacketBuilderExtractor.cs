@@ -34,11 +34,11 @@ namespace Siemens.Rtls.Discovery
                 }
 
                 var returnItem = AgnosticGetBytes(ref inputDataFormatString, inputData[objectItem]);
-                if (!isFlip && format[0] != '!' && !(inputData[objectItem] is byte[]))
+                if (!isFlip && !(inputData[objectItem] is byte[]))
                 {
                     // AgnosticGetBytes already reverses each number out of machine order, so it is
-                    // turned back only where '<' or '>' asks for machine order. Byte strings keep
-                    // their order.
+                    // turned back where the format asks for machine order. Byte strings keep their
+                    // order.
                     returnItem = returnItem.Reverse().ToArray();
                 }
 
@@ -58,10 +58,9 @@ namespace Siemens.Rtls.Discovery
         /// <exception cref="Exception"></exception>
         public static object[] Unpack(string format, byte[] bytes)
         {
-            var isFlip = ValidateAndCheckEndianness(format, out var inputDataFormatString);
-            // Numbers are read reversed, as Pack writes them, unless '<' or '>' asks for machine
+            // Numbers are read reversed, as Pack writes them, unless the format asks for machine
             // order.
-            var isReversed = isFlip || format[0] == '!';
+            var isFlip = ValidateAndCheckEndianness(format, out var inputDataFormatString);
             var totalLength = DeviceDiscoveryUtility.GetFormatStringLength(inputDataFormatString);
             // The byte count must match the format length exactly; longer or shorter input throws
             // before any decoding.
@@ -88,28 +87,28 @@ namespace Siemens.Rtls.Discovery
                 switch (item)
                 {
                     case 'q':
-                        returnValues.Add(BitConverter.ToInt64(DeviceDiscoveryUtility.TransformedData(bytes, offset, 'q', isReversed)));
+                        returnValues.Add(BitConverter.ToInt64(DeviceDiscoveryUtility.TransformedData(bytes, offset, 'q', isFlip)));
                         offset += 8;
                         break;
                     case 'Q':
-                        returnValues.Add(BitConverter.ToUInt64(DeviceDiscoveryUtility.TransformedData(bytes, offset, 'Q', isReversed)));
+                        returnValues.Add(BitConverter.ToUInt64(DeviceDiscoveryUtility.TransformedData(bytes, offset, 'Q', isFlip)));
                         offset += 8;
                         break;
                     case 'i':
-                        returnValues.Add(BitConverter.ToInt32(DeviceDiscoveryUtility.TransformedData(bytes, offset, 'i', isReversed)));
+                        returnValues.Add(BitConverter.ToInt32(DeviceDiscoveryUtility.TransformedData(bytes, offset, 'i', isFlip)));
                         offset += 4;
                         break;
                     case 'I':
-                        var tempIByteArray = DeviceDiscoveryUtility.TransformedData (bytes,offset, 'I', isReversed);
+                        var tempIByteArray = DeviceDiscoveryUtility.TransformedData (bytes,offset, 'I', isFlip);
                         returnValues.Add(BitConverter.ToUInt32(tempIByteArray));
                         offset += 4;
                         break;
                     case 'h':
-                        returnValues.Add(BitConverter.ToInt16(DeviceDiscoveryUtility.TransformedData(bytes, offset, 'h', isReversed)));
+                        returnValues.Add(BitConverter.ToInt16(DeviceDiscoveryUtility.TransformedData(bytes, offset, 'h', isFlip)));
                         offset += 2;
                         break;
                     case 'H':
-                        var tempHByteArray = DeviceDiscoveryUtility.TransformedData(bytes, offset, 'H', isReversed);
+                        var tempHByteArray = DeviceDiscoveryUtility.TransformedData(bytes, offset, 'H', isFlip);
                         returnValues.Add(BitConverter.ToUInt16(tempHByteArray));
                         offset += 2;
                         break;
@@ -175,11 +174,9 @@ namespace Siemens.Rtls.Discovery
                 case '<':
                     return !BitConverter.IsLittleEndian;
                 case '>':
-                    return BitConverter.IsLittleEndian;
+                // '!' is network order, which is big-endian.
                 case '!':
-                    // '!' never flips; the byte order of each type is handled in Unpack and
-                    // AgnosticGetBytes.
-                    return false;
+                    return BitConverter.IsLittleEndian;
                 default:
                     throw new AggregateException($@"Invalid endian identifier encountered! {endianIdentifier}");
             };

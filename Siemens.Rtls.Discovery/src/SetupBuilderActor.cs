@@ -59,8 +59,8 @@ namespace Siemens.Rtls.Discovery
             Receive<IActorRef>(deviceCommunucator =>
             {
                 _Log.DebugEvent(LogScenarioEvent.DiscoveryResponse, "Inside the setup builder receive method for sending the query request");
-                // Packs the opcode as a 4-byte unsigned value with no endian flip; 0xf8 becomes 00
-                // 00 00 F8.
+                // Packs the opcode as a 4-byte unsigned value in network order; 0xf8 becomes 00 00
+                // 00 F8.
                 var responseDataToSend = PacketBuilderExtractor.Pack("!I", OperationCode.QuerySetupRecord);
                 deviceCommunucator?.Tell((Self, responseDataToSend));
             });
